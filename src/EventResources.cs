@@ -1,0 +1,10 @@
+/// <summary>
+/// Resources an event can involve.
+/// </summary>
+public enum EventResources
+{
+    Stone,
+    Coal,
+    Leather,
+    String
+}

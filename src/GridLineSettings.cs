@@ -1,0 +1,9 @@
+/// <summary>
+/// Grid line display mode.
+/// </summary>
+public enum GridLineSettings
+{
+    DISABLED,
+    AUTO,
+    PERMANENT
+}

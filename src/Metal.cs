@@ -1,0 +1,13 @@
+/// <summary>
+/// Metal kinds.
+/// </summary>
+public enum Metal
+{
+    Iron,
+    Copper,
+    Tin,
+    Silver,
+    Gold,
+    Platinum,
+    Titanium
+}

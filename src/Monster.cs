@@ -1,0 +1,16 @@
+/// <summary>
+/// Monster kinds.
+/// </summary>
+public enum Monster
+{
+    Dragon,
+    Troll,
+    Giant,
+    Vampire,
+    Ghoul,
+    Lich,
+    Aboleth,
+    Behir,
+    Gnoll,
+    Gorgon,
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// What the player can select.
+/// </summary>
+public enum SelectionType
+{
+    Road,
+    Building
+}

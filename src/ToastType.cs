@@ -1,0 +1,10 @@
+/// <summary>
+/// Styles of toast notification.
+/// </summary>
+public enum ToastType
+{
+    INFO,
+    DANGER,
+    WARNING,
+    MILESTONE,
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Named UI regions.
+/// </summary>
+public enum UIElement
+{
+    SIDEBAR,
+    GLOBAL_RESOURCES,
+    MINIMAP,
+    TYTORIAL,
+    TYTORIAL_HIDDEN
+}

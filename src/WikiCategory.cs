@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Wiki entry categories.
+/// </summary>
+public enum WikiCategory
+{
+    General,
+    Tips
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Wood kinds.
+/// </summary>
+public enum Wood
+{
+    Oak,
+    Birch,
+    Cedar,
+    Mahogany
+}
