@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using RensaTro;
 using RensaTro.Buildings;
 using RensaTro.Enums;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using RensaTro.Items;
 using UnityEngine;
 using UnityEngine.UI;
@@ -52,9 +52,9 @@ public class ArchitectAtelierAbandonedWindow : BaseBuildingWindow
 	private void AttemptUnlock()
 	{
 		// Resources are removed only after the check passes, so a failed attempt costs nothing.
-		if (station.GetOutputBuffer().HasRequirements(requirementsForUnlock, debug: true))
+		if (station.GetOutputBuffer().HasRequirements(requirementsForUnlock))
 		{
-			station.GetOutputBuffer().RemoveResources(requirementsForUnlock, debug: true);
+			station.GetOutputBuffer().RemoveResources(requirementsForUnlock);
 			Unlock();
 		}
 		else

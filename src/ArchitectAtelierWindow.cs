@@ -148,10 +148,10 @@ public class BuildingResearchTooltip : MonoBehaviour
 	private void AttemptUnlock()
 	{
 		// Both materials and gold are checked before any are taken, so a failure removes nothing.
-		if (window.station.GetOutputBuffer().HasRequirements(buildingResearch.requirementsForUnlock, debug: true)
+		if (window.station.GetOutputBuffer().HasRequirements(buildingResearch.requirementsForUnlock)
 			&& GoldHelper.HasEnoughGold(buildingResearch.GoldResearchCost))
 		{
-			window.station.GetOutputBuffer().RemoveResources(buildingResearch.requirementsForUnlock, debug: true);
+			window.station.GetOutputBuffer().RemoveResources(buildingResearch.requirementsForUnlock);
 			GoldHelper.RemoveGold(buildingResearch.GoldResearchCost);
 
 			Unlock();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RensaTro.Util;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -86,7 +85,7 @@ public class BaseTreeView<T> : MonoBehaviour where T : ITreeViewItem
 
         var obj = Instantiate(itemPrefab, parent);
         _spawnAction.Invoke((obj, rootItem));
-        _spawnedItems.TryAdd(rootItem, obj);
+        if (!_spawnedItems.ContainsKey(rootItem)) _spawnedItems.Add(rootItem, obj);
         var objRectTransform = obj.GetComponent<RectTransform>();
 
         // The container is resized before reading its rect width, so the root sits at its
@@ -133,7 +132,7 @@ public class BaseTreeView<T> : MonoBehaviour where T : ITreeViewItem
         var childrenItems = treeItems.Where(x => x.GetPrerequisites().Contains(rootItem)).ToList();
 
         var obj = Instantiate(itemPrefab, parent);
-        _spawnedItems.TryAdd(rootItem, obj);
+        if (!_spawnedItems.ContainsKey(rootItem)) _spawnedItems.Add(rootItem, obj);
         _spawnAction.Invoke((obj, rootItem));
         var objRectTransform = obj.GetComponent<RectTransform>();
 

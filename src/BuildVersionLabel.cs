@@ -1,5 +1,4 @@
 using RensaTro;
-using RensaTro.Util;
 using TMPro;
 using UnityEngine;
 

@@ -9,7 +9,7 @@ public static class BuildingHelpers
     /// <summary>
     /// Abandoned variants count as harbour buildings unless allowAbandoned is passed as false.
     /// </summary>
-    public static bool IsHarborBuilding(long buildingTypeId, bool allowAbandoned = true)
+    public static bool IsHarborBuilding(this long buildingTypeId, bool allowAbandoned = true)
     {
         // Any id in neither list returns false.
         return harborTypes.Contains(buildingTypeId) || (allowAbandoned && abandonedHarborTypes.Contains(buildingTypeId));

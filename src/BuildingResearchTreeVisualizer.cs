@@ -1,4 +1,3 @@
-using RensaTro.Util;
 
 /// <summary>
 /// Research tree view for building research definitions; the layout all comes from BaseTreeView.

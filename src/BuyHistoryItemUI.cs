@@ -1,5 +1,4 @@
 using RensaTro.Enums;
-using RensaTro.Groups;
 using RensaTro.Items;
 
 using System.Linq;

@@ -1,8 +1,6 @@
 using RensaTro;
-using RensaTro.Groups;
 using RensaTro.Items;
 
-using ForgeIndustry;
 
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using RensaTro;
 using RensaTro.Enums;
-using RensaTro.Groups;
 
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using RensaTro.Buildings;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using RensaTro.Items;
 
 [Serializable]

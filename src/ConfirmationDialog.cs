@@ -1,5 +1,4 @@
 using System;
-using Behaviours.UI;
 using RensaTro;
 using TMPro;
 using UnityEngine;

@@ -127,4 +127,17 @@ public class FactionRequestTask : TimeBasedTask
         return new object[] { title, faction, requestedItem, pricePerItem, reward, deliveredItemCount, accepted, duration, requestedItemComponents };
     }
 
+    public override void OnLoad(object[] parameters)
+    {
+        title = (string)parameters[0];
+        faction = (Faction)Convert.ToInt32(parameters[1]);
+        requestedItem = (ResourceRequirement)parameters[2];
+        pricePerItem = Convert.ToInt32(parameters[3]);
+        reward = Convert.ToInt32(parameters[4]);
+        deliveredItemCount = Convert.ToInt32(parameters[5]);
+        accepted = (bool)parameters[6];
+        duration = Convert.ToInt32(parameters[7]);
+        requestedItemComponents = (List<ResourceRequirement>)parameters[8];
+    }
+
 }

@@ -78,7 +78,7 @@ public class GameOptionsManager : MonoSingleton<GameOptionsManager>
             if (value == GridLineSettings.PERMANENT)
             {
                 World.Instance.ShowGrid(forceGridOn: true);
-            } else if (value == GridLineSettings.OFF)
+            } else if (value == GridLineSettings.DISABLED)
             {
                 World.Instance.HideGrid(forceGridOff: true);
             } else if (value == GridLineSettings.AUTO)

@@ -1,6 +1,5 @@
 using System.Linq;
 using ModCore;
-using MonoUtilities;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

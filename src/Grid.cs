@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using RensaTro;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using UnityEngine;
 using ModCore;
 using Pathfinding.CooperativePathfinding;

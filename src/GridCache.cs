@@ -1,4 +1,4 @@
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using System.Collections.Generic;
 using Unity.Mathematics;
 using UnityEngine;

@@ -4,7 +4,7 @@ using RensaTro;
 using RensaTro.Buildings;
 using RensaTro.Enums;
 using RensaTro.GridMap.Scripts;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using RensaTro.Items;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -167,11 +167,11 @@ public class HarborWindow : BaseBuildingWindow
 
     private void AddDebugItems()
     {
-        ResourceBase inner = new ResourceBase(new []{(long)MaterialItemType.Iron}.ToList(), itemType: (long)ItemType.Grip);
-        ResourceBase resourceB = new ResourceBase(new []{(long)MaterialItemType.None}.ToList(), specificItemType: (long)SpecificItemType.Broadsword, innerResources: new List<ResourceBase>(){inner});
+        ResourceBase inner = new ResourceBase(new []{(long)MaterialItemType.Iron}.ToList(), (long)ItemType.Grip, (long)SpecificItemType.None);
+        ResourceBase resourceB = new ResourceBase(new []{(long)MaterialItemType.None}.ToList(), (long)ItemType.None, (long)SpecificItemType.Broadsword, components: new List<ResourceBase>(){inner});
         Harbor.GetInputBuffer().AddResource(new ResourceRequirement(resourceB, 2));
 
-        ResourceBase c = new ResourceBase(new[] { (long)MaterialItemType.Iron }.ToList(), itemType: (long)ItemType.Ingot);
+        ResourceBase c = new ResourceBase(new[] { (long)MaterialItemType.Iron }.ToList(), (long)ItemType.Ingot, (long)SpecificItemType.None);
         Harbor.GetInputBuffer().AddResource(new ResourceRequirement(c, 20));
     }
 }

@@ -44,7 +44,7 @@ public class InventoryItemUI : MonoBehaviour
                 // Outside a building window the sale is charged to an empty Guid.
                 MonoSingleton<Economy.EconomyService>.Instance.SellItem(building ?? Guid.Empty, requirement);
             }
-            _inventory.RemoveResource(requirement, updateRoutes: true);
+            _inventory.RemoveResource(requirement);
             _selected = false;
             selectedIcon.gameObject.SetActive(ShowSelected && _selected);
 

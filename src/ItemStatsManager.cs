@@ -153,7 +153,7 @@ public class ItemStatsManager : MonoSingleton<ItemStatsManager>, ISaveSystemEnti
             return item.ItemTypeId.ToString();
         }
 
-        if (item.Combined && item.ItemTypeId != Enums.ItemType.None)
+        if (item.Combined && item.ItemTypeId != RensaTro.Enums.ItemType.None)
         {
             // Combined items with a real type are keyed by their hash code, so the key is only as
             // stable as that hash across sessions and loads.

@@ -1,5 +1,4 @@
 using RensaTro.Items;
-using Facepunch.Steamworks;
 using RensaTro.Enums;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-using LocalisationSystem;
+using static LocalisationSystem;
 
 using System;
 

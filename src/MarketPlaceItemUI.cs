@@ -1,8 +1,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Economy.BuysAndSells;
-using StatsSystem;
 using RensaTro;
 using RensaTro.Items;
 using Events;

@@ -103,19 +103,19 @@ public class MilestoneDefinition : ScriptableObject, ICloneable, IMilestoneDefin
 	{
 		switch (RequirementType)
 		{
-			case MilestoneRequirementType.Resources:
+			case MilestoneRequirementType.Resource:
 				return ResourceMilestoneRequirement.GetProgress();
-			case MilestoneRequirementType.Buildings:
+			case MilestoneRequirementType.Building:
 				return BuildingRequirement.GetProgress();
-			case MilestoneRequirementType.Roads:
+			case MilestoneRequirementType.Road:
 				return RoadRequirement.GetProgress();
-			case MilestoneRequirementType.Special:
+			case MilestoneRequirementType.SpecialMilestone:
 				// A fresh requirement object is created on every call, so special requirements
 				// keep no state between checks.
 				return MilestoneHelpers.GetSpecialRequirement(SpecialMilestoneRequirement).GetProgress();
 			case MilestoneRequirementType.BuildingResearch:
 				return BuildingResearchRequirement.GetProgress();
-			case MilestoneRequirementType.Workers:
+			case MilestoneRequirementType.Worker:
 				return WorkerRequirement.GetProgress();
 			case MilestoneRequirementType.StatsKey:
 				return StatsKeyRequirement.GetProgress();
@@ -148,7 +148,7 @@ public class MilestoneDefinition : ScriptableObject, ICloneable, IMilestoneDefin
 
 public static class MilestoneHelpers
 {
-	public static IMilestoneRequirement GetSpecialRequirement(SpecialMilestones milestone)
+	public static IMilestoneRequirement GetSpecialRequirement(this SpecialMilestones milestone)
 	{
 		IMilestoneRequirement requirement;
 		switch (milestone)

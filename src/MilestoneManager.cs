@@ -6,7 +6,6 @@ using RensaTro;
 using RensaTro.Audio;
 using RensaTro.SaveSystem;
 using ModCore;
-using ModCore.Extensions;
 using UI;
 using UnityEngine;
 using UnityEngine.AddressableAssets;

@@ -1,16 +1,7 @@
-using Assets.Scripts.Buildings;
-using RensaTro.Obstacles;
-using RensaTro.Obstacles.Mine;
-using RensaTro.Obstacles.Tree;
-using RensaTro.Tutorial;
-using RensaTro.UI.CityManagment;
 using ModCore;
-using ModCore.Extensions;
-using ModCore.Tutorial;
 using TMPro;
 using UI;
 using UnityEngine.AddressableAssets;
-using UnityEngine.Localization;
 using UnityEngine.UI;
 
 public class MilestoneTooltip : BaseTooltip {

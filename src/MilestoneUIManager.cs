@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using FI.UI;
 using ModCore;
 using TMPro;
 using UnityEngine;

@@ -10,7 +10,6 @@ using Steamworks;
 using TMPro;
 using ModTool;
 using ModTool.Shared;
-using UnityEngine.SocialPlatforms;
 
 public class ModUIManager : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using RensaTro.Buildings;
 using RensaTro.Enums;
 using RensaTro.Items;
-using RensaTro.Localization;
 using RensaTro.Pathfinding;
 using RensaTro.Utils;
 using ModCore;

@@ -168,7 +168,7 @@ public class NewRouteWindow : MonoBehaviour
         deleteButton.gameObject.SetActive(edit);
         _builder = GridManager.GridBuilder;
         _buildingsToSelect = _builder.grid.GetAllGridObjectsBuildingsEnumerable()
-            .Where(x => x.GridTypeDefinition is IBuildingDefinition { UsableInRoutes: true })
+            .Where(x => x.GridTypeDefinition is ModCore.IBuildingDefinition { UsableInRoutes: true })
             .Select(b => b.Instance.GetComponent<BaseBuilding>()).ToList();
         // A new route is named from its building chain until the player types a name. An edited
         // route keeps its own name.
@@ -279,14 +279,14 @@ public class NewRouteWindow : MonoBehaviour
 
         // The copy opens in a fresh window in non-edit mode, so saving it creates a new route and
         // leaves this one unchanged.
-        WindowManager.Instance.SpawnWindow(onSpawned: go =>
+        WindowManager.Instance.SpawnWindow(null, action: go =>
         {
             var route = go.GetComponent<NewRouteWindow>();
             // Removes any entries the spawned window already holds, so only the copied steps
             // remain.
             route.ClearEntries();
             route.InitializeWithRoute(_editedRoute.Copy(), false);
-        }, manuallyPrefab: newRouteWindowPrefab);
+        }, window: newRouteWindowPrefab);
     }
 
     private void OnDeleteRoute()
@@ -409,7 +409,7 @@ public class NewRouteWindow : MonoBehaviour
 
     private void UpdateBuilding(int indexOfBuilding, NewRoutSelectionEntry entry)
     {
-        indexOfBuilding = Math.Clamp(indexOfBuilding, 0, _buildingsToSelect.Count);
+        indexOfBuilding = Mathf.Clamp(indexOfBuilding, 0, _buildingsToSelect.Count);
         var (prevIndex, currIndex, nextIndex) = GetNeighbourIndicesOfEntry(entry);
         // The previous entry's outgoing link points at the new building, and this entry links on
         // to the next one. The last entry's link closes the loop.

@@ -3,7 +3,6 @@ using TMPro;
 using System.Linq;
 using RensaTro.Buildings;
 using RensaTro.Items;
-using RensaTro.Localization;
 using RensaTro.Utils;
 using ModCore;
 using System.Collections.Generic;

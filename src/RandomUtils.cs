@@ -7,7 +7,7 @@ public static class RandomUtils
     /// <summary>
     /// Get a random key from a Dictionary based on provided Dictionary values
     /// </summary>
-    public static T GetRandomFromDictionaryWithWeight<T>(Dictionary<T, int> possibleResults, Random randomInstance)
+    public static T GetRandomFromDictionaryWithWeight<T>(this Dictionary<T, int> possibleResults, Random randomInstance)
     {
         // Deal with simple cases methodically
         if (possibleResults.Count == 0)

@@ -1,6 +1,5 @@
 using System.Linq;
 using RensaTro.Items;
-using RensaTro.Obstacles.Asteroid;
 using ModCore;
 using UnityEngine;
 using ResourceBase = RensaTro.Items.ResourceBase;

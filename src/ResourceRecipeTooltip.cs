@@ -60,7 +60,7 @@ public class ResourceRecipeTooltip : TextTooltip
         // set under the same parent.
         DeletePrefabs();
 
-        foreach (var requirement in recipe.Requirements)
+        foreach (var requirement in recipe.InternalRequirements)
         {
             var icon = Instantiate(componentPrefab, componentParent);
             icon.GetComponent<RequirementItemUI>().Init(requirement, true, true);
@@ -69,7 +69,7 @@ public class ResourceRecipeTooltip : TextTooltip
         
         // Optionals use their own prefab so they look different from required inputs, and always
         // come after them.
-        foreach (var requirement in recipe.Optionals)
+        foreach (var requirement in recipe.InternalOptionals)
         {
             var icon = Instantiate(optionalComponentPrefab, componentParent);
             icon.GetComponent<RequirementItemUI>().Init(requirement, true, true);

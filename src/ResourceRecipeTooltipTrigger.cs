@@ -6,7 +6,6 @@ using RensaTro;
 using RensaTro.Enums;
 using RensaTro.Items;
 using RensaTro.UI.Tooltip;
-using UnityEngine.Scripting;
 
 /// <summary>
 /// Hover trigger for a recipe tooltip, fed either by an assigned Resource or by the recipe chosen

@@ -6,7 +6,6 @@ using RensaTro;
 using RensaTro.Enums;
 using RensaTro.Items;
 using RensaTro.UI.Tooltip;
-using UnityEngine.Scripting;
 
 /// <summary>
 /// Hover trigger for item tooltips. The source is checked in a fixed order: inventory item, then

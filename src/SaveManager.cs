@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using RensaTro;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using RensaTro.Items;
 using RensaTro.SaveSystem;
 using RensaTro.Tasks;
@@ -84,7 +84,7 @@ public class SaveManager : MonoSingleton<SaveManager>
         SaveData.Current.workers = AttemptNullSafeSaving<List<WorkerControllerPreset>>(MonoSingleton<WorkerManager>.Instance);
         // routes
         SaveData.Current.routes = MonoSingleton<WorkerManager>.Instance != null
-            ? MonoSingleton<WorkerManager>.Instance.OnSaveRoutes()
+            ? (List<Route>)MonoSingleton<WorkerManager>.Instance.OnSaveRoutes()
             : new List<Route>();
         SaveData.Current.pausedRoutes = AttemptNullSafeSaving<List<Route>>(MonoSingleton<RouteManager>.Instance);
         // Milestones
@@ -433,7 +433,7 @@ public class SaveManager : MonoSingleton<SaveManager>
         string saveName = Path.GetFileName(saveEntry);
         // At most four parts, so a manual name that contains '_' stays whole in part four. A name
         // with fewer than three underscores throws here.
-        string[] nameParts = saveName.Split('_', 4);
+        string[] nameParts = saveName.Split(new[] { '_' }, 4);
         // The first part is the DateTime.ToBinary value written by SaveGameCoroutine; going
         // through double can round the last digits.
         DateTime timeStamp = DateTime.FromBinary((long)Convert.ToDouble(nameParts[0]));

@@ -92,7 +92,7 @@ public class SelectableBuyOrderItem : MonoBehaviour
         // Matching is a case-insensitive substring search; goods with no localised name are
         // skipped.
         _filteredItems = _storeItems.Select(o => o.Resource.InternalResource.GetResourceKey(o.MaterialItemTypeId))
-                .Where(k => k.Localised != null && k.Localised.ToLower().Contains(filter.ToLower(), StringComparison.InvariantCulture))
+                .Where(k => k.Localised != null && k.Localised.ToLower().IndexOf(filter.ToLower(), StringComparison.InvariantCulture) >= 0)
                 .Select(k => new TMP_Dropdown.OptionData(k.Localised, k.Sprite))
                 .ToList();
         itemDropdown.AddOptions(_filteredItems);

@@ -83,7 +83,7 @@ public class SelectableDropdownUI : MonoBehaviour
         dropdown.ClearOptions();
 
         // An empty filter matches every entry that has text.
-        _filteredEntries = _options.Where(x => x.option.text != null && x.option.text.ToLower().Contains(filter.ToLower(), System.StringComparison.OrdinalIgnoreCase)).ToList();
+        _filteredEntries = _options.Where(x => x.option.text != null && x.option.text.ToLower().IndexOf(filter.ToLower(), System.StringComparison.OrdinalIgnoreCase) >= 0).ToList();
         dropdown.options.AddRange(_filteredEntries.Select(x => x.option));
 
         if (_filteredEntries.Any())

@@ -88,7 +88,7 @@ public class SelectableInventoryItemUI : MonoBehaviour
     {
         dropdown.ClearOptions();
 
-        filteredEntries = Options.SelectMany(o => o.GetResourceKeys()).Where(x => x.Localised != null && x.Localised.ToLower().Contains(filter.ToLower(), System.StringComparison.OrdinalIgnoreCase)).Select(k => new TMP_Dropdown.OptionData(k.Localised, k.Sprite)).ToList();
+        filteredEntries = Options.SelectMany(o => o.GetResourceKeys()).Where(x => x.Localised != null && x.Localised.ToLower().IndexOf(filter.ToLower(), System.StringComparison.OrdinalIgnoreCase) >= 0).Select(k => new TMP_Dropdown.OptionData(k.Localised, k.Sprite)).ToList();
         dropdown.options.AddRange(filteredEntries);
 
         if (filteredEntries.Any())

@@ -97,7 +97,7 @@ public class SelectableRecipeUI : MonoBehaviour
 		{
 			dropdown.ClearOptions();
 			filteredEntries = Options
-				.Where(x => x.Item1.text != null && x.Item1.text.ToLower().Contains(filter.ToLower(), StringComparison.InvariantCulture))
+				.Where(x => x.Item1.text != null && x.Item1.text.ToLower().IndexOf(filter.ToLower(), StringComparison.InvariantCulture) >= 0)
 				.ToList();
 			dropdown.options.AddRange(filteredEntries.Select(x => x.Item1));
 

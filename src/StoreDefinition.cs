@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using RensaTro.Items;
-using Economy.Global;
 using Newtonsoft.Json;
-using ResourceManager;
 using UnityEngine;
 using UnityEngine.Serialization;
 

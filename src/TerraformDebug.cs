@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using RensaTro;
 using RensaTro.Enums;
 using RensaTro.GridMap.Scripts;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using UnityEngine;
 using WorldGeneration.PostProcessing;
 using BaseBuildingPositionHelper = WorldGeneration.PostProcessing.BaseBuildingPositionHelper;

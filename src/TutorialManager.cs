@@ -197,7 +197,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveSystemEntity
     {
         // Same as CheckProgress, but only resource milestones are evaluated. Visuals are refreshed
         // either way.
-        if (_currentTutorial != null && _currentTutorial.RequirementType == MilestoneRequirementType.ResourceMilestone && CheckAchieved(_currentTutorial))
+        if (_currentTutorial != null && _currentTutorial.RequirementType == MilestoneRequirementType.Resource && CheckAchieved(_currentTutorial))
         {
             _currentTutorial.Achieved = true;
         }
@@ -209,24 +209,24 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveSystemEntity
     {
         switch (milestone.RequirementType)
         {
-            case MilestoneRequirementType.ResourceMilestone:
+            case MilestoneRequirementType.Resource:
                 // Once a milestone is achieved it stays achieved, and its requirement is not
                 // checked again.
                 return milestone.Achieved || milestone.ResourceMilestoneRequirement.HasAllRequirements();
 
-            case MilestoneRequirementType.BuildingMilestone:
+            case MilestoneRequirementType.Building:
                 return milestone.Achieved || milestone.BuildingRequirement.HasAllRequirements();
 
-            case MilestoneRequirementType.WorkerMilestone:
+            case MilestoneRequirementType.Worker:
                 return milestone.Achieved || milestone.WorkerRequirement.HasAllRequirements();
 
-            case MilestoneRequirementType.RoadMilestone:
+            case MilestoneRequirementType.Road:
                 return milestone.Achieved || milestone.RoadRequirement.HasAllRequirements();
 
-            case MilestoneRequirementType.BuildingResearchMilestone:
+            case MilestoneRequirementType.BuildingResearch:
                 return milestone.Achieved || milestone.BuildingResearchRequirement.HasAllRequirements();
 
-            case MilestoneRequirementType.StatsKeyMilestone:
+            case MilestoneRequirementType.StatsKey:
                 return milestone.Achieved || milestone.StatsKeyRequirement.HasAllRequirements();
 
             case MilestoneRequirementType.SpecialMilestone:
@@ -253,9 +253,9 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveSystemEntity
 
         var progress = _currentTutorial.GetProgress();
         // this is jank but what can you do :(
-        var progressValue = _currentTutorial.Achieved ? progress.target : progress.current;
+        var progressValue = _currentTutorial.Achieved ? progress.max : progress.current;
         // A counter is only shown when there is a target, e.g. " 3/5".
-        var progressString = progress.target > 0 ? $" {progressValue}/{progress.target}" : "";
+        var progressString = progress.max > 0 ? $" {progressValue}/{progress.max}" : "";
 
         title.text = $"{Localise(_currentTutorial.TitleKey)}{progressString}";
         description.text = Localise(_currentTutorial.DescriptionKey);
@@ -319,7 +319,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveSystemEntity
         if (_currentTutorial != null && _currentTutorial.RequirementType == MilestoneRequirementType.SpecialMilestone)
         {
             var requirement = _currentTutorial.SpecialMilestoneRequirement;
-            if (requirement == SpecialMilestones.CameraControls || requirement == SpecialMilestones.TiltAndRotate)
+            if (requirement == SpecialMilestones.MoveCamera || requirement == SpecialMilestones.RotateCamera)
             {
                 CheckProgress();
             }

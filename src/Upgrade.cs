@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RensaTro;
 using RensaTro.Enums;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using DefaultNamespace;
 using ModCore;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using RensaTro.Buildings;
 using RensaTro.Enums;
 using RensaTro.Items;
-using RensaTro.Utility;
 using ModCore;
 using TMPro;
 using UnityEngine;

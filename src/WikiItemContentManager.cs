@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Modding;
 using ModCore;
 using TMPro;
 using UnityEngine;

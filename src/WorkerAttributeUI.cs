@@ -3,12 +3,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using RensaTro;
-using RensaTro.Buildings.Chests;
 using RensaTro.Enums;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using RensaTro.Pathfinding;
 using RensaTro.UI.Tooltip;
-using Items;
 using ModCore;
 using ResourceManager = RensaTro.ResourceManager;
 
@@ -89,7 +87,7 @@ public class WorkerAttributeUI : MonoBehaviour
     {
         // The name source is picked by gender; the already translated key is passed through
         // localisation again.
-        string getName = LocalisationSystem.GetLocalisedValue(attributes.gender == GenderType.M ? attributes.maleName.ToString().Translate() : attributes.femaleName.ToString().Translate());
+        string getName = LocalisationSystem.GetLocalisedValue(attributes.gender == GenderType.Male ? attributes.maleName.ToString().Translate() : attributes.femaleName.ToString().Translate());
         NameField.SetText(getName + " " + LocalisationSystem.GetLocalisedValue(attributes.lastName.ToString().Translate()));
         ageField.SetText(attributes.Age.ToString());
         genderField.SetText(LocalisationSystem.GetLocalisedValue(attributes.gender.ToString().ToLower()));

@@ -1,9 +1,6 @@
 using RensaTro;
-using RensaTro.ContractSystem;
 using RensaTro.Enums;
 using RensaTro.Items;
-using RensaTro.TutorialSystem.TutorialEvents;
-using RensaTro.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

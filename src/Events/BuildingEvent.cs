@@ -1,6 +1,6 @@
 using System;
 using RensaTro.Buildings;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 
 namespace Events
 {

@@ -1,5 +1,5 @@
 using System;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using RensaTro.Items;
 using ModCore;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using RensaTro;
 using RensaTro.Buildings;
 using RensaTro.GridMap.Scripts;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using RensaTro.Pathfinding;
 using Events;
 using Pathfinding.CooperativePathfinding;

@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using RensaTro.Items;
 using RensaTro.Utils;
 using Events;
-using FliesThrough;
 using UI.BuildingMenu;
 using JetBrains.Annotations;
 using ModCore;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using RensaTro.Buildings;
 
 namespace RensaTro
@@ -58,7 +57,7 @@ namespace RensaTro
         /// </summary>
         public event EventHandler<InputActionEventArgs> InputAction;
 
-        public void CallInputActionEvent(List<UnityEngine.InputSystem.InputAction> buttonInputActions, List<UnityEngine.InputSystem.InputAction> buttonUpInputActions, List<UnityEngine.InputSystem.InputAction> buttonDownInputActions)
+        public void CallInputActionEvent(List<global::InputAction> buttonInputActions, List<global::InputAction> buttonUpInputActions, List<global::InputAction> buttonDownInputActions)
         {
             InputAction?.Invoke(this, new InputActionEventArgs(buttonInputActions, buttonUpInputActions, buttonDownInputActions));
         }

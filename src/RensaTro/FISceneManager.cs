@@ -5,7 +5,7 @@ using System.Linq;
 using RensaTro.Audio;
 using RensaTro.Enums;
 using RensaTro.GridMap.Scripts;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using RensaTro.Pathfinding;
 using RensaTro.SaveSystem;
 using RensaTro.Utils;
@@ -14,7 +14,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Debug = UnityEngine.Debug;
-using Media2D = Utils.Media2D;
+using Utils;
 using RensaTro.Buildings;
 using ModTool;
 using Pathfinding.CooperativePathfinding;
@@ -441,7 +441,7 @@ namespace RensaTro
 
             //save the initial save here.
             if (save && !hasFailed)
-                MonoSingleton<SaveManager>.Instance.SaveGame(options, SaveType.Autosave, "");
+                MonoSingleton<SaveManager>.Instance.SaveGame(options, SaveType.AutoSave, "");
 
             MonoSingleton<GameOptionsManager>.Instance.HasFailed = hasFailed;
             
@@ -497,7 +497,7 @@ namespace RensaTro
                 if (!confirmedLoad)
                 {
                     Debug.LogWarning($"[Mod loader] Required mods are missing: {string.Join(", ", missingMods)}");
-                    MonoSingleton<ConfirmationDialogManager>.Instance.ShowSimpleConfirmationDialog("game_dialog_missing_mods", () => LoadSave(saveData, true), null, "game_dialog_missing_mods_confirm",  "game_dialog_missing_mods_deny", true, "\n\r" + string.Join('\n', missingMods));
+                    MonoSingleton<ConfirmationDialogManager>.Instance.ShowSimpleConfirmationDialog("game_dialog_missing_mods", () => LoadSave(saveData, true), null, "game_dialog_missing_mods_confirm",  "game_dialog_missing_mods_deny", true, new[] { "\n\r" + string.Join("\n", missingMods) });
                     return;
                 }
                 

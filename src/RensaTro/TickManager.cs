@@ -1,9 +1,7 @@
 using UnityEngine;
-using UnityEngine.Assertions;
-using UnityEngine.InputSystem.Utilities;
 using RensaTro.SaveSystem;
 using RensaTro.Pathfinding;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using WorldEvent;
 
 namespace RensaTro

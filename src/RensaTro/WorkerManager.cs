@@ -52,7 +52,7 @@ namespace RensaTro
         /// Keyed by grid object, so OnBuildingPlaced throws if the same grid object is placed twice
         /// without being deleted in between.
         /// </summary>
-        private readonly Dictionary<GridObject, BaseBuilding> _buildingsRequestingWorkers = new();
+        private readonly Dictionary<GridBuilder.GridObject, BaseBuilding> _buildingsRequestingWorkers = new();
         /// <summary>
         /// Workers are promised first and sent out later, one per tick, from OnTick.
         /// </summary>
@@ -123,7 +123,7 @@ namespace RensaTro
                 // Model names must hold the number after the first underscore, for example "x_7"
                 // gives 7. A name without an underscore or a number throws, and a repeated number
                 // makes Add throw.
-                var workerModelNumber = Int32.Parse(loadedModel.name.Split("_")[1]);
+                var workerModelNumber = Int32.Parse(loadedModel.name.Split('_')[1]);
                 MaleWorkerModels.Add(workerModelNumber, loadedModel);
             }
             
@@ -133,7 +133,7 @@ namespace RensaTro
             
             foreach (var loadedModel in loadHandle.WaitForCompletion())
             {
-                var workerModelNumber = Int32.Parse(loadedModel.name.Split("_")[1]);
+                var workerModelNumber = Int32.Parse(loadedModel.name.Split('_')[1]);
                 FemaleWorkerModels.Add(workerModelNumber, loadedModel);
             }
 

@@ -78,5 +78,13 @@ namespace Tasks
                 harborId,
             };
         }
+
+        public override void OnLoad(object[] parameters)
+        {
+            boughtItems = (List<MarketOrder>)parameters[0];
+            faction = (Faction)Convert.ToInt32(parameters[1]);
+            gold = Convert.ToInt32(parameters[2]);
+            harborId = Guid.Parse(parameters[3].ToString());
+        }
     }
 }

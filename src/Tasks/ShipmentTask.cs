@@ -68,7 +68,7 @@ namespace Tasks
             {
                 FactionManager.Instance.AddPlayerStock(x.InnerResource, x.Count);
                 
-                int unitPrice = EconomyService.Instance.CalculateDynamicPriceForItem(x.InnerResource, faction, isSelling: true);
+                int unitPrice = EconomyService.Instance.CalculateDynamicPriceForItem(x.InnerResource, faction, sell: true);
                 
                 soldItems.Add(new MarketOrder(x.InnerResource, x.Count, unitPrice, unitPrice));
                 
@@ -90,7 +90,7 @@ namespace Tasks
 
             foreach (MarketOrder item in itemsToBidOn)
             {
-                int buyPrice = EconomyService.Instance.CalculateDynamicPriceForItem(item.InnerResource, faction, isSelling: false);
+                int buyPrice = EconomyService.Instance.CalculateDynamicPriceForItem(item.InnerResource, faction, sell: false);
                 
                 item.DayPrice = buyPrice; // Set bid order DayPrice to the initial price calculated.
 
@@ -132,6 +132,17 @@ namespace Tasks
                 gold,
                 harborId,
             };
+        }
+
+        public override void OnLoad(object[] parameters)
+        {
+            itemsToSell = (List<ResourceRequirement>)parameters[0];
+            itemsToBidOn = (List<MarketOrder>)parameters[1];
+            faction = (Faction)Convert.ToInt32(parameters[2]);
+            gold = Convert.ToInt32(parameters[3]);
+            harborId = Guid.Parse(parameters[4].ToString());
+            soldItems = new List<MarketOrder>();
+            requestItems = new List<MarketOrder>();
         }
     }
 }

@@ -103,8 +103,8 @@ namespace UI
                         (long) SpecificItemType.Coal,
                         true,
                         6,
-                        difficulty: ModCore.DifficultyToCreate.ULTRA,
-                        rarity: ModCore.RarityTier.SACRED), 5),
+                        difficultyToCreate: ModCore.DifficultyToCreate.ULTRA,
+                        rarityTierForSpecificItem: ModCore.RarityTier.SACRED), 5),
                 new (
                     new ResourceBase(
                         new List<long> { (long) MaterialItemType.Oak },
@@ -112,8 +112,8 @@ namespace UI
                         (long) SpecificItemType.None,
                         false,
                         0,
-                        difficulty: ModCore.DifficultyToCreate.ULTRA,
-                        rarity: ModCore.RarityTier.SACRED), 12)
+                        difficultyToCreate: ModCore.DifficultyToCreate.ULTRA,
+                        rarityTierForSpecificItem: ModCore.RarityTier.SACRED), 12)
             };
 
             if (GridManager.Instance.Harbor != null)

@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RensaTro.GridMap.Scripts.GridBuilder.BuildStrategy;
-using RensaTro.GridMap.Scripts.GridBuilder.GridObjects;
-using RensaTro.Items.Buildings;
-using RensaTro.Player;
-using Unity.Collections;
 using UnityEngine;
 using Math = System.Math;
 
@@ -40,7 +35,7 @@ namespace Utils
             return IsValidPosition(position, definition.BridgeAllowed, false);
         }
 
-        public static bool IsValidDecorPosition(Vector3Int position)
+        public static bool IsValidDecorPosition(this Vector3Int position)
         {
             return IsValidPosition(position, false, true);
         }
@@ -77,7 +72,7 @@ namespace Utils
             // building.
             if (building != null &&
                 building.Instance != null &&
-                (!building.GridTypeDefinition.PlaceableOnRoad ||
+                (!((ModCore.IBuildingDefinition)building.GridTypeDefinition).PlaceableOnRoad ||
                 isDecor))
             {
                 ValidPositionsCache.Add(position, false);
@@ -125,7 +120,9 @@ namespace Utils
             return definition.GoldCost;
         }
 
-        public static Matrix4x4 ConvertToMatrix(Vector3Int position, Quaternion rotation)
+        public static Matrix4x4 ConvertToMatrix(this Vector3Int position) => ConvertToMatrix(position, Quaternion.identity);
+
+        public static Matrix4x4 ConvertToMatrix(this Vector3Int position, Quaternion rotation)
         {
             var (x, y, z) = position.Deconstruct();
             // Y is clamped to sea level, so pieces over water sit on the surface; +0.5 centres the
@@ -134,7 +131,7 @@ namespace Utils
             return Matrix4x4.TRS(new Vector3(x + 0.5f, y + 0.6f, z + 0.5f), rotation, Vector3.one);
         }
 
-        public static Quaternion GetEndRotation(Vector3Int a, Vector3Int b)
+        public static Quaternion GetEndRotation(this Vector3Int a, Vector3Int b)
         {
             if (a.x != b.x)
             {
@@ -145,7 +142,7 @@ namespace Utils
             return a.z < b.z ? Quaternion.Euler(0, 90, 0) : Quaternion.Euler(0, 270, 0);
         }
 
-        public static Quaternion GetCornerRotation(Vector3Int a, Vector3Int b, bool horizontalDirection)
+        public static Quaternion GetCornerRotation(this Vector3Int a, Vector3Int b, bool horizontalDirection)
         {
             if (horizontalDirection)
             {
@@ -165,7 +162,7 @@ namespace Utils
             return a.z < b.z ? Quaternion.identity : Quaternion.Euler(0, 90, 0);
         }
 
-        public static bool IsHorizontal(Vector3Int a, Vector3Int b)
+        public static bool IsHorizontal(this Vector3Int a, Vector3Int b)
         {
             // True when both axes differ or Z is equal, so only pure Z lines count as vertical.
             return a.x != b.x && a.z != b.z ||
@@ -178,7 +175,7 @@ namespace Utils
             return a.x != b.x && !(a.z == b.z);
         }
 
-        public static Vector3Int GetCornerPositionBetween(Vector3Int a, Vector3Int b, bool horizontalDirection)
+        public static Vector3Int GetCornerPositionBetween(this Vector3Int a, Vector3Int b, bool horizontalDirection)
         {
             if (horizontalDirection)
             {
@@ -192,7 +189,7 @@ namespace Utils
             return new Vector3Int((int)a.x, height2, (int)b.z);
         }
 
-        public static List<Vector3Int> GetHorizontalPositionsBetween(Vector3Int a, Vector3Int b)
+        public static List<Vector3Int> GetHorizontalPositionsBetween(this Vector3Int a, Vector3Int b)
         {
             var result = new List<Vector3Int>();
 
@@ -212,7 +209,7 @@ namespace Utils
             return result;
         }
 
-        public static List<Vector3Int> GetVerticalPositionsBetween(Vector3Int a, Vector3Int b)
+        public static List<Vector3Int> GetVerticalPositionsBetween(this Vector3Int a, Vector3Int b)
         {
             var result = new List<Vector3Int>();
 
@@ -236,7 +233,7 @@ namespace Utils
          * It also draws the path in the wanted direction if said points form a 2D rectangle (x != z).
          * It does not take in account obstacles, water etc.
          */
-        public static List<Vector3Int> GetFreeDrawPositionsBetween(Vector3Int a, Vector3Int b)
+        public static List<Vector3Int> GetFreeDrawPositionsBetween(this Vector3Int a, Vector3Int b)
         {
             // The endpoints come first; the in-between tiles are appended after them, not in path
             // order.
@@ -344,7 +341,7 @@ namespace Utils
             return y < WorldDataHelper.seaHeight;
         }
 
-        public static void DrawMeshInstancedPaged(Mesh mesh, Material material, List<Matrix4x4> matrices)
+        public static void DrawMeshInstancedPaged(this Mesh mesh, Material material, List<Matrix4x4> matrices)
         {
             // For example, 2500 matrices become pages of 1023, 1023 and 454.
             matrices.Select((x, i) => new

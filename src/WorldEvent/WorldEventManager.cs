@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using Random = UnityEngine.Random;
-using ResourceDefinition = ModCore.ResourceDefinition;
+using ResourceDefinition = RensaTro.Items.ResourceDefinition;
 
 namespace WorldEvent
 {

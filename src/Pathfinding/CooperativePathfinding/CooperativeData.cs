@@ -4,9 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using RensaTro.Buildings;
 using RensaTro.GridMap.Scripts;
-using RensaTro.GridMap.Scripts.GridBuilder;
 using RensaTro.Pathfinding;
-using MapTypes.Scripts;
 using Unity.Mathematics;
 using UnityEngine;
 
@@ -141,7 +139,7 @@ namespace Pathfinding.CooperativePathfinding
             {
                 priorityIndexes = _priorityIndexes[priority];
                 Array.Resize(ref priorityIndexes, priorityIndexes.Length + 1);
-                priorityIndexes[^1] = pathNode.index;
+                priorityIndexes[priorityIndexes.Length - 1] = pathNode.index;
             }
             else
             {
@@ -158,7 +156,7 @@ namespace Pathfinding.CooperativePathfinding
             var priority = _priorities.Min;
             
             var priorityIndexes = _priorityIndexes[priority];
-            var index = priorityIndexes[^1];
+            var index = priorityIndexes[priorityIndexes.Length - 1];
 
             if (priorityIndexes.Length > 1)
             {

@@ -562,7 +562,7 @@ namespace RensaTro.Buildings
                 if (GetOutputBuffer().FitsInInventory(new ResourceRequirement(resource, 1, false)))
                 {
                     MonoSingleton<ItemStatsManager>.Instance.BuildingItemCreated(_id, resource, 1);
-                    MonoSingleton<ItemStatsManager>.Instance.UpdateItemStat(resource);
+                    MonoSingleton<ItemStatsManager>.Instance.UpdateItemStat(resource, 1);
                 }
                 GetOutputBuffer().AddResource(new ResourceRequirement(resource, 1, false));
                 ShowItemFinished(resource);
@@ -1122,7 +1122,7 @@ namespace RensaTro.Buildings
         {
             // Works as a counter: true adds one and false subtracts one. The entry is removed at 0
             // or below, so a key is never kept with a count of 0.
-            RequiredOptionalResources.TryAdd(resourceBase, 0);
+            if (!RequiredOptionalResources.ContainsKey(resourceBase)) RequiredOptionalResources.Add(resourceBase, 0);
             if (value)
                 RequiredOptionalResources[resourceBase]++;
             else

@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using RensaTro.Enums;
 using RensaTro.Items;
 using JetBrains.Annotations;
-using ModTool.Utils;
 
 namespace RensaTro.Buildings
 {

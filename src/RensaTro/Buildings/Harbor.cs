@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using RensaTro.Audio;
 using RensaTro.Enums;
 using RensaTro.Items;
-using RensaTro.Tasks;
+using Tasks;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -78,11 +78,11 @@ namespace RensaTro.Buildings
 
             ItemStatsManager.Instance.UpdateCustomStat("ships_embarked", 1);
 
-            // Debug builds count the duration in seconds instead of days so voyages finish
+            // Debug builds count the duration in ticks instead of days so voyages finish
             // quickly.
             Shipment = new ShipmentTask(
                 Guid.NewGuid(),
-                BuildFeatureManager.Instance.DebugAllowed ? TaskTimeUnit.Second : TaskTimeUnit.Day,
+                BuildFeatureManager.Instance.DebugAllowed ? TaskTimeUnit.Tick : TaskTimeUnit.Day,
                 FactionManager.Instance.GetDaysForShipments(faction),
                 itemsToSell,
                 itemsToBidOn,
@@ -100,13 +100,13 @@ namespace RensaTro.Buildings
 
         /// <summary>
         /// Replaces any earlier return shipment without checking it; debug builds add 10 to the
-        /// duration, counted in seconds.
+        /// duration, counted in ticks.
         /// </summary>
         public void StartReturnShipment(List<MarketOrder> boughtItems, int gold, Faction faction)
         {
             ReturnShipment = new ReturnShipmentTask(
                 Guid.NewGuid(),
-                BuildFeatureManager.Instance.DebugAllowed ? TaskTimeUnit.Second : TaskTimeUnit.Day,
+                BuildFeatureManager.Instance.DebugAllowed ? TaskTimeUnit.Tick : TaskTimeUnit.Day,
                 BuildFeatureManager.Instance.DebugAllowed
                     ? FactionManager.Instance.GetDaysForShipments(faction) + 10
                     : FactionManager.Instance.GetDaysForShipments(faction),

@@ -1,11 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using RensaTro.Audio;
-using RensaTro.Economy;
+using Economy;
 using RensaTro.Enums;
 using RensaTro.Items;
 using ModCore;
-using ModTool.Utils;
 using UnityEngine;
 
 namespace RensaTro.Buildings

@@ -4,7 +4,7 @@ using RensaTro.Items;
 using RensaTro.MaterialFoundry;
 using Steamworks.Data;
 using UnityEngine;
-using ResourceDefinitionManager = RensaTro.Items.ResourceDefinitionManager;
+using ResourceDefinitionManager = RensaTro.ResourceDefinitionManager;
 
 namespace RensaTro.Buildings
 {

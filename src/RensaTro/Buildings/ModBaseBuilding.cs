@@ -3,8 +3,6 @@ using System.Linq;
 using RensaTro.Enums;
 using RensaTro.Items;
 using RensaTro.Pathfinding;
-using RensaTro.Tick;
-using RensaTro.WorldResources;
 using ModCore;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
@@ -47,7 +45,7 @@ namespace RensaTro.Buildings
             DontShowIfNotEnoughWorkers = new List<GameObject>();
             // A definition without generated resources gets an empty ModGeneratedResources, so the
             // conversion never receives null.
-            itemsThatCanBeGenerated = GeneratedResources.FromIGeneratedResources(buildingDefinition.ModOptions.GeneratedResources ?? new ModGeneratedResources());
+            itemsThatCanBeGenerated = GeneratedResources.FromIGeneratedResources(buildingDefinition.ModOptions.GeneratedResources ?? new GeneratedResources());
             NightLights = new List<GameObject>();
         }
 

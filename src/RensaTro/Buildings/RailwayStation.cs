@@ -1,7 +1,6 @@
 using RensaTro.Enums;
 using RensaTro.Items;
 using RensaTro.Pathfinding;
-using RensaTro.Tick;
 using BuildingType = RensaTro.Enums.BuildingType;
 
 namespace RensaTro.Buildings

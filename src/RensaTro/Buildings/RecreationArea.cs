@@ -1,8 +1,6 @@
 using RensaTro.Enums;
 using RensaTro.Items;
 using RensaTro.Pathfinding;
-using RensaTro.Population;
-using RensaTro.Tick;
 using RensaTro.UI.Windows;
 using BuildingType = RensaTro.Enums.BuildingType;
 using RecreationAreaManager = global::Pathfinding.RecreationAreaManager;

@@ -6,7 +6,6 @@ using RensaTro.Buildings.Windows;
 using RensaTro.Enums;
 using RensaTro.Items;
 using RensaTro.Pathfinding;
-using RensaTro.WorldResources;
 using Newtonsoft.Json;
 using BuildingType = RensaTro.Enums.BuildingType;
 

@@ -8,7 +8,6 @@ using RensaTro.Utils;
 using JetBrains.Annotations;
 using ModCore;
 using MyBox;
-using Unity.Jobs;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
@@ -65,7 +64,7 @@ namespace RensaTro.Items
 
       [field: SerializeField]
       [field: ConditionalField("<Combined>k__BackingField", true)]
-      public RarityTier RarityTierForSpecificItem { get; set; } = RarityTier.Common;
+      public RarityTier RarityTierForSpecificItem { get; set; } = ModCore.RarityTier.Common;
 
       public RarityTier? RarityTier
       {
@@ -109,7 +108,7 @@ namespace RensaTro.Items
          return materials.Where(m => MonoSingleton<UnlockablesManager>.Instance.HasUnlockedMaterial(MonoSingleton<IdTranslator>.Instance.GetNameForId(m))).OrderBy(x => x).ToList();
       }
 
-      public ResourceBase(List<long> materialItemTypes, long itemTypeId, long specificItemTypeId, bool isPossibleHeatSource = false, int providesHeatForTicks = 0, List<ResourceBase> components = null, DifficultyToCreate difficultyToCreate = DifficultyToCreate.NotPurchasable, RarityTier rarityTierForSpecificItem = RarityTier.Common, bool hasToBeUnlocked = false)
+      public ResourceBase(List<long> materialItemTypes, long itemTypeId, long specificItemTypeId, bool isPossibleHeatSource = false, int providesHeatForTicks = 0, List<ResourceBase> components = null, DifficultyToCreate difficultyToCreate = DifficultyToCreate.NotPurchasable, RarityTier rarityTierForSpecificItem = ModCore.RarityTier.Common, bool hasToBeUnlocked = false)
       {
          Combined = specificItemTypeId == (long)SpecificItemType.None;
          InternalMaterialItemTypeIds = new List<long>(materialItemTypes);
@@ -160,7 +159,7 @@ namespace RensaTro.Items
          // Materials are written as one comma-joined string, for example 3,7 for ids 3 and 7. This
          // goes through MaterialItemTypeIds, so an empty list is saved as the None id, never as an
          // empty string.
-         info.AddValue("materialTypeIds", string.Join(',', MaterialItemTypeIds.Select(m => m.ToString())));
+         info.AddValue("materialTypeIds", string.Join(",", MaterialItemTypeIds.Select(m => m.ToString())));
          info.AddValue("itemTypeId", ItemTypeId);
          info.AddValue("specificItemTypeId", SpecificItemTypeId);
          info.AddValue("components", _components ?? new List<ResourceBase>());
@@ -226,7 +225,7 @@ namespace RensaTro.Items
 
       public RarityTier? GetRarityTierForMaterial() => GetRarityTierForMaterial(InternalMaterialItemTypeIds.FirstOrDefault());
 
-      public ResourceKeys GetResourceKey(long? typeId, [CanBeNull] string fallbackValue = null, [CanBeNull] Sprite fallBackSprite = null)
+      public ResourceKeys GetResourceKey(long? typeId = null, [CanBeNull] string fallbackValue = null, [CanBeNull] Sprite fallBackSprite = null)
       {
          fallbackValue ??= MonoSingleton<FIModManager>.Instance.GetName(ItemTypeId == (long)ItemType.None ? SpecificItemTypeId : ItemTypeId, typeId);
          
@@ -405,7 +404,7 @@ namespace RensaTro.Items
 
          // The copy shares the same _components list instance, so AddComponent on either item
          // changes both. Difficulty and rarity are reset to their defaults.
-         return new ResourceBase(materialTypeIds, ItemTypeId, SpecificItemTypeId, IsPossibleHeatSource, ProvidesHeatForTicks, _components, DifficultyToCreate.NotPurchasable, RarityTier.Common, HasToBeUnlocked);
+         return new ResourceBase(materialTypeIds, ItemTypeId, SpecificItemTypeId, IsPossibleHeatSource, ProvidesHeatForTicks, _components, DifficultyToCreate.NotPurchasable, ModCore.RarityTier.Common, HasToBeUnlocked);
       }
 
       /// <summary>

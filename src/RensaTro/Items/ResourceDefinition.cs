@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using RensaTro.CraftingSystem;
 using RensaTro.Enums;
-using RensaTro.ResourceSystem;
-using RensaTro.WorldEvent;
+using WorldEvent;
 using ModCore;
 using UnityEngine;
 

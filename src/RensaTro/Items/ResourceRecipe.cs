@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RensaTro.CraftingSystem;
 using RensaTro.Enums;
 using ModCore;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using RensaTro.Enums;
-using RensaTro.Game;
 using ModCore;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using RensaTro.Items;
-using RensaTro.Resources;
 using DefaultNamespace;
 using TMPro;
 using UnityEngine;

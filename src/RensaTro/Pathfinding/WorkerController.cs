@@ -2,7 +2,7 @@ using RensaTro.Buildings;
 using RensaTro.dto;
 using RensaTro.Enums;
 using RensaTro.GridMap.Scripts;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using RensaTro.Utils;
 using Events;
 using Pathfinding;

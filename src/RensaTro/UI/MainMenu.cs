@@ -1,4 +1,3 @@
-using ModCore.Mods;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -160,7 +160,7 @@ namespace RensaTro.WorldMap
             RarityTier.Legendary,
             false);
 
-        private Harbor _harbor;
+        private Buildings.Harbor _harbor;
         private string _candidateName;
         private List<string> _candidateNames;
         private ResourceBase _proposalItem;

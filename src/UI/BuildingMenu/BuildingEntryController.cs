@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using RensaTro;
 using RensaTro.Enums;
 using RensaTro.GridMap.Scripts;
 using RensaTro.UI;
@@ -7,7 +8,7 @@ using Events;
 using ModCore;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
-using Category = RensaTro.Enums.Category;
+using Category = RensaTro.Category;
 using IRoadDefinition = ModCore.IRoadDefinition;
 
 namespace UI.BuildingMenu

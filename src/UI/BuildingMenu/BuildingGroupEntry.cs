@@ -9,8 +9,6 @@ using UnityEngine.EventSystems;
 using RensaTro.Buildings;
 using RensaTro.Items;
 using RensaTro;
-using RensaTro.GridMap.Enums;
-using RensaTro.Structs;
 using RensaTro.Utils;
 
 namespace UI.BuildingMenu

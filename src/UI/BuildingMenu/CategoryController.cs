@@ -1,5 +1,5 @@
 using System;
-using RensaTro.Enums;
+using RensaTro;
 using UnityEngine;
 
 namespace UI.BuildingMenu

@@ -1,4 +1,4 @@
-using RensaTro.Enums;
+using RensaTro;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

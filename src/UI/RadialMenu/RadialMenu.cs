@@ -4,7 +4,7 @@ using System.Linq;
 using RensaTro;
 using RensaTro.Buildings;
 using RensaTro.GridMap.Scripts;
-using RensaTro.GridMap.Scripts.GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 using RensaTro.UI;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
@@ -200,7 +200,7 @@ namespace UI.RadialMenu
 
         public void MoveBuilding()
         {
-            StateManager.Instance().ChangeGameState(Enums.GameState.MOVING_BUILDING);
+            StateManager.Instance().ChangeGameState(RensaTro.Enums.GameState.MOVING_BUILDING);
             EventManager.Instance.CallSelectedGridItemForMovementEvent(_gridObject.GridTypeDefinition, _gridObject.ModelIndex, _gridObject);
         }
 
@@ -226,7 +226,7 @@ namespace UI.RadialMenu
                 NewRouteWindow window = go.GetComponent<NewRouteWindow>();
                 window.InitializeNewRoute(baseBuilding);
                 
-                StateManager.Instance().ChangeGameState(Enums.GameState.IN_MENU);
+                StateManager.Instance().ChangeGameState(RensaTro.Enums.GameState.IN_MENU);
             });
         }
 

@@ -4,12 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using RensaTro.Enums;
-using RensaTro.Items.Buildings;
 using Pathfinding.CooperativePathfinding;
 using UnityEngine;
 using Utils;
-using WorldGeneration.Bootstrappers;
-using WorldGeneration.Bootstrappers.Types;
 using Vector2Int = UnityEngine.Vector2Int;
 using Vector3Int = UnityEngine.Vector3Int;
 

@@ -1,8 +1,5 @@
 using RensaTro.Enums;
-using RensaTro.Items.Buildings;
 using UnityEngine;
-using WorldGeneration.Bootstrappers;
-using WorldGeneration.Bootstrappers.Types;
 
 namespace WorldGeneration.PostProcessing
 {

@@ -487,7 +487,7 @@ namespace RensaTro.GridMap.Scripts
             }
 
             public GridObject(Grid grid, GameObject instance, int startX, int startZ, IGridTypeDefinition gridTypeDefinition,
-                int modelIndex, Facing facing, int width = 1, int height = 1) : this(grid, instance, startX, startZ,
+                int modelIndex, Facing facing = Facing.NONE, int width = 1, int height = 1) : this(grid, instance, startX, startZ,
                 gridTypeDefinition, modelIndex, facing, Guid.NewGuid(), width, height)
             {
             }
@@ -567,7 +567,7 @@ namespace RensaTro.GridMap.Scripts
                 buildingDefinition.BuildingTypeId == buildingTypeId);
         }
 
-        public Harbor GetHarbor()
+        public Buildings.Harbor GetHarbor()
         {
             // Returns the first harbor-like building found, whether Harbor, Bazaar or Gondola, or
             // null if there is none.
@@ -575,7 +575,7 @@ namespace RensaTro.GridMap.Scripts
                 x.GridTypeDefinition is IBuildingDefinition buildingDefinition &&
                 (buildingDefinition.BuildingTypeId == BuildingType.Harbor ||
                  buildingDefinition.BuildingTypeId == BuildingType.Bazaar ||
-                 buildingDefinition.BuildingTypeId == BuildingType.Gondola))?.Instance.GetComponent<Harbor>();
+                 buildingDefinition.BuildingTypeId == BuildingType.Gondola))?.Instance.GetComponent<Buildings.Harbor>();
         }
 
         public ArchitectAtelier GetArchitectAtelier()

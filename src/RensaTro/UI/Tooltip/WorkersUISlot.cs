@@ -37,7 +37,7 @@ namespace RensaTro.UI.Tooltip
                 new[]
                 {
                     MonoSingleton<WorkerManager>.Instance.TotalWagesToPay.ToString(),
-                    MonoSingleton<Pathfinding.RecreationAreaManager>.Instance.GetRecreationAreaCount().ToString(),
+                    MonoSingleton<global::Pathfinding.RecreationAreaManager>.Instance.GetRecreationAreaCount().ToString(),
                     _food.ToString()
                 });
             // After the first update, refreshes come only from the OnTick calls.

@@ -593,7 +593,7 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
         {
             // A temporary road strategy only recalculates rotations for roads touching the
             // footprint and is cleaned up afterwards.
-            RoadStrategy roadStrategy = new RoadStrategy(gridBuilder);
+            RoadStrategy roadStrategy = new RoadStrategy(gridBuilder, null);
 
             MonoSingleton<GridCache>.Instance.GetCachedNeighbors(gridObject).ForEach(delegate(Vector3 neighbourPosition)
             {

@@ -4,16 +4,15 @@ using System.Linq;
 using System.Text;
 using RensaTro.Audio;
 using RensaTro.Buildings;
-using RensaTro.Events;
+using Events;
 using RensaTro.Enums;
 using RensaTro.GridMap;
 using ModCore;
 using UnityEngine;
-using RensaTro.GridMap.Rotations;
+using Rotations;
 using UnityEngine.AddressableAssets;
 using RensaTro.UI.Tooltip;
-using RensaTro.GridMap.Orientations;
-using RensaTro.GridMap.Scripts.Coordinates;
+using Orientations;
 using Pathfinding.CooperativePathfinding;
 using UI;
 using UI.RadialMenu;
@@ -390,7 +389,7 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
                 // HashSet enumeration keeping insertion order, which holds only while nothing
                 // removed is re-added in the middle.
                 if (_freeDrawPositions.Last() == gridPosition
-                    || _freeDrawPositions.Count >= 2 && _freeDrawPositions.SkipLast(1).Last() == gridPosition)
+                    || _freeDrawPositions.Count >= 2 && _freeDrawPositions.ElementAt(_freeDrawPositions.Count - 2) == gridPosition)
                 {
                     _freeDrawPositions.Remove(_freeDrawPositions.Last());
                     _lastPosition = gridPosition;

@@ -1,10 +1,8 @@
 using System;
-using RensaTro.BaseGame.Scripts.Utils;
 using RensaTro.Buildings;
 using RensaTro.Enums;
-using RensaTro.GridMap.Scripts.Events;
+using Events;
 using RensaTro.Pathfinding;
-using RensaTro.Soundmanager;
 using RensaTro.Utils;
 using Pathfinding;
 using UI.RadialMenu;

@@ -1,4 +1,4 @@
-using RensaTro.GridMap.Scripts.Events;
+using Events;
 
 namespace RensaTro.GridMap.Scripts.GridStrategies
 {

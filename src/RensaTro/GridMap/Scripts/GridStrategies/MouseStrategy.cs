@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using RensaTro.Buildings;
 using RensaTro.Enums;
-using RensaTro.GridMap.Scripts.Events;
+using Events;
 using RensaTro.Pathfinding;
-using RensaTro.Soundmanager;
 using RensaTro.Utils;
 using ModCore;
 using Pathfinding;
@@ -301,7 +300,7 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
             var gameState = StateManager.Instance().CurrentState;
 
             // Buildings and workers are clickable only while playing or in a menu.
-            if (gameState is GameState.PLAYING or GameState.IN_MENU)
+            if (gameState is GameState.OVERWORLD or GameState.IN_MENU)
             {
                 if (TryClickBuilding())
                     return;

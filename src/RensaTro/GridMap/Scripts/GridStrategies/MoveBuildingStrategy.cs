@@ -1,16 +1,15 @@
 using RensaTro.Audio;
 using RensaTro.Buildings;
 using RensaTro.Enums;
-using RensaTro.Events;
+using Events;
 using RensaTro.UI.Tooltip;
-using Facepunch;
 using ModCore;
 using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
-using static GridBuilder;
+using static RensaTro.GridMap.Scripts.GridBuilder;
 
 namespace RensaTro.GridMap.Scripts.GridStrategies
 {

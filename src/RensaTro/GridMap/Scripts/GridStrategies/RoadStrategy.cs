@@ -5,7 +5,6 @@ using System.Text;
 using RensaTro.Audio;
 using RensaTro.Enums;
 using RensaTro.UI.Tooltip;
-using RensaTro.World;
 using ModCore;
 using Pathfinding.CooperativePathfinding;
 using UI;
@@ -495,7 +494,7 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
         {
             ApplyRoadRotations(positions);
 
-            var decorStrategy = new DecorStrategy(gridBuilder);
+            var decorStrategy = new DecorStrategy(gridBuilder, null);
             decorStrategy.ApplyDecorRotations(positions);
             decorStrategy.CleanUp();
         }
@@ -504,7 +503,7 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
         {
             ApplyRoadRotations(position);
 
-            var decorStrategy = new DecorStrategy(gridBuilder);
+            var decorStrategy = new DecorStrategy(gridBuilder, null);
             decorStrategy.ApplyDecorRotations(position);
             decorStrategy.CleanUp();
         }
@@ -542,7 +541,7 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
                 {
                     // Moving back onto the last or second-to-last tile is taken as backtracking
                     // and drops the newest tile, so the path can be shortened by retracing it.
-                    if (_freeDrawPositions.Last() == position || (_freeDrawPositions.Count >= 2 && _freeDrawPositions.SkipLast(1).Last() == position))
+                    if (_freeDrawPositions.Last() == position || (_freeDrawPositions.Count >= 2 && _freeDrawPositions.ElementAt(_freeDrawPositions.Count - 2) == position))
                     {
                         _freeDrawPositions.Remove(_freeDrawPositions.Last());
                         if (!_deleting)
@@ -1262,18 +1261,18 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
                  }
             
             
-                 var validMatrices = _rectStraightPositions
+                 var validStraightMatrices = _rectStraightPositions
                      .FindAll(pos => ConnectableStrategyUtils.IsValidRoadPosition(pos, _roadDefinition))
                      .Select(pos => ConnectableStrategyUtils.ConvertToMatrix(pos, rotation)).ToList();
             
             
-                 ConnectableStrategyUtils.DrawMeshInstancedPaged(_straightMesh, _validPlacementMaterial, validMatrices);
+                 ConnectableStrategyUtils.DrawMeshInstancedPaged(_straightMesh, _validPlacementMaterial, validStraightMatrices);
             
-                 var invalidMatricesInvalid = _rectStraightPositions
+                 var invalidStraightMatrices = _rectStraightPositions
                      .FindAll(pos => !ConnectableStrategyUtils.IsValidRoadPosition(pos, _roadDefinition))
                      .Select(pos => ConnectableStrategyUtils.ConvertToMatrix(pos, rotation)).ToList();
 
-                 ConnectableStrategyUtils.DrawMeshInstancedPaged(_straightMesh, _invalidPlacementMaterial, invalidMatricesInvalid); 
+                 ConnectableStrategyUtils.DrawMeshInstancedPaged(_straightMesh, _invalidPlacementMaterial, invalidStraightMatrices); 
             }
             
             // While deleting, every tile is shown with the invalid material as the removal marker.
@@ -1626,7 +1625,7 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
             var onHigherConnectedGround = false;
             
             // is on a ramp only if there are not 4 0000 and on land
-            if (!onWater && !roadNeighbours[5..].Contains("0000"))
+            if (!onWater && !roadNeighbours.Substring(5).Contains("0000"))
             {
                 // Only orthogonal neighbours count here, and only when they are exactly one height
                 // step above this tile.

@@ -1,0 +1,9 @@
+public enum FavoriteAnimalType
+{
+    Cat,
+    Dog,
+    Horse,
+    Owl,
+    Rabbit,
+    Sheep
+}

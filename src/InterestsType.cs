@@ -1,0 +1,9 @@
+public enum InterestsType
+{
+    Cooking,
+    Fishing,
+    Gardening,
+    Music,
+    Reading,
+    Woodcarving
+}

@@ -1,0 +1,7 @@
+namespace ModCore
+{
+    public interface IBuildingResearchMilestoneRequirement : IMilestoneRequirement
+    {
+        string ResearchKey { get; }
+    }
+}

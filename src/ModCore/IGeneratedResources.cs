@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace ModCore
+{
+    public interface IGeneratedResources
+    {
+        List<IGeneratedResource> Resources { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ModCore
+{
+    public interface IMaterialItemTypeId
+    {
+        long MaterialItemTypeId { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ModCore
+{
+    public interface IMilestoneRequirement
+    {
+        bool HasAllRequirements();
+        (int current, int max) GetProgress();
+    }
+}

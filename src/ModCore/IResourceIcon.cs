@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace ModCore
+{
+    public interface IResourceIcon
+    {
+        int MinimumPrice { get; }
+        Sprite Sprite { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace ModCore
+{
+    public interface IResourceWildCardDefinition
+    {
+        string Name { get; }
+        long SpecificItemTypeId { get; }
+        Sprite Icon { get; }
+    }
+}

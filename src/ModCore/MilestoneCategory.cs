@@ -1,0 +1,10 @@
+namespace ModCore
+{
+    public enum MilestoneCategory
+    {
+        Creation,
+        Expansion,
+        Feat,
+        Processing
+    }
+}

@@ -1,0 +1,14 @@
+namespace ModCore
+{
+    public enum MilestoneRequirementType
+    {
+        Resource,
+        Building,
+        Road,
+        Worker,
+        BuildingResearch,
+        MaterialResearch,
+        StatsKey,
+        SpecialMilestone
+    }
+}

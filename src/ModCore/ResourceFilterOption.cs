@@ -1,0 +1,7 @@
+namespace ModCore
+{
+    public enum ResourceFilterOption
+    {
+        Resources
+    }
+}

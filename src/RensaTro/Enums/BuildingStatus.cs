@@ -1,0 +1,10 @@
+namespace RensaTro.Enums
+{
+    public enum BuildingStatus
+    {
+        Idle,
+        Processing,
+        WORKING,
+        INPROGRESS
+    }
+}

@@ -1,0 +1,9 @@
+namespace RensaTro.Enums
+{
+    public enum WorldEventType
+    {
+        Drunk,
+        ResourceMetalPriceDrop,
+        RumourMonsterLocation
+    }
+}

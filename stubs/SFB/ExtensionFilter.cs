@@ -1,0 +1,15 @@
+// Stand-in for StandaloneFileBrowser's ExtensionFilter: a named list of file extensions for a file dialog.
+namespace SFB
+{
+    public struct ExtensionFilter
+    {
+        public string Name;
+        public string[] Extensions;
+
+        public ExtensionFilter(string filterName, params string[] filterExtensions)
+        {
+            Name = filterName;
+            Extensions = filterExtensions;
+        }
+    }
+}

@@ -1,0 +1,120 @@
+// Stand-in for the Addressables asset data: one JSON file per asset (key, labels, type, fields) anywhere under the assets folder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace UnityEngine.AddressableAssets
+{
+    public static class AssetFile
+    {
+        private static readonly JsonSerializer Fields =
+            JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new FieldContractResolver(new ReferenceConverter()) });
+
+        private static readonly List<Entry> _entries = new List<Entry>();
+        private static readonly Dictionary<string, Object> _placeholders = new Dictionary<string, Object>();
+
+        /// <summary>
+        /// Creates the asset an asset file describes: an object of its "type" (a full type name), named after "name" or
+        /// else the key's file name, with its serialized fields read from "fields". A field of an engine object type holds
+        /// the key of another asset file, or gets a blank placeholder named after the key if no file has it. Unset
+        /// fields are filled as deserialization fills them.
+        /// </summary>
+        public static Object Read(string path, out string key, out string[] labels)
+        {
+            var entry = new Entry(path);
+            key = entry.Key;
+            labels = entry.Labels;
+            return entry.Load();
+        }
+
+        /// <summary>Lists the asset files under the folder (leaving out its Resources folder); assets load when first asked for.</summary>
+        internal static void Index(string assetsFolder)
+        {
+            foreach (var asset in _entries.Select(e => e.Asset).Concat(_placeholders.Values).Where(a => !ReferenceEquals(a, null)))
+                asset._destroyed = true;
+            _entries.Clear();
+            _placeholders.Clear();
+            if (!Directory.Exists(assetsFolder))
+                return;
+            var resources = Path.Combine(Path.GetFullPath(assetsFolder), "Resources") + Path.DirectorySeparatorChar;
+            _entries.AddRange(Directory.GetFiles(Path.GetFullPath(assetsFolder), "*.json", SearchOption.AllDirectories)
+                .Where(path => !path.StartsWith(resources))
+                .OrderBy(path => path, StringComparer.Ordinal)
+                .Select(path => new Entry(path)));
+        }
+
+        /// <summary>The assets whose key is, or whose labels include, the given key, in file order.</summary>
+        internal static List<Object> Matching(string key) =>
+            _entries.Where(e => e.Key == key || e.Labels.Contains(key)).Select(e => e.Load()).ToList();
+
+        /// <summary>The asset with that key, or a blank placeholder of the type named after the key if no file has it.</summary>
+        internal static Object Get(string key, Type type) =>
+            _entries.FirstOrDefault(e => e.Key == key)?.Load() ?? Placeholder(key, type);
+
+        internal static Object Placeholder(string key, Type type)
+        {
+            string id = type.FullName + "|" + key;
+            if (!_placeholders.TryGetValue(id, out var placeholder))
+                _placeholders[id] = placeholder = Serializer.Placeholder(type, Path.GetFileNameWithoutExtension(key), null, 1);
+            return placeholder;
+        }
+
+        private static Type ResolveType(string name) =>
+            AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
+            ?? throw new InvalidDataException($"Asset type '{name}' was not found");
+
+        private sealed class Entry
+        {
+            private readonly string _path;
+            private readonly JObject _json;
+
+            internal Entry(string path)
+            {
+                _path = path;
+                _json = JObject.Parse(File.ReadAllText(path));
+                Key = (string)_json["key"];
+                Labels = _json["labels"]?.ToObject<string[]>() ?? new string[0];
+            }
+
+            internal string Key { get; }
+
+            internal string[] Labels { get; }
+
+            internal Object Asset { get; private set; }
+
+            // The asset is kept before its fields are read, so assets that refer to each other load once.
+            internal Object Load()
+            {
+                if (!ReferenceEquals(Asset, null))
+                    return Asset;
+                var type = ResolveType((string)_json["type"]);
+                Asset = typeof(ScriptableObject).IsAssignableFrom(type)
+                    ? ScriptableObject.CreateInstance(type)
+                    : (Object)Serializer.New(type);
+                Asset.name = (string)_json["name"] ?? Path.GetFileNameWithoutExtension(Key ?? _path);
+                var fields = _json["fields"] as JObject;
+                if (fields != null)
+                    using (var reader = fields.CreateReader())
+                        AssetFile.Fields.Populate(reader, Asset);
+                Serializer.Fill(Asset, null, 0, fields?.Properties().Select(p => p.Name).ToList());
+                return Asset;
+            }
+        }
+
+        private sealed class ReferenceConverter : JsonConverter
+        {
+            public override bool CanWrite => false;
+
+            public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) =>
+                reader.TokenType == JsonToken.Null ? null : Get((string)reader.Value, objectType);
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) =>
+                throw new NotSupportedException();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.AudioBehaviour (base of the audio components).
+namespace UnityEngine
+{
+    public class AudioBehaviour : Behaviour
+    {
+    }
+}

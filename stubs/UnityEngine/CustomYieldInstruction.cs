@@ -1,0 +1,18 @@
+// Stand-in for UnityEngine.CustomYieldInstruction: a coroutine waits while keepWaiting is true, checked each frame.
+using System.Collections;
+
+namespace UnityEngine
+{
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current => null;
+
+        public bool MoveNext() => keepWaiting;
+
+        public virtual void Reset()
+        {
+        }
+    }
+}

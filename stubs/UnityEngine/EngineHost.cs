@@ -1,0 +1,73 @@
+// Stand-in only (no engine counterpart): what the host program (and tests) call to play the engine's part.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine.AddressableAssets;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static class EngineHost
+    {
+        /// <summary>Set by Application.Quit.</summary>
+        public static bool QuitRequested { get; internal set; }
+
+        /// <summary>
+        /// Resets the engine: every object, scene, coroutine and the clock. The data folder (created if missing) becomes
+        /// Application.persistentDataPath and holds PlayerPrefs; Resources and Addressables read the assets folder.
+        /// </summary>
+        public static void Start(string dataFolder, string assetsFolder)
+        {
+            foreach (var go in GameObject.All)
+            {
+                go._destroyed = true;
+                go.Components.ForEach(c => c._destroyed = true);
+            }
+            GameObject.All.Clear();
+            MonoBehaviour.ResetAll();
+            Coroutine.ResetAll();
+            Object.ResetDestroys();
+            SceneManager.ResetAll();
+            Time.Reset();
+            QuitRequested = false;
+            Application.ResetLogListeners();
+            Application.persistentDataPath = Directory.CreateDirectory(dataFolder).FullName;
+            Application.dataPath = Path.Combine(Application.persistentDataPath, "Game_Data");
+            PlayerPrefs.Load(Application.persistentDataPath);
+            AssetFile.Index(assetsFolder);
+            Resources.Reset(assetsFolder);
+        }
+
+        /// <summary>Registers the builder of the next build index: it creates the scene's objects when the scene loads.</summary>
+        public static void AddScene(string name, Action build) => SceneManager.AddBuilder(name, build);
+
+        /// <summary>
+        /// One frame: due scene loads, pending Starts, Update, coroutines, end-of-frame coroutines, due destroys,
+        /// then the clock moves on by 1/60 s (scaled by Time.timeScale).
+        /// </summary>
+        public static void RunFrame()
+        {
+            Time.frameCount++;
+            SceneManager.ProcessLoads();
+            MonoBehaviour.RunStarts();
+            MonoBehaviour.RunUpdates();
+            Coroutine.RunPhase(false);
+            Coroutine.RunPhase(true);
+            Object.ProcessDestroys();
+            GameObject.All.RemoveAll(go => go._destroyed);
+            MonoBehaviour.All.RemoveAll(behaviour => behaviour._destroyed);
+            Time.Advance();
+        }
+
+        public static void RunFrames(int n)
+        {
+            for (int i = 0; i < n; i++)
+                RunFrame();
+        }
+
+        /// <summary>The top-level objects of the loaded scenes and of DontDestroyOnLoad, in creation order.</summary>
+        public static IEnumerable<GameObject> RootObjects() =>
+            GameObject.All.Where(go => !go._destroyed && go.transform._parent == null && SceneManager.IsLoaded(go._scene)).ToList();
+    }
+}

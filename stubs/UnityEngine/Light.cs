@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.Light: holds its colour and intensity; lights nothing.
+namespace UnityEngine
+{
+    public class Light : Behaviour
+    {
+        public Color color { get; set; } = Color.white;
+
+        public float intensity { get; set; } = 1f;
+    }
+}

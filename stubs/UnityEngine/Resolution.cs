@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.Resolution (engine value type): a screen size and refresh rate.
+namespace UnityEngine
+{
+    public struct Resolution
+    {
+        public int width { get; set; }
+
+        public int height { get; set; }
+
+        public int refreshRate { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.TextureFormat (engine enum): the constants the game names.
+namespace UnityEngine
+{
+    public enum TextureFormat
+    {
+        RGB24 = 3
+    }
+}

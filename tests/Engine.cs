@@ -1,0 +1,30 @@
+using System;
+using System.IO;
+using Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>Starts the program as the example does, on a fresh temporary data folder unless one is given.</summary>
+    public static class Engine
+    {
+        public static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+        public static string Start(string dataFolder = null)
+        {
+            dataFolder ??= NewDataFolder();
+            Boot.Start(dataFolder);
+            return dataFolder;
+        }
+
+        public static void Run(string command)
+        {
+            new Commands(TextWriter.Null).Run(command);
+        }
+
+        public static T Find<T>(string path) where T : Component => Commands.Find(path).GetComponent<T>();
+    }
+}
