@@ -43,7 +43,7 @@ namespace UnityEngine
         public static void AddScene(string name, Action build) => SceneManager.AddBuilder(name, build);
 
         /// <summary>
-        /// One frame: due scene loads, pending Starts, Update, coroutines, end-of-frame coroutines, due destroys,
+        /// One frame: due scene loads, pending Starts, Update, coroutines, LateUpdate, end-of-frame coroutines, due destroys,
         /// then the clock moves on by 1/60 s (scaled by Time.timeScale).
         /// </summary>
         public static void RunFrame()
@@ -53,6 +53,7 @@ namespace UnityEngine
             MonoBehaviour.RunStarts();
             MonoBehaviour.RunUpdates();
             Coroutine.RunPhase(false);
+            MonoBehaviour.RunLateUpdates();
             Coroutine.RunPhase(true);
             Object.ProcessDestroys();
             GameObject.All.RemoveAll(go => go._destroyed);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.MonoBehaviour (script base): Awake/OnEnable/Start/Update/OnDisable/OnDestroy and coroutines.
+// Stand-in for UnityEngine.MonoBehaviour (script base): Awake/OnEnable/Start/Update/LateUpdate/OnDisable/OnDestroy and coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,9 +12,10 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> All = new List<MonoBehaviour>();
 
         private const int AwakeMessage = 0, OnEnableMessage = 1, StartMessage = 2, UpdateMessage = 3,
-            OnDisableMessage = 4, OnDestroyMessage = 5;
+            LateUpdateMessage = 4, OnDisableMessage = 5, OnDestroyMessage = 6;
 
-        private static readonly string[] MessageNames = { "Awake", "OnEnable", "Start", "Update", "OnDisable", "OnDestroy" };
+        private static readonly string[] MessageNames =
+            { "Awake", "OnEnable", "Start", "Update", "LateUpdate", "OnDisable", "OnDestroy" };
         private static readonly Dictionary<Type, MethodInfo[]> _messages = new Dictionary<Type, MethodInfo[]>();
         private static readonly List<MonoBehaviour> _pendingStarts = new List<MonoBehaviour>();
 
@@ -110,18 +111,23 @@ namespace UnityEngine
             }
         }
 
-        internal static void RunUpdates()
-        {
-            foreach (var behaviour in All.ToArray())
-                if (behaviour._started && behaviour._enabledState && !behaviour._destroyed &&
-                    Messages(behaviour.GetType())[UpdateMessage] != null && behaviour.gameObject.Live)
-                    behaviour.Call(UpdateMessage);
-        }
+        internal static void RunUpdates() => RunFrameMessage(UpdateMessage);
+
+        internal static void RunLateUpdates() => RunFrameMessage(LateUpdateMessage);
 
         internal static void ResetAll()
         {
             All.Clear();
             _pendingStarts.Clear();
+        }
+
+        /// <summary>Sends a per-frame message to every started, enabled, live script that defines it.</summary>
+        private static void RunFrameMessage(int message)
+        {
+            foreach (var behaviour in All.ToArray())
+                if (behaviour._started && behaviour._enabledState && !behaviour._destroyed &&
+                    Messages(behaviour.GetType())[message] != null && behaviour.gameObject.Live)
+                    behaviour.Call(message);
         }
 
         private void Call(int message)
