@@ -32,7 +32,7 @@ public class SaveManager : MonoSingleton<SaveManager>
     /// <summary>
     /// Limited builds keep their saves in a separate folder, so full and limited saves never mix.
     /// </summary>
-    private string SavePath =>
+    public string SavePath =>
         !MonoSingleton<BuildFeatureManager>.Instance.LimitedBuild
             ? "/saves/"
             : " Demo/saves/";

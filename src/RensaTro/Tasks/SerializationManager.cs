@@ -49,13 +49,11 @@ namespace RensaTro.Tasks
         }
 
         /// <summary>
-        /// The folder SaveManager reads: limited builds keep their saves apart, as in its SavePath.
+        /// The profile's folder under SaveManager's save path, where it reads saves back.
         /// </summary>
         private static string ProfileFolder(string player)
         {
-            return Application.persistentDataPath
-                   + (MonoSingleton<BuildFeatureManager>.Instance.LimitedBuild ? " Demo/saves/" : "/saves/")
-                   + player;
+            return Application.persistentDataPath + MonoSingleton<SaveManager>.Instance.SavePath + player;
         }
 
         private static void Write(string path, object data)
