@@ -13,7 +13,7 @@ namespace Tests
         public void FirstStartStoresTheChosenLanguageAndOpensTheMenu_SecondStartSkipsTheSelector()
         {
             var data = Engine.Start();
-            Assert.True(Commands("LanguageSelector/Selector").activeInHierarchy);
+            Assert.True(Example.Commands.Find("LanguageSelector/Selector").activeInHierarchy);
             Assert.False(PlayerPrefs.HasKey("LanguageSetting"));
 
             Engine.Run("click LanguageSelector/Selector/Deutsch");
@@ -52,7 +52,5 @@ namespace Tests
 
             Assert.True(Engine.Find<UnityEngine.UI.Button>("MainMenu/Main/Continue").interactable);
         }
-
-        private static GameObject Commands(string path) => Example.Commands.Find(path);
     }
 }

@@ -16,11 +16,7 @@ public static class LeanTween
         return new LTDescr();
     }
 
-    public static LTDescr scale(RectTransform rectTrans, Vector3 to, float time)
-    {
-        rectTrans.localScale = to;
-        return new LTDescr();
-    }
+    public static LTDescr scale(RectTransform rectTrans, Vector3 to, float time) => scale(rectTrans.gameObject, to, time);
 
     public static LTDescr move(GameObject gameObject, Vector3 to, float time)
     {
