@@ -1,4 +1,5 @@
-// Stand-in for the Addressables asset data: one JSON file per asset (key, labels, type, fields) anywhere under the assets folder.
+// Stand-in for the Addressables asset data: one JSON file per asset (key, labels, type, fields) anywhere under the assets folder;
+// a prefab is a GameObject asset with its components and children.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,6 +15,8 @@ namespace UnityEngine.AddressableAssets
             JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new FieldContractResolver(new ReferenceConverter()) });
 
         private static readonly List<Entry> _entries = new List<Entry>();
+        // The prefab whose fields are being read: "./path" references resolve below it.
+        private static GameObject _prefabRoot;
         private static readonly Dictionary<string, Object> _placeholders = new Dictionary<string, Object>();
 
         /// <summary>
@@ -91,6 +94,8 @@ namespace UnityEngine.AddressableAssets
                 if (!ReferenceEquals(Asset, null))
                     return Asset;
                 var type = ResolveType((string)_json["type"]);
+                if (type == typeof(GameObject))
+                    return LoadPrefab();
                 Asset = typeof(ScriptableObject).IsAssignableFrom(type)
                     ? ScriptableObject.CreateInstance(type)
                     : (Object)Serializer.New(type);
@@ -102,6 +107,53 @@ namespace UnityEngine.AddressableAssets
                 Serializer.Fill(Asset, null, 0, fields?.Properties().Select(p => p.Name).ToList());
                 return Asset;
             }
+
+            /// <summary>
+            /// A prefab: the root and its "children" (each with a "name") hold "components", each a "type" with its "fields";
+            /// "tag", "active" and "position" (local, x y z) are optional. A field holding "./a/b" refers to the object at
+            /// that path below the root ("./" is the root), or to its component of the field's type.
+            /// </summary>
+            private Object LoadPrefab()
+            {
+                var root = GameObject.Asset((string)_json["name"] ?? Path.GetFileNameWithoutExtension(Key ?? _path));
+                Asset = root;
+                var parts = new List<KeyValuePair<Component, JObject>>();
+                Build(root, _json, parts);
+                var outer = _prefabRoot;
+                _prefabRoot = root;
+                try
+                {
+                    foreach (var part in parts)
+                    {
+                        if (part.Value != null)
+                            using (var reader = part.Value.CreateReader())
+                                AssetFile.Fields.Populate(reader, part.Key);
+                        Serializer.Fill(part.Key, part.Key.gameObject, 0, part.Value?.Properties().Select(p => p.Name).ToList());
+                    }
+                }
+                finally
+                {
+                    _prefabRoot = outer;
+                }
+                return root;
+            }
+
+            private static void Build(GameObject go, JObject json, List<KeyValuePair<Component, JObject>> parts)
+            {
+                go.tag = (string)json["tag"] ?? go.tag;
+                go._activeSelf = (bool?)json["active"] ?? true;
+                if (json["position"] is JArray position)
+                    go.transform.localPosition = new Vector3((float)position[0], (float)position[1], (float)position[2]);
+                foreach (var component in json["components"]?.Children<JObject>() ?? Enumerable.Empty<JObject>())
+                    parts.Add(new KeyValuePair<Component, JObject>(go.AddComponent(ResolveType((string)component["type"])),
+                        component["fields"] as JObject));
+                foreach (var child in json["children"]?.Children<JObject>() ?? Enumerable.Empty<JObject>())
+                {
+                    var childObject = GameObject.Asset((string)child["name"]);
+                    childObject.transform.SetParent(go.transform, false);
+                    Build(childObject, child, parts);
+                }
+            }
         }
 
         private sealed class ReferenceConverter : JsonConverter
@@ -110,8 +162,17 @@ namespace UnityEngine.AddressableAssets
 
             public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
 
-            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) =>
-                reader.TokenType == JsonToken.Null ? null : Get((string)reader.Value, objectType);
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                var key = (string)reader.Value;
+                if (key == null || _prefabRoot == null || !key.StartsWith("./"))
+                    return key == null ? null : Get(key, objectType);
+                var target = _prefabRoot.transform;
+                foreach (var name in key.Substring(2).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+                    target = target._children.FirstOrDefault(child => child.name == name)
+                             ?? throw new InvalidDataException($"Prefab '{_prefabRoot.name}' has nothing at '{key}'");
+                return objectType == typeof(GameObject) ? target.gameObject : (object)target.gameObject.FindComponent(objectType);
+            }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) =>
                 throw new NotSupportedException();
