@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using RensaTro;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 
 namespace Example
@@ -15,12 +16,29 @@ namespace Example
         public static void Start(string dataFolder)
         {
             EngineHost.Start(dataFolder, FindAssets());
+            EngineHost.SetTerrain(Ground, 16.5f);
+            Mouse.current.SetPosition(new Vector2(Screen.width / 2f, Screen.height / 2f));
             foreach (Scenes scene in Enum.GetValues(typeof(Scenes)))
             {
                 EngineHost.AddScene(scene.ToString(), SceneBuilders.For(scene));
             }
             SceneManager.LoadScene(0);
             EngineHost.RunFrames(Commands.SettleFrames);
+        }
+
+        /// <summary>
+        /// The top of the ground block of a column of the generated world, as the terrain's colliders have it; null outside
+        /// the world or before it is generated.
+        /// </summary>
+        public static float? Ground(int x, int z)
+        {
+            var world = World.Instance;
+            if (world == null || !world.IsWorldDataGenerated)
+            {
+                return null;
+            }
+            var height = WorldDataHelper.GetHeightForGlobalPosition(world, x, z);
+            return height < 0 ? (float?)null : height + 0.5f;
         }
 
         /// <summary>The assets/ folder at the project's root, found upwards from the program's folder.</summary>

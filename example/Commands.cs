@@ -11,10 +11,10 @@ using UnityEngine.UI;
 namespace Example
 {
     /// <summary>
-    /// Stands in for the mouse, keyboard and screen, one command a line:
-    /// click PATH | type PATH TEXT | key ACTION | frames N | print PATH | quit.
-    /// A PATH names objects from a scene's root down, e.g. "MainMenu/Main/NewGame"; click, type and key then let
-    /// SettleFrames frames run.
+    /// Stands in for the mouse, keyboard and screen, one command a line: click PATH | type PATH TEXT | key ACTION |
+    /// press ACTION [VALUE...] | release ACTION | point X Z | frames N | print PATH | list PATH | quit.
+    /// A PATH names objects from a scene's root down, e.g. "MainMenu/Main/NewGame"; click, type, key and release then let
+    /// SettleFrames frames run; press and point run one frame.
     /// </summary>
     public class Commands
     {
@@ -30,29 +30,48 @@ namespace Example
         /// <summary>Runs one line; false once the program should end.</summary>
         public bool Run(string line)
         {
-            var parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            var parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0 || parts[0].StartsWith("#"))
             {
                 return true;
             }
+            var rest = parts.Length > 1 ? parts[1] : "";
+            var words = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             try
             {
                 switch (parts[0])
                 {
                     case "click":
-                        Click(Find(parts[1]));
+                        Click(Find(rest));
                         break;
                     case "type":
-                        Type(Find(parts[1]), parts.Length > 2 ? parts[2] : "");
+                        var field = rest.Split(new[] { ' ' }, 2);
+                        Type(Find(field[0]), field.Length > 1 ? field[1] : "");
                         break;
                     case "key":
-                        UnityEngine.Object.FindObjectOfType<PlayerInput>().actions[parts[1]].Raise();
+                        Action(words[0]).Raise();
                         break;
+                    case "press":
+                        Action(words[0]).SetValue(Value(words.Skip(1).Select(float.Parse).ToArray()));
+                        Action(words[0]).Press();
+                        EngineHost.RunFrames(1);
+                        return !EngineHost.QuitRequested;
+                    case "release":
+                        Action(words[0]).Release();
+                        Action(words[0]).SetValue(null);
+                        break;
+                    case "point":
+                        Point(int.Parse(words[0]), int.Parse(words[1]));
+                        EngineHost.RunFrames(1);
+                        return !EngineHost.QuitRequested;
                     case "frames":
-                        EngineHost.RunFrames(int.Parse(parts[1]));
+                        EngineHost.RunFrames(int.Parse(words[0]));
                         return !EngineHost.QuitRequested;
                     case "print":
-                        Print(Find(parts[1]));
+                        Print(Find(rest));
+                        return true;
+                    case "list":
+                        List(EngineHost.RootObjects().Any(root => root.scene.name == rest) ? null : Find(rest), rest);
                         return true;
                     case "quit":
                         return false;
@@ -66,8 +85,28 @@ namespace Example
                 _output.WriteLine("? " + e.Message);
                 return true;
             }
+            catch (Exception e)
+            {
+                // As the engine's event system does, an exception in a handler is logged and the program goes on.
+                Debug.LogException(e);
+            }
             EngineHost.RunFrames(SettleFrames);
             return !EngineHost.QuitRequested;
+        }
+
+        private static UnityEngine.InputSystem.InputAction Action(string name) => UnityEngine.Object.FindObjectOfType<PlayerInput>().actions[name];
+
+        // A held action's value: one number is an axis, two a direction (x, y).
+        private static object Value(float[] numbers) =>
+            numbers.Length == 1 ? numbers[0] : numbers.Length == 2 ? new Vector2(numbers[0], numbers[1]) : (object)null;
+
+        /// <summary>Puts the pointer on the screen where the main camera sees the ground of the grid cell (x, z).</summary>
+        private static void Point(int x, int z)
+        {
+            var camera = Camera.main ?? throw new ArgumentException("no main camera");
+            var ground = new Vector3(x + 0.5f, Boot.Ground(x, z) ?? 0f, z + 0.5f);
+            var screen = camera.WorldToScreenPoint(ground);
+            Mouse.current.SetPosition(new Vector2(screen.x, screen.y));
         }
 
         /// <summary>The object at a path of names, inactive ones included; the first segment is a root object.</summary>
@@ -110,6 +149,17 @@ namespace Example
             foreach (var child in Children(root))
             {
                 Print(child, path);
+            }
+        }
+
+        /// <summary>The objects right under the object (or a loaded scene's root objects), a line each, with their world positions.</summary>
+        private void List(GameObject parent, string scene)
+        {
+            var objects = parent != null ? Children(parent) : EngineHost.RootObjects().Where(root => root.scene.name == scene);
+            foreach (var child in objects)
+            {
+                var p = child.transform.position;
+                _output.WriteLine($"{child.name} ({p.x:0.##}, {p.y:0.##}, {p.z:0.##}){(child.activeInHierarchy ? "" : " (hidden)")}");
             }
         }
 

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using RensaTro;
 using RensaTro.Audio;
+using RensaTro.GridMap.Scripts;
 using RensaTro.UI;
 using RensaTro.UI.Tooltip;
 using TMPro;
@@ -15,7 +17,7 @@ namespace Example
     /// Creates each scene's objects with the game's own components when the game loads that scene. Fields left
     /// unset get the engine stand-in's blank placeholders.
     /// </summary>
-    public static class SceneBuilders
+    public static partial class SceneBuilders
     {
         public static Action For(Scenes scene)
         {
@@ -27,6 +29,15 @@ namespace Example
                     return MainMenu;
                 case Scenes.LoadingScreen:
                     return LoadingScreen;
+                case Scenes.GameScene:
+                    return GameScene;
+                case Scenes.UIScene:
+                    return UIScene;
+                case Scenes.Plains:
+                case Scenes.SnowyPeaks:
+                case Scenes.Islands:
+                case Scenes.Desert:
+                    return () => Level(scene);
                 default:
                     return () => { };
             }
@@ -49,14 +60,23 @@ namespace Example
         /// <summary>Scene 1: the managers the menu calls and the menu with its panels.</summary>
         private static void MainMenu()
         {
-            Ui.Add<FISceneManager>("FISceneManager").gameObject.AddComponent<DontDestroyOnLoad>();
+            var sceneManager = Ui.Add<FISceneManager>("FISceneManager");
+            sceneManager.gameObject.AddComponent<DontDestroyOnLoad>();
+            sceneManager.startingBuildings = new List<BuildingDefinition>
+            {
+                Ui.Asset<BuildingDefinition>("Assets/Adressables/Buildings/RecreationArea.asset"),
+                Ui.Asset<BuildingDefinition>("Assets/Adressables/Buildings/ArchitectAtelierAbandoned.asset")
+            };
+            sceneManager.welcomePrefab = Ui.Asset<GameObject>("Assets/Adressables/Prefabs/UI/WelcomeDialog.prefab");
             var sound = Ui.Add<SoundManager>("SoundManager");
             sound.gameObject.AddComponent<DontDestroyOnLoad>();
             sound.musicSourceArray = new[] { sound.gameObject.AddComponent<AudioSource>(), sound.gameObject.AddComponent<AudioSource>() };
+            sound.Set("cameraController", null);
             Ui.Add<ConfirmationDialogManager>("Confirmation Canvas");
             Ui.Add<EventSystem>("EventSystem");
 
             var managers = Ui.Object("Managers").transform;
+            managers.gameObject.AddComponent<DontDestroyOnLoad>();
             Ui.Add<BuildFeatureManager>("BuildFeatureManager", managers);
             Ui.Add<GameOptionsManager>("GameOptionsManager", managers);
             Ui.Add<SaveManager>("SaveManager", managers);
@@ -66,6 +86,7 @@ namespace Example
             Ui.Add<FontManager>("FontManager", managers);
             Ui.Add<ToastManager>("ToastManager", managers);
             Ui.Add<TooltipManager>("TooltipManager", managers);
+            Ui.Add<CursorManager>("CursorManager", managers);
             Ui.Add<PlayerInput>("PlayerInput", managers);
             Ui.Add<ControlsManager>("ControlsManager", managers);
 
@@ -94,6 +115,7 @@ namespace Example
             menu.difficultySelector.normalButton = Ui.FramedButton("Normal", menu.difficultySelector.transform, "difficulty_normal");
             menu.difficultySelector.hardButton = Ui.FramedButton("Hard", menu.difficultySelector.transform, "difficulty_hard");
             menu.eventsToggle = Ui.Add<Toggle>("Events", newGame.transform);
+            menu.eventsToggle.isOn = true;
             menu.frequencySelectorParent = Ui.Object("Frequency", newGame.transform);
             var frequency = menu.frequencySelectorParent.AddComponent<EventFrequencySelector>();
             frequency.rareButton = Ui.FramedButton("Rare", frequency.transform, "frequency_rare");
@@ -124,6 +146,7 @@ namespace Example
             manager.camera.AddComponent<Camera>();
             manager.backgrounds = new[] { Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) };
             manager.tipKeys = new[] { "loading_tip_1", "loading_tip_2" };
+            manager.loadingScreenClips = new[] { new ClipInfo { Audio = Ui.Asset<AudioClip>("Audio/Music/Loading") } };
             manager.backgroundImage = Ui.Add<Image>("Background", screen.transform);
             manager.progressText = Ui.Text("Progress", screen.transform, "");
             manager.tipsText = Ui.Text("Tip", screen.transform, "");

@@ -1,6 +1,8 @@
 using System;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
 
 namespace Example
@@ -44,6 +46,29 @@ namespace Example
             Label("Label", button.transform, key);
             return button;
         }
+
+        /// <summary>Sets a serialized field the way a scene file does, private ones included.</summary>
+        public static T Set<T>(this T component, string field, object value) where T : Component
+        {
+            for (var type = component.GetType(); type != null; type = type.BaseType)
+            {
+                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                           ?? type.GetField("<" + field + ">k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (info != null)
+                {
+                    if (value == null)
+                    {
+                        EngineHost.KeepEmpty(component, field);
+                    }
+                    info.SetValue(component, value);
+                    return component;
+                }
+            }
+            throw new ArgumentException(component.GetType().Name + " has no field " + field);
+        }
+
+        /// <summary>A prefab or other asset the scene refers to, by its Addressables key.</summary>
+        public static T Asset<T>(string key) => Addressables.LoadAssetAsync<T>(key).WaitForCompletion();
 
         /// <summary>A button inside an image frame: the selectors colour the image above the button's parent.</summary>
         public static Button FramedButton(string name, Transform parent, string key)

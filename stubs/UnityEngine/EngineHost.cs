@@ -39,6 +39,20 @@ namespace UnityEngine
             Resources.Reset(assetsFolder);
         }
 
+        /// <summary>
+        /// Gives the ground that rays hit, as the terrain's colliders would: the surface height of each column (x, z), or
+        /// null where there is none (the plane y = 0 there), and the highest it gets.
+        /// </summary>
+        public static void SetTerrain(Func<int, int, float?> surface, float highest)
+        {
+            Physics._surface = surface;
+            Physics._highest = highest;
+        }
+
+        /// <summary>Marks a serialized field that the scene leaves empty: it stays null, with no placeholder.</summary>
+        public static void KeepEmpty(Object target, string field) =>
+            Serializer._empty.GetValue(target, _ => new HashSet<string>()).Add(field);
+
         /// <summary>Registers the builder of the next build index: it creates the scene's objects when the scene loads.</summary>
         public static void AddScene(string name, Action build) => SceneManager.AddBuilder(name, build);
 

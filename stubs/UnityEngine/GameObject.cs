@@ -52,6 +52,8 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
+        public int layer { get; set; }
+
         public Scene scene => new Scene(_scene);
 
         /// <summary>Active, not being destroyed, in a loaded scene that has finished building: its scripts run.</summary>
@@ -258,6 +260,7 @@ namespace UnityEngine
             {
                 _activeSelf = _activeSelf,
                 tag = tag,
+                layer = layer,
                 _placeholder = _placeholder
             };
             map[this] = clone;

@@ -18,6 +18,12 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask._mask;
         public static implicit operator LayerMask(int mask) => new LayerMask { _mask = mask };
 
+        public static int NameToLayer(string layerName)
+        {
+            int mask = GetMask(layerName);
+            return mask == 0 ? -1 : (int)Math.Log(mask, 2);
+        }
+
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 
 namespace UnityEngine
@@ -21,6 +22,9 @@ namespace UnityEngine
         internal const int MaxPlaceholderLevel = 2;
 
         private static readonly Dictionary<Type, FieldInfo[]> _fields = new Dictionary<Type, FieldInfo[]>();
+
+        // Fields a scene leaves empty on purpose, by object: no placeholder fills them.
+        internal static readonly ConditionalWeakTable<object, HashSet<string>> _empty = new ConditionalWeakTable<object, HashSet<string>>();
 
         /// <summary>The fields the engine serializes: public or [SerializeField], of a serializable type, on the type and its bases.</summary>
         internal static FieldInfo[] Fields(Type type)
@@ -46,7 +50,8 @@ namespace UnityEngine
         {
             foreach (var field in Fields(target.GetType()))
             {
-                if (given != null && given.Contains(FieldName(field)))
+                if (given != null && given.Contains(FieldName(field)) ||
+                    _empty.TryGetValue(target, out var empty) && empty.Contains(FieldName(field)))
                     continue;
                 var type = field.FieldType;
                 var value = field.GetValue(target);

@@ -119,7 +119,7 @@ namespace RensaTro.UI
             LoadingScreenManager.Instance.ShowLoadingScreen();
             // The profile name goes through GetValidProfileName; the frequency and seed are read
             // from child components of their panels.
-            var options = new GameOptions(SaveManager.Instance.GetValidProfileName(playerNameInput.text), levelSelector.SelectedScene, difficultySelector.SelectedDifficulty, randomizeToggle.isOn, eventsToggle.isOn, frequencySelectorParent.GetComponentInChildren<EventFrequencySelector>().SelectedFrequency, seedInputParent.GetComponentInChildren<TMP_InputField>().text);
+            var options = new GameOptions(SaveManager.Instance.GetValidProfileName(playerNameInput.text), levelSelector.SelectedScene, difficultySelector.SelectedDifficulty, randomizeToggle.isOn, eventsToggle.isOn, frequencySelectorParent.GetComponentInChildren<EventFrequencySelector>(true).SelectedFrequency, seedInputParent.GetComponentInChildren<TMP_InputField>(true).text);
             FISceneManager.Instance.StartCoroutine(FISceneManager.Instance.LoadLevelAsync(levelSelector.SelectedScene, options, null, true, true));
         }
         

@@ -110,7 +110,7 @@ namespace UnityEngine.AddressableAssets
 
             /// <summary>
             /// A prefab: the root and its "children" (each with a "name") hold "components", each a "type" with its "fields";
-            /// "tag", "active" and "position" (local, x y z) are optional. A field holding "./a/b" refers to the object at
+            /// "tag", "layer" (a name), "active" and "position" (local, x y z) are optional. A field holding "./a/b" refers to the object at
             /// that path below the root ("./" is the root), or to its component of the field's type.
             /// </summary>
             private Object LoadPrefab()
@@ -141,6 +141,7 @@ namespace UnityEngine.AddressableAssets
             private static void Build(GameObject go, JObject json, List<KeyValuePair<Component, JObject>> parts)
             {
                 go.tag = (string)json["tag"] ?? go.tag;
+                go.layer = json["layer"] != null ? LayerMask.NameToLayer((string)json["layer"]) : go.layer;
                 go._activeSelf = (bool?)json["active"] ?? true;
                 if (json["position"] is JArray position)
                     go.transform.localPosition = new Vector3((float)position[0], (float)position[1], (float)position[2]);
