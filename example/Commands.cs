@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -12,7 +13,7 @@ namespace Example
 {
     /// <summary>
     /// Stands in for the mouse, keyboard and screen, one command a line: click PATH | type PATH TEXT | key ACTION |
-    /// press ACTION [VALUE...] | release ACTION | point X Z | frames N | print PATH | list PATH | quit.
+    /// press ACTION [VALUE...] | release ACTION | point X Z | frames N | print PATH | list PATH | inspect PATH | quit.
     /// A PATH names objects from a scene's root down, e.g. "MainMenu/Main/NewGame"; click, type, key and release then let
     /// SettleFrames frames run; press and point run one frame.
     /// </summary>
@@ -69,6 +70,9 @@ namespace Example
                         return !EngineHost.QuitRequested;
                     case "print":
                         Print(Find(rest));
+                        return true;
+                    case "inspect":
+                        Inspect(Find(rest), rest);
                         return true;
                     case "list":
                         List(EngineHost.RootObjects().Any(root => root.scene.name == rest) ? null : Find(rest), rest);
@@ -149,6 +153,31 @@ namespace Example
             foreach (var child in Children(root))
             {
                 Print(child, path);
+            }
+        }
+
+        /// <summary>
+        /// As the editor's inspector shows them: the public values (numbers, texts, flags, vectors) of the object's
+        /// scripts, a line each.
+        /// </summary>
+        private void Inspect(GameObject target, string path)
+        {
+            foreach (var component in target.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.gameObject == target))
+            {
+                var type = component.GetType();
+                var members = type.GetFields(BindingFlags.Public | BindingFlags.Instance)
+                    .Select(f => new KeyValuePair<string, Func<object>>(f.Name, () => f.GetValue(component)))
+                    .Concat(type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                        .Where(p => p.GetIndexParameters().Length == 0 && p.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly)
+                        .Select(p => new KeyValuePair<string, Func<object>>(p.Name, () => p.GetValue(component))));
+                foreach (var member in members)
+                {
+                    var value = member.Value();
+                    if (value is string || value is Enum || value is Vector2 || value is Vector3 || value != null && value.GetType().IsPrimitive)
+                    {
+                        _output.WriteLine($"{path} {type.Name}.{member.Key}: {value}");
+                    }
+                }
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -8,7 +9,8 @@ using Utils;
 
 /// <summary>
 /// The level's voxel world: chunk data for the whole map is generated first, chunk renderers around
-/// a position afterwards. Both steps finish before their task returns.
+/// a position afterwards. Each step makes chunksPerFrame chunks a frame, so the loading screen can
+/// show its progress; its task completes, and its flag is set, when the last chunk is done.
 /// </summary>
 public class World : MonoSingleton<World>
 {
@@ -23,6 +25,7 @@ public class World : MonoSingleton<World>
     /// </summary>
     public int chunkOffset = 1;
     public int chunkDrawingRange = 8;
+    public int chunksPerFrame = 10;
 
     public BiomeGenerator biomeGenerator;
     public GPUInstancerPrefabManager prefabManager;
@@ -49,18 +52,17 @@ public class World : MonoSingleton<World>
             floraDictionary = new Dictionary<Vector3Int, GameObject>()
         };
 
+        IsWorldDataGenerated = false;
         var positions = WorldDataHelper.CalculateAllChunkPositions(this);
         chunksToCreate = positions.Count;
-        foreach (var position in positions)
+        chunkDataCreatedCount = 0;
+        return RunOverFrames(positions, position =>
         {
             var chunkData = new ChunkData(chunkSize, chunkHeight, this, position);
             ForEachColumn(chunkData, (x, z) => biomeGenerator.ProcessChunkColumn(chunkData, x, z, mapSeedOffset));
             worldData.chunkDataDictionary.Add(position, chunkData);
             chunkDataCreatedCount++;
-        }
-
-        IsWorldDataGenerated = true;
-        return Task.CompletedTask;
+        }, () => IsWorldDataGenerated = true);
     }
 
     /// <summary>
@@ -79,7 +81,7 @@ public class World : MonoSingleton<World>
         chunksToCreate = positionsToCreate.Count;
         chunksLoaded = 0;
 
-        foreach (var key in positionsToCreate)
+        return RunOverFrames(positionsToCreate, key =>
         {
             var chunkRenderer = new GameObject($"Chunk {key}").AddComponent<ChunkRenderer>();
             chunkRenderer.transform.SetParent(transform);
@@ -90,10 +92,7 @@ public class World : MonoSingleton<World>
             ForEachColumn(chunkData, (x, z) => biomeGenerator.additionalLayerHandlers.ForEach(handler =>
                 handler.Handle(chunkData, x, chunkData.worldPosition.y, z, Chunk.GetHeightForChunkPosition(chunkData, x, z), mapSeedOffset)));
             chunksLoaded++;
-        }
-
-        IsWorldCreated = true;
-        return Task.CompletedTask;
+        }, () => IsWorldCreated = true);
     }
 
     // Every caller forces the grid, so the flag only names the intent.
@@ -118,6 +117,31 @@ public class World : MonoSingleton<World>
     {
         prefabManager.RemovePrefabInstance(road.GetComponent<GPUInstancerPrefab>(), true);
         Destroy(road);
+    }
+
+    private Task RunOverFrames(List<Vector3Int> positions, Action<Vector3Int> step, Action done)
+    {
+        var completion = new TaskCompletionSource<bool>();
+        StartCoroutine(StepOverFrames(positions, step, () =>
+        {
+            done();
+            completion.SetResult(true);
+        }));
+        return completion.Task;
+    }
+
+    private IEnumerator StepOverFrames(List<Vector3Int> positions, Action<Vector3Int> step, Action done)
+    {
+        for (var i = 0; i < positions.Count; i++)
+        {
+            step(positions[i]);
+            if ((i + 1) % chunksPerFrame == 0)
+            {
+                yield return null;
+            }
+        }
+
+        done();
     }
 
     private static void ForEachColumn(ChunkData chunkData, Action<int, int> action)
