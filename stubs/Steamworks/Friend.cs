@@ -3,6 +3,11 @@ namespace Steamworks
 {
     public struct Friend
     {
+        internal Friend(SteamId id)
+        {
+            Id = id;
+        }
+
         public SteamId Id { get; }
     }
 }

@@ -3,6 +3,11 @@ namespace Steamworks.Ugc
 {
     public struct PublishResult
     {
+        internal PublishResult(bool success)
+        {
+            Success = success;
+        }
+
         public bool Success { get; }
     }
 }

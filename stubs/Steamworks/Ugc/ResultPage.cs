@@ -1,4 +1,4 @@
-// Stand-in for Facepunch.Steamworks' Steamworks.Ugc.ResultPage: without Steam every page is empty.
+// Stand-in for Facepunch.Steamworks' Steamworks.Ugc.ResultPage: one page of a workshop query's items (a blank page has none).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -6,6 +6,13 @@ namespace Steamworks.Ugc
 {
     public struct ResultPage
     {
-        public IEnumerable<Item> Entries => Enumerable.Empty<Item>();
+        private readonly List<Item> _entries;
+
+        internal ResultPage(List<Item> entries)
+        {
+            _entries = entries;
+        }
+
+        public IEnumerable<Item> Entries => _entries ?? Enumerable.Empty<Item>();
     }
 }
