@@ -33,7 +33,8 @@ namespace ModTool
             _scannedFolder = ModsFolder;
             var paths = Directory.Exists(_scannedFolder)
                 ? Directory.GetDirectories(_scannedFolder)
-                    .Where(p => File.Exists(Path.Combine(p, Path.GetFileName(p) + ".info"))).ToList()
+                    .Where(p => File.Exists(Path.Combine(p, Path.GetFileName(p) + ".info")))
+                    .OrderBy(p => p, StringComparer.Ordinal).ToList()
                 : new List<string>();
 
             foreach (var mod in _mods.Where(m => !paths.Contains(m.Folder)).ToList())
