@@ -269,6 +269,7 @@ public class SteamManager : MonoSingleton<SteamManager>
     /// </summary>
     private void CopyFilesRecursively(string sourcePath, string targetPath)
     {
+        Directory.CreateDirectory(targetPath);
         foreach (var directory in Directory.GetDirectories(sourcePath, "*", SearchOption.AllDirectories))
             Directory.CreateDirectory(directory.Replace(sourcePath, targetPath));
 
