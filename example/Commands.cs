@@ -12,9 +12,9 @@ namespace Example
 {
     /// <summary>
     /// Stands in for the mouse, keyboard and screen, one command a line:
-    /// click PATH | type PATH TEXT | key ACTION | frames N | print PATH | quit.
+    /// click PATH | type PATH TEXT | key ACTION | frames N | print PATH | pick [PATH ...] | overlay open|close | quit.
     /// A PATH names objects from a scene's root down, e.g. "MainMenu/Main/NewGame"; click, type and key then let
-    /// SettleFrames frames run.
+    /// SettleFrames frames run. pick gives the paths the next file dialog returns (none: it is cancelled).
     /// </summary>
     public class Commands
     {
@@ -40,7 +40,7 @@ namespace Example
                 switch (parts[0])
                 {
                     case "click":
-                        Click(Find(parts[1]));
+                        Click(Find(line.Trim().Substring(parts[0].Length).Trim()));
                         break;
                     case "type":
                         Type(Find(parts[1]), parts.Length > 2 ? parts[2] : "");
@@ -52,8 +52,14 @@ namespace Example
                         EngineHost.RunFrames(int.Parse(parts[1]));
                         return !EngineHost.QuitRequested;
                     case "print":
-                        Print(Find(parts[1]));
+                        Print(Find(line.Trim().Substring(parts[0].Length).Trim()));
                         return true;
+                    case "pick":
+                        SFB.StandaloneFileBrowser.AnswerNext(line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray());
+                        return true;
+                    case "overlay":
+                        Steamworks.SteamFriends.ActivateOverlay(parts[1] == "open");
+                        break;
                     case "quit":
                         return false;
                     default:
@@ -101,8 +107,11 @@ namespace Example
         {
             path = path == null ? root.name : path + "/" + root.name;
             var hidden = root.activeInHierarchy ? "" : " (hidden)";
-            var field = root.GetComponent<TMP_InputField>();
+            // Looked up among the object's own components without GetComponent, which gives placeholders blank ones.
+            var toggle = root.GetComponentsInChildren<Toggle>(true).FirstOrDefault(t => t.gameObject == root);
+            var field = toggle == null ? root.GetComponent<TMP_InputField>() : null;
             var text = field != null ? field.text : root.GetComponent<TMP_Text>()?.text ?? root.GetComponent<Text>()?.text;
+            text = toggle != null ? (toggle.isOn ? "[x]" : "[ ]") : text;
             if (!string.IsNullOrEmpty(text))
             {
                 _output.WriteLine(path + ": " + (field != null ? "[" + text + "]" : text) + hidden);

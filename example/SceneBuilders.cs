@@ -50,21 +50,23 @@ namespace Example
         private static void MainMenu()
         {
             Ui.Add<FISceneManager>("FISceneManager").gameObject.AddComponent<DontDestroyOnLoad>();
+            // Kept into the game: mods load there and the Steam session runs until the menu comes back.
+            Ui.Add<FIModManager>("FIModManager").gameObject.AddComponent<DontDestroyOnLoad>();
+            Ui.Add<SteamManager>("SteamManager").gameObject.AddComponent<DontDestroyOnLoad>();
             var sound = Ui.Add<SoundManager>("SoundManager");
             sound.gameObject.AddComponent<DontDestroyOnLoad>();
             sound.musicSourceArray = new[] { sound.gameObject.AddComponent<AudioSource>(), sound.gameObject.AddComponent<AudioSource>() };
-            Ui.Add<ConfirmationDialogManager>("Confirmation Canvas");
+            var dialogs = Ui.Add<ConfirmationDialogManager>("Confirmation Canvas");
             Ui.Add<EventSystem>("EventSystem");
 
             var managers = Ui.Object("Managers").transform;
-            Ui.Add<BuildFeatureManager>("BuildFeatureManager", managers);
+            // A limited (demo) build is chosen by LIMITED_BUILD=1, as a build would set this in the scene.
+            Ui.Add<BuildFeatureManager>("BuildFeatureManager", managers).LimitedBuild = Environment.GetEnvironmentVariable("LIMITED_BUILD") == "1";
             Ui.Add<GameOptionsManager>("GameOptionsManager", managers);
             Ui.Add<SaveManager>("SaveManager", managers);
             Ui.Add<EventManager>("EventManager", managers);
-            Ui.Add<FIModManager>("FIModManager", managers);
-            Ui.Add<SteamManager>("SteamManager", managers);
             Ui.Add<FontManager>("FontManager", managers);
-            Ui.Add<ToastManager>("ToastManager", managers);
+            var toasts = Ui.Add<ToastManager>("ToastManager", managers);
             Ui.Add<TooltipManager>("TooltipManager", managers);
             Ui.Add<PlayerInput>("PlayerInput", managers);
             Ui.Add<ControlsManager>("ControlsManager", managers);
@@ -110,8 +112,7 @@ namespace Example
             menu.graphicOptions = options.AddComponent<GraphicOptions>();
             menu.loadPanel = Ui.Object("LoadPanel", menu.transform, false);
             menu.loadPanel.AddComponent<SaveLoad>();
-            menu.addonsPanel = Ui.Object("AddonsPanel", menu.transform, false);
-            menu.addonsPanel.AddComponent<ModUIManager>();
+            menu.addonsPanel = AddonsPanel.Build(menu, toasts, dialogs);
         }
 
         /// <summary>Scene 2: the loading screen, kept across scene loads by its manager.</summary>
