@@ -13,9 +13,11 @@ namespace Example
 {
     /// <summary>
     /// Stands in for the mouse, keyboard and screen, one command a line: click PATH | type PATH TEXT | key ACTION |
-    /// press ACTION [VALUE...] | release ACTION | point X Z | frames N | print PATH | list PATH | inspect PATH | quit.
+    /// press ACTION [VALUE...] | release ACTION | point X Z | frames N | print PATH | list PATH | inspect PATH |
+    /// pick [PATH ...] | overlay open|close | quit.
     /// A PATH names objects from a scene's root down, e.g. "MainMenu/Main/NewGame"; click, type, key and release then let
-    /// SettleFrames frames run; press and point run one frame.
+    /// SettleFrames frames run; press and point run one frame. pick gives the paths the next file dialog returns (none:
+    /// it is cancelled).
     /// </summary>
     public class Commands
     {
@@ -77,6 +79,12 @@ namespace Example
                     case "list":
                         List(EngineHost.RootObjects().Any(root => root.scene.name == rest) ? null : Find(rest), rest);
                         return true;
+                    case "pick":
+                        SFB.StandaloneFileBrowser.AnswerNext(words);
+                        return true;
+                    case "overlay":
+                        Steamworks.SteamFriends.ActivateOverlay(words[0] == "open");
+                        break;
                     case "quit":
                         return false;
                     default:
@@ -144,8 +152,11 @@ namespace Example
         {
             path = path == null ? root.name : path + "/" + root.name;
             var hidden = root.activeInHierarchy ? "" : " (hidden)";
-            var field = root.GetComponent<TMP_InputField>();
+            // Looked up among the object's own components without GetComponent, which gives placeholders blank ones.
+            var toggle = root.GetComponentsInChildren<Toggle>(true).FirstOrDefault(t => t.gameObject == root);
+            var field = toggle == null ? root.GetComponent<TMP_InputField>() : null;
             var text = field != null ? field.text : root.GetComponent<TMP_Text>()?.text ?? root.GetComponent<Text>()?.text;
+            text = toggle != null ? (toggle.isOn ? "[x]" : "[ ]") : text;
             if (!string.IsNullOrEmpty(text))
             {
                 _output.WriteLine(path + ": " + (field != null ? "[" + text + "]" : text) + hidden);
