@@ -89,8 +89,7 @@ namespace Example
             var toasts = Ui.Add<ToastManager>("ToastManager", managers);
             Ui.Add<TooltipManager>("TooltipManager", managers);
             Ui.Add<CursorManager>("CursorManager", managers);
-            Ui.Add<PlayerInput>("PlayerInput", managers);
-            Ui.Add<ControlsManager>("ControlsManager", managers);
+            Ui.Add<ControlsManager>("ControlsManager", managers).Set("player", Ui.Add<PlayerInput>("PlayerInput", managers));
 
             var menu = Ui.Add<MainMenu>("MainMenu");
             var main = Ui.Object("Main", menu.transform);
