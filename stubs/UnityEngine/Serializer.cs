@@ -44,19 +44,19 @@ namespace UnityEngine
         /// <summary>
         /// Gives unset serialized fields what deserialization would: "" for strings, empty arrays and lists, new
         /// serializable objects, and blank placeholders for engine objects (named after the field, GameObjects under
-        /// the owner). Fields named in <paramref name="given"/> are left as they are.
+        /// the owner). Fields named in <paramref name="given"/> keep their value, but what it holds is filled.
         /// </summary>
         internal static void Fill(object target, GameObject owner, int level, ICollection<string> given, int depth = 0)
         {
             foreach (var field in Fields(target.GetType()))
             {
-                if (given != null && given.Contains(FieldName(field)) ||
-                    _empty.TryGetValue(target, out var empty) && empty.Contains(FieldName(field)))
-                    continue;
                 var type = field.FieldType;
                 var value = field.GetValue(target);
                 if (value == null)
                 {
+                    if (given != null && given.Contains(FieldName(field)) ||
+                        _empty.TryGetValue(target, out var empty) && empty.Contains(FieldName(field)))
+                        continue;
                     if (type == typeof(string))
                         value = "";
                     else if (type.IsArray)
