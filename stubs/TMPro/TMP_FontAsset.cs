@@ -1,4 +1,4 @@
-// Stand-in for TMPro.TMP_FontAsset: a font asset with nothing to rasterise.
+// Stand-in for TMPro.TMP_FontAsset: a font asset named after its font, with nothing to rasterise.
 using UnityEngine;
 
 namespace TMPro
@@ -7,7 +7,9 @@ namespace TMPro
     {
         public static TMP_FontAsset CreateFontAsset(Font font)
         {
-            return CreateInstance<TMP_FontAsset>();
+            var asset = CreateInstance<TMP_FontAsset>();
+            asset.name = font.name;
+            return asset;
         }
     }
 }

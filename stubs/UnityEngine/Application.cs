@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application: folders set by the host, log message event, quit request.
+// Stand-in for UnityEngine.Application: folders set by the host, log message event, quit request, opened addresses logged.
 namespace UnityEngine
 {
     public static class Application
@@ -19,9 +19,10 @@ namespace UnityEngine
 
         public static void Quit() => EngineHost.QuitRequested = true;
 
-        // There is no browser here; the page is not opened.
+        // There is no browser here: the address is logged, not opened.
         public static void OpenURL(string url)
         {
+            Debug.Log("OpenURL: " + url);
         }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type) =>

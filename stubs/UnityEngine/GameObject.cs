@@ -99,8 +99,12 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
-        public T GetComponentInChildren<T>(bool includeInactive) =>
-            GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        // A placeholder with none below it answers with a blank one of its own, as GetComponent does.
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            var found = GetComponentsInChildren<T>(includeInactive);
+            return found.Length > 0 ? found[0] : _placeholder > 0 ? GetComponent<T>() : default;
+        }
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 

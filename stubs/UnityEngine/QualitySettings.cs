@@ -9,8 +9,13 @@ namespace UnityEngine
 
         public static int masterTextureLimit { get; set; }
 
+        private static int _qualityLevel;
+
+        public static int GetQualityLevel() => _qualityLevel;
+
         public static void SetQualityLevel(int index)
         {
+            _qualityLevel = index;
         }
     }
 }
