@@ -313,6 +313,7 @@ public class MenuOptions : MonoBehaviour
     
     private void SetStationEffectsVolume(float volume)
     {
+        MonoSingleton<GameOptionsManager>.Instance.StationSFXVolume = volume;
         // Guarded because EventManager may not exist in this scene; the volume is still stored
         // either way.
         if (MonoSingleton<global::RensaTro.EventManager>.Instance != null)
@@ -320,7 +321,6 @@ public class MenuOptions : MonoBehaviour
             MonoSingleton<global::RensaTro.EventManager>.Instance.CallStationSFXChanged();
         }
 
-        MonoSingleton<GameOptionsManager>.Instance.StationSFXVolume = volume;
         SaveSettings();
     }
 
@@ -338,8 +338,9 @@ public class MenuOptions : MonoBehaviour
     }
 
     /// <summary>
-    /// Writes the whole settings set on every single change. The quick-save and auto-save limits
-    /// are also pushed to GameOptionsManager here rather than in their setters.
+    /// Writes the whole settings set on every single change. The autosave interval and the
+    /// quick-save and auto-save limits are also pushed to GameOptionsManager here rather than in
+    /// their setters.
     /// </summary>
     private void SaveSettings()
     {
@@ -364,6 +365,7 @@ public class MenuOptions : MonoBehaviour
         PlayerPrefs.SetInt("GridLineSettings", (int)_currentGridLinesSettings);
         PlayerPrefs.SetInt("UseAmPm", _useAmPm ? 1 : 0);
 
+        MonoSingleton<GameOptionsManager>.Instance.AutoSaveInterval = _currentAutoSaveInterval;
         MonoSingleton<GameOptionsManager>.Instance.MaxQuickSaves = _currentMaxQuickSaves;
         MonoSingleton<GameOptionsManager>.Instance.MaxAutoSaves = _currentMaxAutoSaves;
     }
