@@ -1,17 +1,19 @@
 using System;
 using System.IO;
+using System.Linq;
 
 namespace Example
 {
     /// <summary>
     /// Plays Unity's part: starts the engine stand-in on a data folder, loads scene 0 and then reads one command a
-    /// line from standard input (see Commands).
+    /// line from standard input (see Commands). Arguments after the data folder are the build's flags (see MenuParts).
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
             var dataFolder = args.Length > 0 ? args[0] : Path.Combine(Environment.CurrentDirectory, "data");
+            MenuParts.BuildFlags = args.Skip(1).ToArray();
             Boot.Start(dataFolder);
             var commands = new Commands(Console.Out);
             string line;

@@ -112,6 +112,7 @@ namespace Example
             menu.loadPanel.AddComponent<SaveLoad>();
             menu.addonsPanel = Ui.Object("AddonsPanel", menu.transform, false);
             menu.addonsPanel.AddComponent<ModUIManager>();
+            MenuParts.Build(menu);
         }
 
         /// <summary>Scene 2: the loading screen, kept across scene loads by its manager.</summary>
