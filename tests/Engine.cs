@@ -16,6 +16,9 @@ namespace Tests
         public static string Start(string dataFolder = null)
         {
             dataFolder ??= NewDataFolder();
+            // A new process starts in English with the localisation table unread.
+            LocalisationSystem.language = LocalisationSystem.Language.English;
+            LocalisationSystem.isInit = false;
             Boot.Start(dataFolder);
             return dataFolder;
         }
