@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -12,12 +14,12 @@ using UnityEngine.UI;
 namespace Example
 {
     /// <summary>
-    /// Stands in for the mouse, keyboard and screen, one command a line: click PATH | type PATH TEXT | key ACTION |
-    /// press ACTION [VALUE...] | release ACTION | point X Z | frames N | print PATH | list PATH | inspect PATH |
-    /// pick [PATH ...] | overlay open|close | quit.
-    /// A PATH names objects from a scene's root down, e.g. "MainMenu/Main/NewGame"; click, type, key and release then let
-    /// SettleFrames frames run; press and point run one frame. pick gives the paths the next file dialog returns (none:
-    /// it is cancelled).
+    /// Stands in for the mouse, keyboard and screen, one command a line: click PATH | type PATH TEXT | set PATH VALUE |
+    /// key ACTION | press ACTION [VALUE...] | release ACTION | point X Z | frames N | print PATH | list PATH |
+    /// inspect PATH | pick [PATH ...] | overlay open|close | quit.
+    /// A PATH names objects from a scene's root down, e.g. "MainMenu/Main/NewGame"; before a value, a path with spaces
+    /// in its names is given in quotes. click, type, set, key and release then let SettleFrames frames run; press and
+    /// point run one frame. pick gives the paths the next file dialog returns (none: it is cancelled).
     /// </summary>
     public class Commands
     {
@@ -40,16 +42,21 @@ namespace Example
             }
             var rest = parts.Length > 1 ? parts[1] : "";
             var words = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            var quoted = Regex.Match(rest, "^\"([^\"]*)\" ?(.*)$");
+            var path = quoted.Success ? quoted.Groups[1].Value : rest;
+            var pathAndValue = quoted.Success ? new[] { quoted.Groups[1].Value, quoted.Groups[2].Value } : rest.Split(new[] { ' ' }, 2);
             try
             {
                 switch (parts[0])
                 {
                     case "click":
-                        Click(Find(rest));
+                        Click(Find(path));
                         break;
                     case "type":
-                        var field = rest.Split(new[] { ' ' }, 2);
-                        Type(Find(field[0]), field.Length > 1 ? field[1] : "");
+                        Type(Find(pathAndValue[0]), pathAndValue.Length > 1 ? pathAndValue[1] : "");
+                        break;
+                    case "set":
+                        Set(Find(pathAndValue[0]), pathAndValue.Length > 1 ? pathAndValue[1] : "");
                         break;
                     case "key":
                         Action(words[0]).Raise();
@@ -71,13 +78,13 @@ namespace Example
                         EngineHost.RunFrames(int.Parse(words[0]));
                         return !EngineHost.QuitRequested;
                     case "print":
-                        Print(Find(rest));
+                        Print(Find(path));
                         return true;
                     case "inspect":
-                        Inspect(Find(rest), rest);
+                        Inspect(Find(path), path);
                         return true;
                     case "list":
-                        List(EngineHost.RootObjects().Any(root => root.scene.name == rest) ? null : Find(rest), rest);
+                        List(EngineHost.RootObjects().Any(root => root.scene.name == path) ? null : Find(path), path);
                         return true;
                     case "pick":
                         SFB.StandaloneFileBrowser.AnswerNext(words);
@@ -96,11 +103,6 @@ namespace Example
             {
                 _output.WriteLine("? " + e.Message);
                 return true;
-            }
-            catch (Exception e)
-            {
-                // As the engine's event system does, an exception in a handler is logged and the program goes on.
-                Debug.LogException(e);
             }
             EngineHost.RunFrames(SettleFrames);
             return !EngineHost.QuitRequested;
@@ -136,30 +138,73 @@ namespace Example
         private static void Click(GameObject target)
         {
             var click = target.GetComponent<IPointerClickHandler>() ?? throw new ArgumentException(target.name + " can't be clicked");
-            click.OnPointerClick(new PointerEventData(EventSystem.current));
+            Dispatch(() => click.OnPointerClick(new PointerEventData(EventSystem.current)));
         }
 
         private static void Type(GameObject target, string text)
         {
             var field = target.GetComponent<TMP_InputField>() ?? throw new ArgumentException(target.name + " is no input field");
-            field.OnSelect(null);
-            field.text = text;
-            field.OnDeselect(null);
+            Dispatch(() =>
+            {
+                field.OnSelect(null);
+                field.text = text;
+                field.OnDeselect(null);
+            });
         }
 
-        /// <summary>Every text under the object, a line each, with its path; texts on hidden objects are marked.</summary>
+        /// <summary>Moves a slider to a number, or picks the dropdown option with that text, as the mouse would.</summary>
+        private static void Set(GameObject target, string value)
+        {
+            var slider = target.GetComponent<Slider>();
+            var dropdown = target.GetComponent<TMP_Dropdown>();
+            var control = (Selectable)slider ?? dropdown ?? throw new ArgumentException(target.name + " is no slider or dropdown");
+            if (!control.IsActive() || !control.IsInteractable())
+            {
+                throw new ArgumentException(target.name + " is hidden or not interactable");
+            }
+            if (slider != null)
+            {
+                var number = float.Parse(value, CultureInfo.InvariantCulture);
+                Dispatch(() => slider.value = number);
+                return;
+            }
+            var index = dropdown.options.FindIndex(option => option.text == value);
+            if (index < 0)
+            {
+                throw new ArgumentException(target.name + " has no option " + value);
+            }
+            Dispatch(() => dropdown.value = index);
+        }
+
+        /// <summary>Runs an input's handlers as the event system does: an exception they throw is logged and the program goes on.</summary>
+        private static void Dispatch(Action handle)
+        {
+            try
+            {
+                handle();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
+
+        /// <summary>Every text, toggle and slider under the object, a line each, with its path; hidden ones are marked.</summary>
         private void Print(GameObject root, string path = null)
         {
             path = path == null ? root.name : path + "/" + root.name;
             var hidden = root.activeInHierarchy ? "" : " (hidden)";
-            // Looked up among the object's own components without GetComponent, which gives placeholders blank ones.
-            var toggle = root.GetComponentsInChildren<Toggle>(true).FirstOrDefault(t => t.gameObject == root);
-            var field = toggle == null ? root.GetComponent<TMP_InputField>() : null;
-            var text = field != null ? field.text : root.GetComponent<TMP_Text>()?.text ?? root.GetComponent<Text>()?.text;
-            text = toggle != null ? (toggle.isOn ? "[x]" : "[ ]") : text;
+            var field = Own<TMP_InputField>(root);
+            var text = field != null ? field.text : Own<TMP_Text>(root)?.text ?? Own<Text>(root)?.text;
             if (!string.IsNullOrEmpty(text))
             {
                 _output.WriteLine(path + ": " + (field != null ? "[" + text + "]" : text) + hidden);
+            }
+            var toggle = Own<Toggle>(root);
+            var state = toggle != null ? (toggle.isOn ? "on" : "off") : Own<Slider>(root)?.value.ToString(CultureInfo.InvariantCulture);
+            if (state != null)
+            {
+                _output.WriteLine(path + ": [" + state + "]" + hidden);
             }
             foreach (var child in Children(root))
             {
@@ -202,6 +247,10 @@ namespace Example
                 _output.WriteLine($"{child.name} ({p.x:0.##}, {p.y:0.##}, {p.z:0.##}){(child.activeInHierarchy ? "" : " (hidden)")}");
             }
         }
+
+        /// <summary>The object's own component of the type, without the blank one a placeholder adds when asked.</summary>
+        private static T Own<T>(GameObject gameObject) where T : Component =>
+            gameObject.GetComponentsInChildren<T>(true).FirstOrDefault(component => component.gameObject == gameObject);
 
         private static IEnumerable<GameObject> Children(GameObject parent)
         {

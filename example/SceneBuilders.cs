@@ -80,8 +80,7 @@ namespace Example
 
             var managers = Ui.Object("Managers").transform;
             managers.gameObject.AddComponent<DontDestroyOnLoad>();
-            // A limited (demo) build is chosen by LIMITED_BUILD=1, as a build would set this in the scene.
-            Ui.Add<BuildFeatureManager>("BuildFeatureManager", managers).LimitedBuild = Environment.GetEnvironmentVariable("LIMITED_BUILD") == "1";
+            Ui.Add<BuildFeatureManager>("BuildFeatureManager", managers);
             Ui.Add<GameOptionsManager>("GameOptionsManager", managers);
             Ui.Add<SaveManager>("SaveManager", managers);
             Ui.Add<EventManager>("EventManager", managers);
@@ -134,6 +133,7 @@ namespace Example
             menu.loadPanel = Ui.Object("LoadPanel", menu.transform, false);
             menu.loadPanel.AddComponent<SaveLoad>();
             menu.addonsPanel = AddonsPanel.Build(menu, toasts, dialogs);
+            MenuParts.Build(menu);
         }
 
         /// <summary>Scene 2: the loading screen, kept across scene loads by its manager.</summary>

@@ -1,4 +1,5 @@
 using System;
+using Example;
 using System.IO;
 using System.Linq;
 using ModTool;
@@ -79,7 +80,7 @@ namespace Tests
             Engine.Run("frames 120");
             Assert.Equal(new[] { "SampleMod", "Added" }, Listed("InstalledTab/List"));
 
-            Environment.SetEnvironmentVariable("LIMITED_BUILD", "1");
+            MenuParts.BuildFlags = new[] { "LimitedBuild=true" };
             try
             {
                 Engine.Start(data);
@@ -87,7 +88,7 @@ namespace Tests
             }
             finally
             {
-                Environment.SetEnvironmentVariable("LIMITED_BUILD", null);
+                MenuParts.BuildFlags = new string[0];
             }
         }
 

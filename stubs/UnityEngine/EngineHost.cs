@@ -57,12 +57,14 @@ namespace UnityEngine
         public static void AddScene(string name, Action build) => SceneManager.AddBuilder(name, build);
 
         /// <summary>
-        /// One frame: due scene loads, pending Starts, Update, coroutines, LateUpdate, end-of-frame coroutines, due destroys,
+        /// One frame: the destroys the host's input asked for (as the end of the frame it came in would have run them),
+        /// due scene loads, pending Starts, Update, coroutines, LateUpdate, end-of-frame coroutines, due destroys,
         /// then the clock moves on by 1/60 s (scaled by Time.timeScale).
         /// </summary>
         public static void RunFrame()
         {
             Time.frameCount++;
+            Object.ProcessDestroys();
             SceneManager.ProcessLoads();
             MonoBehaviour.RunStarts();
             MonoBehaviour.RunUpdates();
