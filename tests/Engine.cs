@@ -29,5 +29,21 @@ namespace Tests
         }
 
         public static T Find<T>(string path) where T : Component => Commands.Find(path).GetComponent<T>();
+
+        /// <summary>From the first start to a running new game, as a player starts it; the lines run before Start.</summary>
+        public static string NewGame(string player = "Bob", params string[] options)
+        {
+            var data = Start();
+            Run("click LanguageSelector/Selector/English");
+            Run("click MainMenu/Main/NewGame");
+            Run("type MainMenu/NewGamePanel/PlayerName " + player);
+            foreach (var option in options)
+            {
+                Run(option);
+            }
+            Run("click MainMenu/NewGamePanel/Start");
+            Run("frames 40");
+            return data;
+        }
     }
 }

@@ -1,10 +1,19 @@
 // Stand-in for UnityEngine.BoxCollider (engine component): a box of its size around its object, unrotated, for rays.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class BoxCollider : Collider
     {
+        // Every box collider made, so rays need not search the scenes; destroyed ones are dropped as rays meet them.
+        internal static readonly List<BoxCollider> All = new List<BoxCollider>();
+
+        public BoxCollider()
+        {
+            All.Add(this);
+        }
+
         public Vector3 size { get; set; } = Vector3.one;
 
         internal bool Hit(Ray ray, out float distance)

@@ -24,9 +24,10 @@ namespace UnityEngine
                 hit = true;
                 hitInfo = new RaycastHit { point = ray.GetPoint(ground) };
             }
-            foreach (var box in Object.FindObjectsOfType<BoxCollider>())
+            BoxCollider.All.RemoveAll(box => box._destroyed);
+            foreach (var box in BoxCollider.All)
             {
-                if (box.enabled && (layerMask & (1 << box.gameObject.layer)) != 0 && box.Hit(ray, out float distance) &&
+                if (box.enabled && box.gameObject.Findable && (layerMask & (1 << box.gameObject.layer)) != 0 && box.Hit(ray, out float distance) &&
                     distance <= nearest)
                 {
                     nearest = distance;
