@@ -73,7 +73,10 @@ namespace Example
 
             var dialog = Ui.Add<ConfirmationDialog>("Dialog", Ui.Object("Prefabs", dialogs.transform, false).transform);
             dialog.Set("actionText", Ui.Text("Text", dialog.transform, ""));
-            dialog.Set("positiveButton", Button("Confirm", dialog.transform, ""));
+            // Its sound is the one a dialog asks for (deleting a building).
+            var confirm = Button("Confirm", dialog.transform, "");
+            confirm.gameObject.AddComponent<ButtonSFX>();
+            dialog.Set("positiveButton", confirm);
             dialog.Set("negativeButton", Button("Decline", dialog.transform, ""));
             dialogs.Set("textConfirmationDialog", dialog.gameObject);
             return panel;

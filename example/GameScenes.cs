@@ -29,7 +29,7 @@ namespace Example
             Ui.Add<WorkerManager>("WorkerManager", managers);
             Ui.Add<RouteManager>("RouteManager", managers);
             Ui.Add<TimeBasedTaskManager>("TimeBasedTaskManager", managers);
-            Ui.Add<GlobalResourceManager>("GlobalResourceManager", managers);
+            Ui.Add<GlobalResourceManager>("GlobalResourceManager", managers).Set("ui", null);
             Ui.Add<EconomyService>("EconomyService", managers)
                 .Set("snowyPëaksModifier", 1.2f).Set("islandsModifier", 1.1f).Set("desertModifer", 1.3f)
                 .Set("easyBuyModifier", 0.8f).Set("hardBuyModifer", 1.25f)
@@ -91,6 +91,7 @@ namespace Example
 
             var ui = Ui.Add<UIManager>("UIManager");
             ui.sideBar = Ui.Add<RectTransform>("SideBar", canvas.transform).gameObject;
+            BuildMenuParts.Build(canvas, ui.sideBar.transform);
             ui.globalResources = hud.gameObject;
             ui.minimap = Ui.Add<RectTransform>("MiniMap", canvas.transform).gameObject;
             ui.SaveVisualizer = Ui.Text("Saving", canvas.transform, "...").gameObject;
