@@ -112,7 +112,7 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
         }
 
         private void HandleRotation() {
-            _facing.Rotate();
+            _facing = _facing.Rotate();
             _rotated = true;
         }
 
