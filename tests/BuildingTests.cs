@@ -169,7 +169,7 @@ namespace Tests
             Assert.True(SpaceMap.Instance.ContainsRoad(new Position3D(x + 2, z + 2, 0)));
             Assert.Equal(5, SpaceTimeMap.Instance.AmountOfRoads);
 
-            // A free drag charges its first cell twice, as the code sums the cells between the last and this one.
+            // A free drag charges at each step the cells from the last to this one, both included: 2 + 2 + 2 here.
             Select("Assets/Adressables/Roads/WoodenRoad.asset");
             gold = GoldHelper.GetGold();
             Drag("Repeat", (x + 4, z), (x + 5, z), (x + 5, z + 1));
