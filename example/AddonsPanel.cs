@@ -73,7 +73,7 @@ namespace Example
 
             var dialog = Ui.Add<ConfirmationDialog>("Dialog", Ui.Object("Prefabs", dialogs.transform, false).transform);
             dialog.Set("actionText", Ui.Text("Text", dialog.transform, ""));
-            // Its sound is the one a dialog asks for (deleting a building).
+            // The confirm button plays the sound a dialog is shown with (ConfirmationDialog.Init sets it).
             var confirm = Button("Confirm", dialog.transform, "");
             confirm.gameObject.AddComponent<ButtonSFX>();
             dialog.Set("positiveButton", confirm);
