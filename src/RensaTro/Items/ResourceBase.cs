@@ -430,12 +430,12 @@ namespace RensaTro.Items
       /// <summary>
       /// Equality ignores Components, DifficultyToCreate, rarity and heat values, and treats
       /// materials as a set of matching size: [1,2] equals [2,1], but [1,1] also equals [1,2].
-      /// Either operand being null yields false, including null == null.
+      /// A null operand equals only null.
       /// </summary>
       public static bool operator ==(ResourceBase resourceBaseA, ResourceBase resourceBaseB)
       {
          if (resourceBaseA is null || resourceBaseB is null)
-            return false;
+            return ReferenceEquals(resourceBaseA, resourceBaseB);
 
          return resourceBaseA.Combined == resourceBaseB.Combined
                 && resourceBaseA.ItemTypeId == resourceBaseB.ItemTypeId
@@ -445,8 +445,7 @@ namespace RensaTro.Items
       }
 
       /// <summary>
-      /// Negates == rather than restating it, so two null operands also compare as not unequal only
-      /// by that rule: null != null is true because == returns false whenever either side is null.
+      /// Negates == rather than restating it.
       /// </summary>
       public static bool operator !=(ResourceBase resourceBaseA, ResourceBase resourceBaseB) => !(resourceBaseA! == resourceBaseB);
 
