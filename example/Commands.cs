@@ -123,14 +123,20 @@ namespace Example
             Mouse.current.SetPosition(new Vector2(screen.x, screen.y));
         }
 
-        /// <summary>The object at a path of names, inactive ones included; the first segment is a root object.</summary>
+        /// <summary>
+        /// The object at a path of names, inactive ones included; the first segment is a root object. Of children with
+        /// the same name the last is taken, or the n-th (from 1) when the name ends in #n.
+        /// </summary>
         public static GameObject Find(string path)
         {
             var names = path.Split('/');
             var current = EngineHost.RootObjects().LastOrDefault(root => root.name == names[0]);
             foreach (var name in names.Skip(1))
             {
-                current = current == null ? null : Children(current).LastOrDefault(child => child.name == name);
+                var nth = Regex.Match(name, "^(.*)#([0-9]+)$");
+                current = current == null ? null
+                    : nth.Success ? Children(current).Where(child => child.name == nth.Groups[1].Value).ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1)
+                    : Children(current).LastOrDefault(child => child.name == name);
             }
             return current != null ? current : throw new ArgumentException("nothing at " + path);
         }

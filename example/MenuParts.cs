@@ -31,7 +31,19 @@ namespace Example
             Ui.Label("Label", menu.wishlistButton.transform, "btn_wishlist");
             Ui.Text("Version", menu.transform, "").gameObject.AddComponent<BuildVersionLabel>();
 
-            var options = menu.optionsPanel.GetComponent<MenuOptions>();
+            Options(menu.optionsPanel.GetComponent<MenuOptions>(), menu.graphicOptions, menu.transform);
+
+            var features = UnityEngine.Object.FindObjectOfType<BuildFeatureManager>();
+            foreach (var flag in BuildFlags.Select(flag => flag.Split('=')))
+            {
+                var property = typeof(BuildFeatureManager).GetProperty(flag[0]);
+                property.SetValue(features, Convert.ChangeType(flag[1], property.PropertyType));
+            }
+        }
+
+        /// <summary>The options panel's tabs and controls, as the main menu and the pause menu hold them; the credits under the parent given.</summary>
+        public static void Options(MenuOptions options, GraphicOptions graphics, Transform creditsParent)
+        {
             var panel = options.transform;
             options.optionsBackButton = Ui.Button("Back", panel, "btn_back");
             options.optionsGameButton = Ui.Button("GameTab", panel, "options_tab_game");
@@ -59,7 +71,7 @@ namespace Example
             options.resetSaves = Ui.Button("ResetSaves", game, "btn_reset_saves");
             options.resetPlayerPrefs = Ui.Button("ResetSettings", game, "btn_reset_settings");
             options.showCreditsButton = Ui.Button("Credits", game, "btn_credits");
-            options.creditsScript = Credits(menu.transform);
+            options.creditsScript = Credits(creditsParent);
 
             var audio = options.optionsAudioPanel.transform;
             options.masterVolumeSlider = Slider("MasterVolume", audio, 0, 1, 0.5f);
@@ -69,7 +81,6 @@ namespace Example
             options.ambientEffectsVolumeSlider = Slider("AmbientEffectsVolume", audio, 0, 1, 0.5f);
 
             var video = options.optionsVideoPanel.transform;
-            var graphics = menu.graphicOptions;
             graphics.qualityDropdown = Ui.Add<TMP_Dropdown>("Quality", video);
             graphics.resolutionDropdown = Ui.Add<TMP_Dropdown>("Resolution", video);
             graphics.renderResolutionDropdown = Ui.Add<TMP_Dropdown>("TextureQuality", video);
@@ -80,13 +91,6 @@ namespace Example
             graphics.enableParticles = Toggle("Particles", video, true);
             graphics.enableAnimations = Toggle("Animations", video, true);
             graphics.enableWeatherEffects = Toggle("WeatherEffects", video, true);
-
-            var features = UnityEngine.Object.FindObjectOfType<BuildFeatureManager>();
-            foreach (var flag in BuildFlags.Select(flag => flag.Split('=')))
-            {
-                var property = typeof(BuildFeatureManager).GetProperty(flag[0]);
-                property.SetValue(features, Convert.ChangeType(flag[1], property.PropertyType));
-            }
         }
 
         /// <summary>The credits: hidden content with the text from the credits asset, scrolled while shown.</summary>

@@ -38,6 +38,8 @@ namespace Example
                 case Scenes.Islands:
                 case Scenes.Desert:
                     return () => Level(scene);
+                case Scenes.LoadAgain:
+                    return () => Ui.Add<LoadLastSave>("LoadAgain");
                 default:
                     return () => { };
             }
@@ -130,8 +132,7 @@ namespace Example
             menu.optionsPanel = options;
             options.AddComponent<MenuOptions>();
             menu.graphicOptions = options.AddComponent<GraphicOptions>();
-            menu.loadPanel = Ui.Object("LoadPanel", menu.transform, false);
-            menu.loadPanel.AddComponent<SaveLoad>();
+            menu.loadPanel = LoadPanel.Build(menu.transform);
             menu.addonsPanel = AddonsPanel.Build(menu, toasts, dialogs);
             MenuParts.Build(menu);
         }
@@ -152,7 +153,7 @@ namespace Example
             manager.tipsText = Ui.Text("Tip", screen.transform, "");
             manager.alphaCanvas = screen.AddComponent<CanvasGroup>();
             manager.bar = Ui.Add<Slider>("Bar", screen.transform);
-            manager.errorWindow = Ui.Object("Error", screen.transform, false);
+            manager.errorWindow = Ui.Object("Error", manager.transform, false);
             manager.errorText = Ui.Text("ErrorText", manager.errorWindow.transform, "");
             manager.mainMenuButton = Ui.Button("MainMenu", manager.errorWindow.transform, "btn_main_menu");
             manager.logsButton = Ui.Button("Logs", manager.errorWindow.transform, "btn_logs");
