@@ -43,7 +43,7 @@ namespace Example
             Ui.Add<BuyHistoryManager>("BuyHistoryManager", managers);
             Ui.Add<FactionManager>("FactionManager", managers);
             Ui.Add<FactionRequestManager>("FactionRequestManager", managers);
-            Ui.Add<Marriage.MarriageManager>("MarriageManager", managers);
+            Ui.Add<Marriage.MarriageManager>("MarriageManager", managers).Set("currentCandidate", null);
             Ui.Add<DefaultNamespace.MaterialResearchManager>("MaterialResearchManager", managers)
                 .Set("unknownResearchDefinition", Ui.Asset<DefaultNamespace.MaterialResearchDefinition>("Assets/Adressables/Research/Material/Unknown.asset"));
             Ui.Add<WorldEvent.WorldEventManager>("WorldEventManager", managers);

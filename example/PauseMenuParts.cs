@@ -33,6 +33,7 @@ namespace Example
             menu.savePanel = Ui.Object("SavePanel", content, false);
             menu.saveNameInput = Ui.Add<TMP_InputField>("SaveName", menu.savePanel.transform);
             menu.saveButton = Ui.Button("Save", menu.savePanel.transform, "btn_save");
+            menu.saveButton.interactable = false;
 
             menu.loadPanel = LoadPanel.Build(content);
 

@@ -246,7 +246,7 @@ namespace Tests
             var logs = Logs();
             LoadingScreenManager.Instance.ShowLoadingScreen();
             LoadingScreenManager.Instance.ShowError("load failed");
-            Engine.Run("click LoadingScreenManager/LoadingScreen/Error/Logs");
+            Engine.Run("click LoadingScreenManager/Error/Logs");
             Assert.Contains(logs, log => log.StartsWith("Win32Exception"));
         }
     }
