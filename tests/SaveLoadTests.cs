@@ -50,13 +50,6 @@ namespace Tests
 
         private static bool Interactable(string path) => Engine.Find<Button>(path).interactable;
 
-        private static List<string> Logs()
-        {
-            var logs = new List<string>();
-            Application.logMessageReceived += (message, stackTrace, type) => logs.Add(message);
-            return logs;
-        }
-
         [Fact]
         public void TheMenuKeyOpensThePauseMenuAndStopsTime_ContinueAndTheKeyAgainResume()
         {
@@ -243,7 +236,8 @@ namespace Tests
             File.SetLastAccessTimeUtc(data + "/saves/Bob/1_1__whole.save", DateTime.UtcNow.AddHours(-1));
             Engine.Start(data);
             Engine.Run("click LanguageSelector/Selector/English");
-            var logs = Logs();
+            var logs = new List<string>();
+            Application.logMessageReceived += (message, stackTrace, type) => logs.Add(message);
 
             Engine.Run("click MainMenu/Main/Continue");
             Assert.Contains(logs, log => log.Contains("Json"));
