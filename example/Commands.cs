@@ -15,8 +15,8 @@ namespace Example
 {
     /// <summary>
     /// Stands in for the mouse, keyboard and screen, one command a line: click PATH | type PATH TEXT | set PATH VALUE |
-    /// key ACTION | press ACTION [VALUE...] | release ACTION | point X Z | frames N | print PATH | list PATH |
-    /// inspect PATH | pick [PATH ...] | overlay open|close | quit.
+    /// key ACTION | press ACTION [VALUE...] | release ACTION | point X Z | hover PATH [U V] | drag PATH DX DY | frames N |
+    /// print PATH | list PATH | inspect PATH | pick [PATH ...] | overlay open|close | quit.
     /// A PATH names objects from a scene's root down, e.g. "MainMenu/Main/NewGame"; before a value, a path with spaces
     /// in its names is given in quotes. click, type, set, key and release then let SettleFrames frames run; press and
     /// point run one frame. pick gives the paths the next file dialog returns (none: it is cancelled).
@@ -74,6 +74,13 @@ namespace Example
                         Point(int.Parse(words[0]), int.Parse(words[1]));
                         EngineHost.RunFrames(1);
                         return !EngineHost.QuitRequested;
+                    case "hover":
+                        Hover(Find(pathAndValue[0]), pathAndValue.Length > 1 ? pathAndValue[1] : "");
+                        EngineHost.RunFrames(1);
+                        return !EngineHost.QuitRequested;
+                    case "drag":
+                        Drag(Find(pathAndValue[0]), pathAndValue[1].Split(' ').Select(float.Parse).ToArray());
+                        break;
                     case "frames":
                         EngineHost.RunFrames(int.Parse(words[0]));
                         return !EngineHost.QuitRequested;
@@ -135,15 +142,61 @@ namespace Example
             return current != null ? current : throw new ArgumentException("nothing at " + path);
         }
 
+        /// <summary>Presses (pointer down where the pointer is) and clicks the object, as its handlers take them.</summary>
         private static void Click(GameObject target)
         {
-            var click = target.GetComponent<IPointerClickHandler>() ?? throw new ArgumentException(target.name + " can't be clicked");
-            Dispatch(() => click.OnPointerClick(new PointerEventData(EventSystem.current)));
+            var down = target.GetComponent<IPointerDownHandler>();
+            var click = target.GetComponent<IPointerClickHandler>();
+            if (down == null && click == null)
+            {
+                throw new ArgumentException(target.name + " can't be clicked");
+            }
+            var pointer = new PointerEventData(EventSystem.current) { pressPosition = Mouse.current.position.ReadValue() };
+            Dispatch(() =>
+            {
+                down?.OnPointerDown(pointer);
+                click?.OnPointerClick(pointer);
+            });
         }
 
+        /// <summary>
+        /// Moves the pointer onto a UI object, at the fraction (u, v) of its rectangle from the bottom left (the middle by
+        /// default): the object it leaves gets a pointer exit, this one a pointer enter.
+        /// </summary>
+        private static void Hover(GameObject target, string at)
+        {
+            var uv = at.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).DefaultIfEmpty(0.5f).ToArray();
+            var rect = target.GetComponent<RectTransform>();
+            var scale = rect.lossyScale;
+            var local = new Vector3((rect.rect.x + uv[0] * rect.rect.width) * scale.x, (rect.rect.y + uv[uv.Length - 1] * rect.rect.height) * scale.y, 0);
+            var screen = rect.position + rect.rotation * local;
+            Mouse.current.SetPosition(new Vector2(screen.x, screen.y));
+            var left = EngineHost.PointerOver;
+            EngineHost.PointerOver = target;
+            var pointer = new PointerEventData(EventSystem.current);
+            if (left != null && left != target)
+            {
+                Dispatch(() => left.GetComponent<IPointerExitHandler>()?.OnPointerExit(pointer));
+            }
+            Dispatch(() => target.GetComponent<IPointerEnterHandler>()?.OnPointerEnter(pointer));
+        }
+
+        /// <summary>Drags the object by (dx, dy) screen pixels.</summary>
+        private static void Drag(GameObject target, float[] delta)
+        {
+            var drag = target.GetComponent<IDragHandler>() ?? throw new ArgumentException(target.name + " can't be dragged");
+            Dispatch(() => drag.OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(delta[0], delta[1]) }));
+        }
+
+        /// <summary>Types into the input field there, or into the immediate-mode text field the object's scripts draw.</summary>
         private static void Type(GameObject target, string text)
         {
-            var field = target.GetComponent<TMP_InputField>() ?? throw new ArgumentException(target.name + " is no input field");
+            var field = target.GetComponent<TMP_InputField>();
+            if (field == null)
+            {
+                _ = EngineHost.TypeIntoGui(target, text) ? 0 : throw new ArgumentException(target.name + " is no input field");
+                return;
+            }
             Dispatch(() =>
             {
                 field.OnSelect(null);
@@ -200,6 +253,10 @@ namespace Example
             {
                 _output.WriteLine(path + ": " + (field != null ? "[" + text + "]" : text) + hidden);
             }
+            foreach (var drawn in EngineHost.GuiTexts(root))
+            {
+                _output.WriteLine(path + ": " + drawn + " (GUI)");
+            }
             var toggle = Own<Toggle>(root);
             var state = toggle != null ? (toggle.isOn ? "on" : "off") : Own<Slider>(root)?.value.ToString(CultureInfo.InvariantCulture);
             if (state != null)
@@ -218,17 +275,17 @@ namespace Example
         /// </summary>
         private void Inspect(GameObject target, string path)
         {
-            foreach (var component in target.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.gameObject == target))
+            foreach (var component in target.GetComponentsInChildren<Behaviour>(true).Where(c => c.gameObject == target && (c is MonoBehaviour || c is AudioSource)))
             {
                 var type = component.GetType();
                 var members = type.GetFields(BindingFlags.Public | BindingFlags.Instance)
                     .Select(f => new KeyValuePair<string, Func<object>>(f.Name, () => f.GetValue(component)))
                     .Concat(type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                        .Where(p => p.GetIndexParameters().Length == 0 && p.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly)
+                        .Where(p => p.GetIndexParameters().Length == 0 && (p.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly || p.DeclaringType == typeof(AudioSource)))
                         .Select(p => new KeyValuePair<string, Func<object>>(p.Name, () => p.GetValue(component))));
                 foreach (var member in members)
                 {
-                    var value = member.Value();
+                    var value = member.Value() is AudioClip clip ? clip.name : member.Value();
                     if (value is string || value is Enum || value is Vector2 || value is Vector3 || value != null && value.GetType().IsPrimitive)
                     {
                         _output.WriteLine($"{path} {type.Name}.{member.Key}: {value}");

@@ -111,6 +111,7 @@ namespace Example
                 .Set("goToBuilding", Ui.Add<Button>("GoTo", window.transform))
                 .Set("icon", Ui.Add<Image>("Icon", window.transform))
                 .Set("toggleImage", Ui.Add<Button>("Toggle", popout.transform).gameObject.AddComponent<Image>());
+            HudParts.Build(canvas.transform, hud, ui);
         }
     }
 }

@@ -37,7 +37,7 @@ namespace Example
             dayNight.gameObject.AddComponent<MoonModule>();
             dayNight.gameObject.AddComponent<SkyboxModule>();
             var playlist = Ui.Add<LevelPlaylist>("Playlist");
-            playlist.clips = new List<ClipInfo> { new ClipInfo { Audio = Ui.Asset<AudioClip>("Audio/Music/" + level) } };
+            playlist.clips = HudParts.Playlist(level);
             Ui.Object("Sun").AddComponent<Light>().gameObject.AddComponent<LightSourceManager>();
 
             var entities = Ui.Object("Entities");
@@ -52,6 +52,7 @@ namespace Example
             camera.transform.localRotation = Quaternion.Euler(45, 0, 0);
             rig.cam = camera;
             rig.Set("floorLayerMask", (LayerMask)1).Set("targetFollow", null);
+            HudParts.MiniMapCamera(rig);
         }
 
         /// <summary>The level's terrain: its noise and the block layers from the water down, and its flora.</summary>

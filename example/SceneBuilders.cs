@@ -134,6 +134,7 @@ namespace Example
             menu.loadPanel.AddComponent<SaveLoad>();
             menu.addonsPanel = AddonsPanel.Build(menu, toasts, dialogs);
             MenuParts.Build(menu);
+            HudParts.Services();
         }
 
         /// <summary>Scene 2: the loading screen, kept across scene loads by its manager.</summary>

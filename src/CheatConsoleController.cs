@@ -233,9 +233,26 @@ public class CheatConsoleController : MonoBehaviour
 
     void OnGUI()
     {
+        if (!showConsole) return;
+        float y = 0f;
+        if (showHelp)
+        {
+            Rect viewport = new Rect(0, 0, Screen.width - 30, 20 * commandList.Count);
+            scroll = GUI.BeginScrollView(new Rect(0, y + 5f, Screen.width, 90), scroll, viewport);
+            for (int i = 0; i < commandList.Count; i++)
+            {
+                var command = commandList[i] as DebugCommandBase;
+                GUI.Label(new Rect(5, 20 * i, viewport.width - 100, 20), $"{command.commandFormat} - {command.commandDescription}");
+            }
+            GUI.EndScrollView();
+            y += 100;
+        }
+        input = GUI.TextField(new Rect(10f, y + 5f, Screen.width - 20f, 20f), input);
     }
     void HandleConsoleToggle()
     {
+        showConsole = !showConsole;
+        StateManager.Instance().ChangeGameState(showConsole ? GameState.CHEAT_CONSOLE : GameState.OVERWORLD);
     }
 
     void HandleConsoleEnter()

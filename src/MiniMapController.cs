@@ -85,10 +85,8 @@ public class MiniMapController : MonoBehaviour, IPointerDownHandler
             var texture = rawImage.texture;
             var rect = rawImage.rectTransform.rect;
 
-            // Note the argument order: Clamp(value, min, max) is given 0 as the value. It returns
-            // the texture size when the press is past it, and 0 otherwise.
-            var clampX = Mathf.Clamp(0, (localPoint.x - rect.x) * texture.width / rect.width, texture.width);
-            var clampY = Mathf.Clamp(0, (localPoint.y - rect.y) * texture.height / rect.height, texture.height);
+            var clampX = Mathf.Clamp((localPoint.x - rect.x) * texture.width / rect.width, 0, texture.width);
+            var clampY = Mathf.Clamp((localPoint.y - rect.y) * texture.height / rect.height, 0, texture.height);
             // Normalised to 0..1 so it maps onto the camera's pixel size whatever the texture
             // resolution.
             var x = clampX / texture.width;

@@ -132,7 +132,7 @@ public class WikiBuildingContentManager : MonoBehaviour
         placeableOnRoad.SetActive(buildingDefinition.PlaceableOnRoad);
         // The price is shown only for buildings on the building bar. Its text is set either way.
         price.SetActive(buildingDefinition.ShowInBuildingBar);
-        price.GetComponentInChildren<TMP_Text>().SetText(buildingDefinition.GoldCost.ToString());
+        price.GetComponentInChildren<TMP_Text>(true).SetText(buildingDefinition.GoldCost.ToString());
         
         workersRequired.GetComponentInChildren<TMP_Text>().SetText(buildingDefinition.WorkersRequired.ToString());
         connectableDecor.SetActive(buildingDefinition.IsConnectableDecor);

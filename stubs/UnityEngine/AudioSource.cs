@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AudioSource: holds its clip and settings; plays nothing.
+// Stand-in for UnityEngine.AudioSource: holds its clip, settings and whether it plays (from when, on the audio clock); sounds nothing.
 namespace UnityEngine
 {
     public class AudioSource : AudioBehaviour
@@ -9,12 +9,20 @@ namespace UnityEngine
 
         public float volume { get; set; } = 1f;
 
+        public bool isPlaying { get; private set; }
+
+        /// <summary>The audio clock's time (AudioSettings.dspTime) the clip started or is scheduled to start at.</summary>
+        public double startTime { get; private set; }
+
         public void Play()
         {
+            PlayScheduled(AudioSettings.dspTime);
         }
 
         public void PlayScheduled(double time)
         {
+            isPlaying = true;
+            startTime = time;
         }
     }
 }

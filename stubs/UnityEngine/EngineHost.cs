@@ -31,6 +31,8 @@ namespace UnityEngine
             SceneManager.ResetAll();
             Time.Reset();
             QuitRequested = false;
+            PointerOver = null;
+            Cursor._texture = null;
             Application.ResetLogListeners();
             Application.persistentDataPath = Directory.CreateDirectory(dataFolder).FullName;
             Application.dataPath = Path.Combine(Application.persistentDataPath, "Game_Data");
@@ -58,7 +60,7 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: the destroys the host's input asked for (as the end of the frame it came in would have run them),
-        /// due scene loads, pending Starts, Update, coroutines, LateUpdate, end-of-frame coroutines, due destroys,
+        /// due scene loads, pending Starts, Update, coroutines, LateUpdate, OnGUI, end-of-frame coroutines, due destroys,
         /// then the clock moves on by 1/60 s (scaled by Time.timeScale).
         /// </summary>
         public static void RunFrame()
@@ -70,6 +72,7 @@ namespace UnityEngine
             MonoBehaviour.RunUpdates();
             Coroutine.RunPhase(false);
             MonoBehaviour.RunLateUpdates();
+            MonoBehaviour.RunGuis();
             Coroutine.RunPhase(true);
             Object.ProcessDestroys();
             GameObject.All.RemoveAll(go => go._destroyed);
@@ -82,6 +85,27 @@ namespace UnityEngine
             for (int i = 0; i < n; i++)
                 RunFrame();
         }
+
+        /// <summary>
+        /// Types text into the immediate-mode text field that the object's scripts drew in the last frame: their next
+        /// GUI.TextField returns it after its text. False when they drew none.
+        /// </summary>
+        public static bool TypeIntoGui(GameObject target, string text) => GUI.Type(target, text);
+
+        /// <summary>The texts the object's scripts drew with the immediate-mode GUI in the last frame (a text field's in [ ]).</summary>
+        public static IEnumerable<string> GuiTexts(GameObject target) => GUI.Drawn(target);
+
+        /// <summary>
+        /// The UI object the pointer is over (null: the world), as the event system's raycast would find it; the cursor image
+        /// set last.
+        /// </summary>
+        public static GameObject PointerOver
+        {
+            get => EventSystems.EventSystem._pointerOver;
+            set => EventSystems.EventSystem._pointerOver = value;
+        }
+
+        public static Texture2D CursorTexture => Cursor._texture;
 
         /// <summary>The top-level objects of the loaded scenes and of DontDestroyOnLoad, in creation order.</summary>
         public static IEnumerable<GameObject> RootObjects() =>

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.MonoBehaviour (script base): Awake/OnEnable/Start/Update/LateUpdate/OnDisable/OnDestroy and coroutines.
+// Stand-in for UnityEngine.MonoBehaviour (script base): Awake/OnEnable/Start/Update/LateUpdate/OnGUI/OnDisable/OnDestroy and coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,10 +12,10 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> All = new List<MonoBehaviour>();
 
         private const int AwakeMessage = 0, OnEnableMessage = 1, StartMessage = 2, UpdateMessage = 3,
-            LateUpdateMessage = 4, OnDisableMessage = 5, OnDestroyMessage = 6;
+            LateUpdateMessage = 4, OnDisableMessage = 5, OnDestroyMessage = 6, OnGuiMessage = 7;
 
         private static readonly string[] MessageNames =
-            { "Awake", "OnEnable", "Start", "Update", "LateUpdate", "OnDisable", "OnDestroy" };
+            { "Awake", "OnEnable", "Start", "Update", "LateUpdate", "OnDisable", "OnDestroy", "OnGUI" };
         private static readonly Dictionary<Type, MethodInfo[]> _messages = new Dictionary<Type, MethodInfo[]>();
         private static readonly List<MonoBehaviour> _pendingStarts = new List<MonoBehaviour>();
 
@@ -115,6 +115,14 @@ namespace UnityEngine
 
         internal static void RunLateUpdates() => RunFrameMessage(LateUpdateMessage);
 
+        /// <summary>Once a frame, after LateUpdate: each script's OnGUI draws its immediate-mode GUI (see GUI).</summary>
+        internal static void RunGuis()
+        {
+            GUI.BeginFrame();
+            RunFrameMessage(OnGuiMessage);
+            GUI.EndFrame();
+        }
+
         internal static void ResetAll()
         {
             All.Clear();
@@ -127,7 +135,10 @@ namespace UnityEngine
             foreach (var behaviour in All.ToArray())
                 if (behaviour._started && behaviour._enabledState && !behaviour._destroyed &&
                     Messages(behaviour.GetType())[message] != null && behaviour.gameObject.Live)
+                {
+                    GUI._drawing = behaviour.gameObject;
                     behaviour.Call(message);
+                }
         }
 
         private void Call(int message)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems.EventSystem: the first enabled one is current; no pointer is over UI.
+// Stand-in for UnityEngine.EventSystems.EventSystem: the first enabled one is current; the pointer is over the UI object the host put it on.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -19,10 +19,12 @@ namespace UnityEngine.EventSystems
             _systems.Remove(this);
         }
 
-        // The stand-in's pointer raycasts against no UI, so it is never over an object.
+        /// <summary>Set by the host (EngineHost.PointerOver).</summary>
+        internal static GameObject _pointerOver;
+
         public bool IsPointerOverGameObject()
         {
-            return false;
+            return _pointerOver != null && _pointerOver.activeInHierarchy;
         }
     }
 }
