@@ -128,6 +128,7 @@ namespace Example
             var ground = new Vector3(x + 0.5f, Boot.Ground(x, z) ?? 0f, z + 0.5f);
             var screen = camera.WorldToScreenPoint(ground);
             Mouse.current.SetPosition(new Vector2(screen.x, screen.y));
+            PointerOnto(null);
         }
 
         /// <summary>The object at a path of names, inactive ones included; the first segment is a root object.</summary>
@@ -159,10 +160,7 @@ namespace Example
             });
         }
 
-        /// <summary>
-        /// Moves the pointer onto a UI object, at the fraction (u, v) of its rectangle from the bottom left (the middle by
-        /// default): the object it leaves gets a pointer exit, this one a pointer enter.
-        /// </summary>
+        /// <summary>Moves the pointer onto a UI object, at the fraction (u, v) of its rectangle from the bottom left (the middle by default).</summary>
         private static void Hover(GameObject target, string at)
         {
             var uv = at.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).DefaultIfEmpty(0.5f).ToArray();
@@ -171,6 +169,12 @@ namespace Example
             var local = new Vector3((rect.rect.x + uv[0] * rect.rect.width) * scale.x, (rect.rect.y + uv[uv.Length - 1] * rect.rect.height) * scale.y, 0);
             var screen = rect.position + rect.rotation * local;
             Mouse.current.SetPosition(new Vector2(screen.x, screen.y));
+            PointerOnto(target);
+        }
+
+        /// <summary>The pointer goes onto a UI object (null: the world): the one it leaves gets a pointer exit, this one a pointer enter.</summary>
+        private static void PointerOnto(GameObject target)
+        {
             var left = EngineHost.PointerOver;
             EngineHost.PointerOver = target;
             var pointer = new PointerEventData(EventSystem.current);
@@ -178,7 +182,10 @@ namespace Example
             {
                 Dispatch(() => left.GetComponent<IPointerExitHandler>()?.OnPointerExit(pointer));
             }
-            Dispatch(() => target.GetComponent<IPointerEnterHandler>()?.OnPointerEnter(pointer));
+            if (target != null && target != left)
+            {
+                Dispatch(() => target.GetComponent<IPointerEnterHandler>()?.OnPointerEnter(pointer));
+            }
         }
 
         /// <summary>Drags the object by (dx, dy) screen pixels.</summary>
@@ -275,13 +282,13 @@ namespace Example
         /// </summary>
         private void Inspect(GameObject target, string path)
         {
-            foreach (var component in target.GetComponentsInChildren<Behaviour>(true).Where(c => c.gameObject == target && (c is MonoBehaviour || c is AudioSource)))
+            foreach (var component in target.GetComponentsInChildren<Behaviour>(true).Where(c => c.gameObject == target && (c is MonoBehaviour || c is AudioSource || c is Camera)))
             {
                 var type = component.GetType();
                 var members = type.GetFields(BindingFlags.Public | BindingFlags.Instance)
                     .Select(f => new KeyValuePair<string, Func<object>>(f.Name, () => f.GetValue(component)))
                     .Concat(type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                        .Where(p => p.GetIndexParameters().Length == 0 && (p.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly || p.DeclaringType == typeof(AudioSource)))
+                        .Where(p => p.GetIndexParameters().Length == 0 && (p.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly || p.DeclaringType == typeof(AudioSource) || p.DeclaringType == typeof(Camera)))
                         .Select(p => new KeyValuePair<string, Func<object>>(p.Name, () => p.GetValue(component))));
                 foreach (var member in members)
                 {

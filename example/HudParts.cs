@@ -17,6 +17,10 @@ namespace Example
         /// <summary>UIScene: the minimap, the cheat console, the debug overlay and the HUD buttons' click sound.</summary>
         public static void Build(Transform canvas, GlobalResourcesUIController hud, UIManager ui)
         {
+            canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
+            // The worker panel (built out by the building issue) that WindowManager asks about when a window closes.
+            var workerPanel = Ui.Add<WorkerAttributeUI>("WorkerAttributes", canvas);
+            workerPanel.content = Ui.Object("Content", workerPanel.transform, false);
             MiniMap(ui.minimap);
             Ui.Add<CheatConsoleController>("CheatConsole").Set("worker", null);
             DebugOverlay(canvas);

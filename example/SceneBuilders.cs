@@ -147,6 +147,7 @@ namespace Example
             manager.camera.AddComponent<Camera>();
             manager.backgrounds = new[] { Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) };
             manager.tipKeys = new[] { "loading_tip_1", "loading_tip_2" };
+            manager.tipDuration = 0.25f; // a load takes well under a second here
             manager.loadingScreenClips = new[] { new ClipInfo { Audio = Ui.Asset<AudioClip>("Audio/Music/Loading") } };
             manager.backgroundImage = Ui.Add<Image>("Background", screen.transform);
             manager.progressText = Ui.Text("Progress", screen.transform, "");

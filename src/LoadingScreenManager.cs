@@ -171,7 +171,7 @@ public class LoadingScreenManager : MonoSingleton<LoadingScreenManager>
 
         while (loadingScreen.activeInHierarchy)
         {
-            yield return new WaitForSeconds(tipDuration);
+            yield return new WaitForSecondsRealtime(tipDuration);
 
             // The fade-out is not awaited, so the text changes at once and the fade-in begins on
             // the same frame; both tweens ignore time scale so they run while the game is paused.
