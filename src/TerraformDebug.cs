@@ -64,6 +64,7 @@ public class TerraformDebug : MonoBehaviour
         // completed, so errors do not stop the wait.
         yield return new WaitUntil(() => dataTask.IsCompleted);
         Debug.Log("Finished initial world data generation!");
+        Pathfinding.CooperativePathfinding.ValidWorldPathFinder.InitializeConnectedPositions();
 
         Debug.Log("Starting building placement calculation...");
         BaseBuildingPositionHelper buildingStartingPositionHelper =
