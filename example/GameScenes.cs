@@ -113,6 +113,7 @@ namespace Example
                 .Set("icon", Ui.Add<Image>("Icon", window.transform))
                 .Set("toggleImage", Ui.Add<Button>("Toggle", popout.transform).gameObject.AddComponent<Image>());
             PauseMenuParts.Build(canvas.transform);
+            HudParts.Build(canvas.transform, hud, ui);
         }
     }
 }
