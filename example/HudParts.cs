@@ -38,6 +38,7 @@ namespace Example
             tooltip.contentField = Ui.Text("Content", tooltip.transform, "");
             tooltip.layoutElement = tooltip.gameObject.AddComponent<LayoutElement>();
             tooltips.textTooltip = tooltip;
+            ProgressParts.Tooltips(tooltips);
         }
 
         /// <summary>A level's camera rig: the minimap's camera, looking straight down on the rig's centre.</summary>

@@ -44,6 +44,7 @@ namespace Example
                 .Set("parent", scroll.content)
                 .Set("scroll", scroll)
                 .Set("currentCategory", Ui.Text("Category", menu.milestonesPanel.transform, ""));
+            ProgressParts.Milestones(menu.milestonesPanel.GetComponent<MilestoneUIManager>());
         }
     }
 }
