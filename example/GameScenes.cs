@@ -99,6 +99,7 @@ namespace Example
             ui.gameOverPanel = Ui.Object("GameOver", canvas.transform, false);
             ui.mainMenuButton = Ui.Button("MainMenu", ui.gameOverPanel.transform, "btn_main_menu");
             ui.lastSaveButton = Ui.Button("LastSave", ui.gameOverPanel.transform, "btn_load_last_save");
+            ProductionParts.Build(ui);
 
             var tutorial = Ui.Add<TutorialManager>("Tutorial", canvas.transform);
             ui.tutorial = tutorial.gameObject;

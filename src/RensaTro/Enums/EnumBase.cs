@@ -6,8 +6,8 @@ namespace RensaTro.Enums
 {
     /// <summary>
     /// A named content id. Definitions and save data hold the long; each subclass lists the ids
-    /// the code names as static fields. Ids are unique across all subclasses, because IdTranslator
-    /// keeps every kind in one dictionary.
+    /// the code and the game's data name as static fields. Ids are unique across all subclasses,
+    /// because IdTranslator keeps every kind in one dictionary.
     /// </summary>
     public abstract class EnumBase
     {

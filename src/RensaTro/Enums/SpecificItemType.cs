@@ -23,6 +23,9 @@ namespace RensaTro.Enums
         public static readonly SpecificItemType Diamond = new SpecificItemType(4012);
         public static readonly SpecificItemType Ruby = new SpecificItemType(4013);
         public static readonly SpecificItemType Broadsword = new SpecificItemType(4014);
+        public static readonly SpecificItemType FailedAlloy = new SpecificItemType(4015);
+        public static readonly SpecificItemType Arrow = new SpecificItemType(4016);
+        public static readonly SpecificItemType Sword = new SpecificItemType(4017);
 
         private SpecificItemType(long id) : base(id)
         {

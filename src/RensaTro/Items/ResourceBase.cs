@@ -430,12 +430,12 @@ namespace RensaTro.Items
       /// <summary>
       /// Equality ignores Components, DifficultyToCreate, rarity and heat values, and treats
       /// materials as a set of matching size: [1,2] equals [2,1], but [1,1] also equals [1,2].
-      /// Either operand being null yields false, including null == null.
+      /// A null operand equals only null.
       /// </summary>
       public static bool operator ==(ResourceBase resourceBaseA, ResourceBase resourceBaseB)
       {
          if (resourceBaseA is null || resourceBaseB is null)
-            return false;
+            return resourceBaseA is null && resourceBaseB is null;
 
          return resourceBaseA.Combined == resourceBaseB.Combined
                 && resourceBaseA.ItemTypeId == resourceBaseB.ItemTypeId
@@ -444,10 +444,6 @@ namespace RensaTro.Items
                 && resourceBaseB.MaterialItemTypeIds.All(m => resourceBaseA.MaterialItemTypeIds.Contains(m));
       }
 
-      /// <summary>
-      /// Negates == rather than restating it, so two null operands also compare as not unequal only
-      /// by that rule: null != null is true because == returns false whenever either side is null.
-      /// </summary>
       public static bool operator !=(ResourceBase resourceBaseA, ResourceBase resourceBaseB) => !(resourceBaseA! == resourceBaseB);
 
       public bool Equals(ResourceBase other) => this == other!;
