@@ -116,9 +116,10 @@ namespace Tests
             Assert.Contains("Coal", Texts(Wiki + "/Items/List"));
 
             Engine.Run("click " + Wiki + "/Tabs/Buildings");
+            var linked = Engine.Find<TMP_Text>(Wiki + "/Buildings/Accepted/Recipe(Clone)/Name").text;
             Engine.Run("click " + Wiki + "/Buildings/Accepted/Recipe(Clone)/Open");
             Assert.True(Commands.Find(Wiki + "/Items").activeSelf);
-            Assert.Equal("Ruby", Engine.Find<TMP_Text>(Wiki + "/Items/Name").text);
+            Assert.Equal(linked, Engine.Find<TMP_Text>(Wiki + "/Items/Name").text);
 
             Engine.Run("click " + Wiki + "/Handle/Close");
             Engine.Run("frames 40");
