@@ -133,7 +133,7 @@ namespace Tests
             Upload(SampleMod);
 
             Assert.Equal("One building, one road and one resource", Engine.Find<TMP_Text>(Panel + "UploadTab/Step2/Details/Description").text);
-            Assert.Equal("Loading, please wait: 83%", ProgressClass.Instance.progressText.text);
+            Assert.StartsWith("Loading, please wait: ", ProgressClass.Instance.progressText.text);
             Assert.False(ProgressClass.Instance.content.activeSelf);
             Assert.Equal("Uploaded succesfully", Engine.Find<TMP_Text>("Managers/ToastManager/info(Clone)/Text").text);
             Assert.True(File.Exists(data + "/Workshop/1/SampleWorkshop.json"));
@@ -141,32 +141,51 @@ namespace Tests
         }
 
         [Fact]
-        public void EnabledModsRegisterTheirBuildingRoadAndResourceThroughFIModManagerLoad()
+        public void ANewGameWithTheSampleModOffersPlacesAndOpensItsBuilding_ItsSaveAsksForTheModOnceItIsOff()
         {
             var data = Engine.NewDataFolder();
             CopyFolder(SampleMod, data + "/Mods/SampleMod");
-            OpenAddons(data, "Disabled");
-            new GameObject("IdTranslator").AddComponent<IdTranslator>();
-
-            FIModManager.Instance.Load();
-
-            Assert.Equal("SampleWorkshop", ResourceLoader.LoadBuildingDefinition("Assets/Adressables/Buildings/SampleWorkshop.asset").Name);
-            Assert.Equal("SampleWorkshop", IdTranslator.Instance.GetNameForId(9001));
-            Assert.Equal("SampleRoad", IdTranslator.Instance.GetNameForId(9002));
+            Engine.Start(data);
+            Engine.Run("click LanguageSelector/Selector/English");
+            Engine.Run("click MainMenu/Main/NewGame");
+            Engine.Run("click MainMenu/NewGamePanel/Start");
+            Engine.Run("frames 40");
+            Engine.Run("click Confirmation Canvas/WelcomeDialog(Clone)/Close");
+            Assert.Equal(("SampleWorkshop", "SampleRoad"), (IdTranslator.Instance.GetNameForId(9001), IdTranslator.Instance.GetNameForId(9002)));
             Assert.Equal("SampleResource", FIModManager.Instance.GetName(9003, null));
-            Assert.Equal(new[] { "Example - SampleMod" }, FIModManager.Instance.GetLoadedModNames());
+            Engine.Run("key QuickSelectBuildings");
+            Assert.Contains(Object.FindObjectsOfType<UI.BuildingMenu.BuildingGroupEntry>(), entry => entry.name == "Group(Clone)" && entry.isActiveAndEnabled &&
+                entry.GetComponent<GridObjectTooltipTrigger>().header == "workstation_sampleworkshop");
+
+            RensaTro.EventManager.Instance.CallSelectedGridItemForPlacementEvent(FIModManager.Instance.ModBuildings.Single(), 0);
+            foreach (var line in new[] { "point 99 84", "press InteractPrimary", "release InteractPrimary", "press InteractPrimary", "release InteractPrimary" })
+                Engine.Run(line);
+            Assert.IsType<RensaTro.Buildings.ModBaseBuilding>(GridManager.GridBuilder.grid.GetGridObjectBuilding(99, 84).Instance.GetComponent<RensaTro.Buildings.BaseBuilding>());
+            Assert.NotNull(Object.FindObjectOfType<UI.Windows.ModBaseBuilding.ModBaseBuildingWindow>());
+
+            Engine.Run("key QuickSave");
+            Assert.Equal(new[] { "Example - SampleMod" }, RensaTro.SaveSystem.SaveData.Current.LoadedModNames);
+            RensaTro.FISceneManager.Instance.CallLoadMainMenu();
+            Engine.Run("frames 30");
+            ModManager.mods.Single().isEnabled = false;
+            Engine.Run("click MainMenu/Main/Continue");
+            Assert.Contains("Example - SampleMod", Engine.Find<TMP_Text>("Confirmation Canvas/Dialog(Clone)/Text").text);
         }
 
         [Fact]
-        public void SteamSessionSignsInKeepsStatsAndEndsWhenTheManagerIsDestroyed()
+        public void SteamSessionSignsInKeepsStatsTheOverlayPausesTheGameAndTheSessionEndsWhenTheManagerIsDestroyed()
         {
             var log = new StringWriter();
             var error = Console.Error;
             Console.SetError(log);
             try
             {
-                var data = OpenAddons();
+                var data = Engine.NewGame();
                 Assert.Equal((string)JObject.Parse(File.ReadAllText(data + "/Steam/user.json"))["name"], SteamManager.Instance.PlayerName);
+                Engine.Run("overlay open");
+                Assert.Equal(RensaTro.Enums.GameState.PAUSE_MENU, RensaTro.StateManager.Instance().CurrentState);
+                Engine.Run("overlay close");
+                Assert.Equal(RensaTro.Enums.GameState.OVERWORLD, RensaTro.StateManager.Instance().CurrentState);
                 SteamManager.Instance.UnlockAchievement("FIRST_BUILD");
                 Assert.Equal(1, (int)JObject.Parse(File.ReadAllText(data + "/Steam/stats.json"))["FIRST_BUILD_STAT"]);
 

@@ -41,8 +41,7 @@ namespace ModTool
         {
             if (loadState != LoadState.Loaded)
             {
-                foreach (var file in AssetFiles())
-                    _assets.Add(AssetFile.Read(file, out _, out _));
+                _assets.AddRange(AssetFile.Add(AssetFiles()));
                 loadState = LoadState.Loaded;
             }
 

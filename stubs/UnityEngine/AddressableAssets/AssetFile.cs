@@ -33,6 +33,17 @@ namespace UnityEngine.AddressableAssets
             return entry.Load();
         }
 
+        /// <summary>
+        /// Adds asset files from outside the assets folder (a mod's): they and the assets can refer to each other by key.
+        /// Returns what they describe, in the order given.
+        /// </summary>
+        public static List<Object> Add(IEnumerable<string> paths)
+        {
+            var added = paths.Select(path => new Entry(path)).ToList();
+            _entries.AddRange(added);
+            return added.Select(entry => entry.Load()).ToList();
+        }
+
         /// <summary>Lists the asset files under the folder (leaving out its Resources folder); assets load when first asked for.</summary>
         internal static void Index(string assetsFolder)
         {
