@@ -132,11 +132,9 @@ namespace Tests
         }
 
         [Fact]
-        public void VolumeSlidersSetTheSourcesAndPrefs_StationListenersHearTheNewVolume()
+        public void VolumeSlidersSetTheSourcesAndPrefs_TheStationVolumeReachesPlacedBuildingsInAGame()
         {
             OpenOptions();
-            var heard = new List<float>();
-            EventManager.Instance.StationSFXChanged += (sender, args) => heard.Add(SoundManager.Instance.GetStationVolume());
             Engine.Run("click MainMenu/OptionsPanel/AudioTab");
             Engine.Run("set MainMenu/OptionsPanel/Audio/MasterVolume 1");
             Engine.Run("set MainMenu/OptionsPanel/Audio/UIEffectsVolume 0.25");
@@ -145,11 +143,21 @@ namespace Tests
             Engine.Run("set MainMenu/OptionsPanel/Audio/StationEffectsVolume 0.75");
 
             Assert.Equal(0.25f, SoundManager.Instance.EffectsSource.volume);
-            Assert.Equal(new[] { 0.75f }, heard);
             Assert.Equal(new[] { 1f, 0.25f, 1f, 0f, 0.75f },
                 new[] { "MasterVolume", "UIEffectsVolume", "AmbientEffectsVolume", "MusicVolume", "StationEffectsVolume" }.Select(key => PlayerPrefs.GetFloat(key)));
             Engine.Run("set MainMenu/OptionsPanel/Audio/MasterVolume 0.5");
             Assert.Equal(0.125f, SoundManager.Instance.EffectsSource.volume);
+
+            Engine.Run("click MainMenu/OptionsPanel/Back");
+            Engine.Run("click MainMenu/Main/NewGame");
+            Engine.Run("click MainMenu/NewGamePanel/Start");
+            Engine.Run("frames 40");
+            Engine.Run("click Confirmation Canvas/WelcomeDialog(Clone)/Close");
+            EventManager.Instance.CallSelectedGridItemForPlacementEvent(Example.Ui.Asset<ModCore.IGridTypeDefinition>("Assets/Adressables/Buildings/Kiln.asset"), 0);
+            foreach (var line in new[] { "point 99 84", "press InteractPrimary", "release InteractPrimary", "key Menu", "click UI/PauseMenu/Content/Main/Options",
+                         "click UI/PauseMenu/Content/OptionsPanel/AudioTab", "set UI/PauseMenu/Content/OptionsPanel/Audio/StationEffectsVolume 0.2" })
+                Engine.Run(line);
+            Assert.Equal(0.1f, Engine.Find<AudioSource>("Kiln").volume, 3);
         }
 
         [Fact]
