@@ -1,4 +1,5 @@
-// Stand-in for LeanTween's LTDescr: the tween is already finished, so setters return it and an on-complete callback runs at once.
+// Stand-in for LeanTween's LTDescr: the tween is already finished, so setters return it and an on-complete callback runs in
+// the next frame.
 using System;
 
 public class LTDescr
@@ -34,13 +35,13 @@ public class LTDescr
 
     public LTDescr setOnComplete(Action onComplete)
     {
-        onComplete();
+        TweenUpdater.Later(onComplete);
         return this;
     }
 
     public LTDescr setOnComplete(Action<object> onComplete)
     {
-        onComplete(null);
+        TweenUpdater.Later(() => onComplete(null));
         return this;
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for LeanTween (tweening asset): each tween sets its end value at once; nothing is left running to cancel.
+// Stand-in for LeanTween (tweening asset): each tween sets its end value at once, and a delayed call runs in the next frame;
+// nothing is left running to cancel.
 using System;
 using UnityEngine;
 
@@ -54,7 +55,7 @@ public static class LeanTween
 
     public static LTDescr delayedCall(float delayTime, Action callback)
     {
-        callback();
+        TweenUpdater.Later(callback);
         return new LTDescr();
     }
 
