@@ -33,8 +33,7 @@ public class BuyOrderManager : MonoSingleton<BuyOrderManager>, ISaveSystemEntity
         // Orders that are not active neither buy nor count down.
         foreach (var item in BuyOrders.Where(item => item.Active))
         {
-            // When the countdown reaches zero the order buys, and it buys on every tick after
-            // that, since the counter is never reset here.
+            // When the countdown reaches zero the order buys, and the countdown starts again.
             if (item.TicksUntilNextBuy == 0)
             {
                 // An item is bought only if its full count fits under MaxQuantity; with 8 stored,
@@ -49,6 +48,7 @@ public class BuyOrderManager : MonoSingleton<BuyOrderManager>, ISaveSystemEntity
                 item.building.Buy(validOrders);
                 
                 ItemStatsManager.Instance.UpdateCustomStat("items_bought_through_buyorders", validOrders.Sum(x => x.Count));
+                item.TicksUntilNextBuy = item.TicksRequired;
             }
             else
             {

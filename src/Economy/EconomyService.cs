@@ -134,7 +134,7 @@ namespace Economy
                 .CalculateBuyPrice(count, _levelPriceModifer, _buyDifficultyModifer, resource.MaterialItemTypeIds.FirstOrDefault());
         }
 
-        internal int CalculateBuyPriceForItems(List<ResourceRequirement> orders) => orders.Sum(x => CalculateSellPriceForItem(x.InnerResource, x.Count));
+        internal int CalculateBuyPriceForItems(List<ResourceRequirement> orders) => orders.Sum(x => CalculateBuyPriceForItem(x.InnerResource, x.Count));
 
         public int CalculateDynamicPriceForItem(ResourceBase resource, Faction? faction, int count = 1, bool sell = false)
         {

@@ -154,12 +154,11 @@ namespace RensaTro.Items {
                 materialItemTypeId = resource.MaterialItemTypeIds.FirstOrDefault();
             }
 
-            // This difficulty delta is not added into totalCost.
             float priceModFromDifficulty = sellDifficultyModifier * Price - Price;
             float priceModFromWorldEvent = WorldEventManager.Instance.GetPriceModifierFromEvent(resource, BuyHistoryType.Sell) * Price - Price;
             // Rounding happens per unit before multiplying. Example: Price 10 with event modifier
             // 1.05 gives 10.5, which ceils to 11, so count 3 sells for 33.
-            var totalCost = (float)(int)Math.Ceiling(Price + priceModFromWorldEvent) * count;
+            var totalCost = (float)(int)Math.Ceiling(Price + priceModFromDifficulty + priceModFromWorldEvent) * count;
 
             // Components are priced once each at count 1, whatever count is. A duplicated
             // component adds its price once per occurrence.
