@@ -158,7 +158,8 @@ namespace UnityEngine
                     return dictionaryCopy;
             }
             var type = value.GetType();
-            if (type.IsValueType || IsSystem(type) || value is Delegate || depth >= MaxDepth)
+            // A game's own struct is copied field by field, so references inside it point into the clone too.
+            if (type.IsValueType && (type.IsPrimitive || type.IsEnum || type.Assembly == typeof(Object).Assembly) || IsSystem(type) || value is Delegate || depth >= MaxDepth)
                 return value;
             var copy = New(type);
             CopyFields(value, copy, map, depth + 1);
