@@ -68,7 +68,9 @@ public class FactionRequestManager : MonoSingleton<FactionRequestManager>, ISave
 
     public bool IsItemBlueprintUnlocked(long itemType)
     {
-        return MonoSingleton<UnlockablesManager>.Instance.HasUnlockedItemBlueprint(EntityIdTranslator.TranslateGuidToItemType(itemType));
+        // The id is an item type, or the specific item type of an item without one.
+        var itemName = EntityIdTranslator.TranslateGuidToItemType(itemType);
+        return MonoSingleton<UnlockablesManager>.Instance.HasUnlockedItemBlueprint(itemName != "Invalid" ? itemName : EntityIdTranslator.TranslateGuidToSpecificItemType(itemType));
     }
 
     public GameObject GetRequestPrefabForFaction(Faction faction)

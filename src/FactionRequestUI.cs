@@ -94,8 +94,9 @@ public class FactionRequestUI : MonoBehaviour
         // Uses the general item type when set, otherwise the specific one; the chosen value drives
         // both the title and the blueprint icon.
         var requestedItemType = _currentRequest.GetItemType() != (long) RensaTro.Enums.ItemType.None ? _currentRequest.GetItemType() : _currentRequest.GetSpecificItemType();
-        string requestedItemLocalized =
-            EntityIdTranslator.TranslateGuidToItemType(requestedItemType);
+        string requestedItemLocalized = _currentRequest.GetItemType() != (long) RensaTro.Enums.ItemType.None
+            ? EntityIdTranslator.TranslateGuidToItemType(requestedItemType)
+            : EntityIdTranslator.TranslateGuidToSpecificItemType(requestedItemType);
         var title = LocalisationSystem.GetLocalisedValueSubstitute(_currentRequest.title, requestedItemLocalized);
         requestTitle.SetText(title);
         

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.Serialization;
 using RensaTro;
 using RensaTro.Enums;
 using RensaTro.Items;
@@ -105,8 +106,8 @@ public class ReturnManifestItemUI : MonoBehaviour
 /// </summary>
 public class MarketOrder : ResourceRequirement
 {
-    public int OfferedPrice { get; set; }
-    public int DayPrice { get; set; }
+    [DataMember] public int OfferedPrice { get; set; }
+    [DataMember] public int DayPrice { get; set; }
     
     public MarketOrder(ResourceBase resource, int count, int offeredPrice) : base(resource, count)
     {

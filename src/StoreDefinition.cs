@@ -13,9 +13,9 @@ using UnityEngine.Serialization;
 [DataContract]
 public class StoreDefinition
 {
-    [field: SerializeField] [field: DataMember] public ResourceDefinition Resource { get; internal set; }
-    [field: SerializeField] [field: DataMember] public StoreCategory Category { get; internal set; }
-    [field: SerializeField] [field: DataMember] public long MaterialItemTypeId { get; internal set; }
+    [field: SerializeField] [DataMember] public ResourceDefinition Resource { get; internal set; }
+    [field: SerializeField] [DataMember] public StoreCategory Category { get; internal set; }
+    [field: SerializeField] [DataMember] public long MaterialItemTypeId { get; internal set; }
 
     /// <summary>
     /// Don't remove, required for serialization

@@ -57,6 +57,8 @@ namespace Tasks
             // Bought orders are added to the harbour input buffer as resource requirements.
             harbor.GetInputBuffer().AddResources(boughtItems.Cast<ResourceRequirement>().ToList());
             GoldHelper.AddGold(gold);
+            // Kept by the task manager (and saves) for the harbor's summary until Harbor.CleanShipments.
+            UnassignFromEvents();
 
             if (WindowManager.Instance.WindowOpenForBuilding(harbor._id))
             {

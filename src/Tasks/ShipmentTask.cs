@@ -120,6 +120,8 @@ namespace Tasks
             
             // Leftover gold, with sale income included, goes back with the return shipment.
             harbor.StartReturnShipment(overbidItems, gold, faction);
+            // Kept by the task manager (and saves) for the harbor's summary until Harbor.CleanShipments.
+            UnassignFromEvents();
         }
 
         public override object[] OnSave()

@@ -133,6 +133,8 @@ namespace RensaTro.Buildings
 
         public void CleanShipments()
         {
+            if (Shipment != null) TimeBasedTaskManager.Instance.RemoveTask(Shipment.Id);
+            if (ReturnShipment != null) TimeBasedTaskManager.Instance.RemoveTask(ReturnShipment.Id);
             Shipment = null;
             ReturnShipment = null;
         }

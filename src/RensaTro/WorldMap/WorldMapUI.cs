@@ -279,9 +279,9 @@ namespace RensaTro.WorldMap
         private void UpdateDeadlineInformation()
         {
             var timeLeft = MonoSingleton<MarriageManager>.Instance.DurationForResponse();
-            // An untranslated candidate name becomes an empty string so the label still reads
-            // cleanly.
-            var princess = MonoSingleton<MarriageManager>.Instance.currentCandidate.candidateName.Translate() ?? "";
+            // An untranslated candidate name, or none once the answer has come on this day's update,
+            // becomes an empty string so the label still reads cleanly.
+            var princess = MonoSingleton<MarriageManager>.Instance.currentCandidate?.candidateName.Translate() ?? "";
             var days = LocalisationSystem.GetLocalisedValue("lbl_marriage_days_waiting_from");
             proposalDaysWaitingFrom.SetText($"{timeLeft} {days} {princess}");
         }
