@@ -218,7 +218,7 @@ public class FactionRequestDefinition : ScriptableObject
     IEnumerable<ResourceDefinition> GetUnlockableBlueprints(FactionRequestItem item)
     {
         var availableBlueprints = item.overrideBuildingBlueprintReward ? item.possibleBlueprintUnlocks : possibleBlueprintUnlocks;
-        return availableBlueprints.Where(x => !MonoSingleton<UnlockablesManager>.Instance.HasUnlockedItemBlueprint(x.Name));
+        return availableBlueprints.Where(x => !MonoSingleton<UnlockablesManager>.Instance.HasUnlockedItemBlueprint(x.InternalResource.GetResourceKey().Key));
     }
 
     // This combines all the unique items/blueprints into a single list

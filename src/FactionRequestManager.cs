@@ -6,6 +6,7 @@ using RensaTro.Enums;
 using RensaTro.GridMap.Scripts;
 using RensaTro.Items;
 using RensaTro.SaveSystem;
+using RensaTro.Utils;
 using Economy;
 using JetBrains.Annotations;
 using ModCore;
@@ -68,9 +69,8 @@ public class FactionRequestManager : MonoSingleton<FactionRequestManager>, ISave
 
     public bool IsItemBlueprintUnlocked(long itemType)
     {
-        // The id is an item type, or the specific item type of an item without one.
-        var itemName = EntityIdTranslator.TranslateGuidToItemType(itemType);
-        return MonoSingleton<UnlockablesManager>.Instance.HasUnlockedItemBlueprint(itemName != "Invalid" ? itemName : EntityIdTranslator.TranslateGuidToSpecificItemType(itemType));
+        // Blueprints are unlocked under their item key (ResourceBase.GetKeyForMaterial), for an item or a specific item type alike.
+        return MonoSingleton<UnlockablesManager>.Instance.HasUnlockedItemBlueprint("item_" + MonoSingleton<IdTranslator>.Instance.GetNameForId(itemType).ToLower());
     }
 
     public GameObject GetRequestPrefabForFaction(Faction faction)
@@ -463,7 +463,9 @@ public class FactionRequestResult
         request = (FactionRequestTask)MonoSingleton<TimeBasedTaskManager>.Instance.GetTask(saveData.requestId);
         resultMessage = saveData.resultMessage;
         factionScoreChange = saveData.factionScoreChange;
-        unlockedBuilding = saveData.unlockedBuilding;
+        // The saved building comes back without its models and icon; its asset has them.
+        unlockedBuilding = saveData.unlockedBuilding == null ? null
+            : Addressables.LoadAssetAsync<IBuildingDefinition>($"Assets/Adressables/Buildings/{saveData.unlockedBuilding.Name}.asset").WaitForCompletion();
         unlockedBlueprint = saveData.unlockedBlueprint;
         reward = saveData.reward;
     }
