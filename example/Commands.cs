@@ -262,7 +262,7 @@ namespace Example
         private void Print(GameObject root, string path = null)
         {
             path = path == null ? root.name : path + "/" + root.name;
-            var hidden = root.activeInHierarchy ? "" : " (hidden)";
+            var hidden = root.activeInHierarchy && Own<TMP_Text>(root)?.enabled != false ? "" : " (hidden)";
             var field = Own<TMP_InputField>(root);
             var text = field != null ? field.text : Own<TMP_Text>(root)?.text ?? Own<Text>(root)?.text;
             if (!string.IsNullOrEmpty(text))
@@ -297,11 +297,11 @@ namespace Example
                 var members = type.GetFields(BindingFlags.Public | BindingFlags.Instance)
                     .Select(f => new KeyValuePair<string, Func<object>>(f.Name, () => f.GetValue(component)))
                     .Concat(type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                        .Where(p => p.GetIndexParameters().Length == 0 && (p.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly || p.DeclaringType == typeof(AudioSource) || p.DeclaringType == typeof(Camera)))
+                        .Where(p => p.GetIndexParameters().Length == 0 && (p.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly || p.DeclaringType == typeof(AudioSource) || p.DeclaringType == typeof(Camera) || p.DeclaringType == typeof(Graphic) && p.Name == "color"))
                         .Select(p => new KeyValuePair<string, Func<object>>(p.Name, () => p.GetValue(component))));
                 foreach (var member in members)
                 {
-                    var value = member.Value() is AudioClip clip ? clip.name : member.Value();
+                    var value = member.Value() is AudioClip clip ? clip.name : member.Value() is Color c ? FormattableString.Invariant($"RGBA({c.r:0.##}, {c.g:0.##}, {c.b:0.##}, {c.a:0.##})") : member.Value();
                     if (value is string || value is Enum || value is Vector2 || value is Vector3 || value != null && value.GetType().IsPrimitive)
                     {
                         _output.WriteLine($"{path} {type.Name}.{member.Key}: {value}");
