@@ -6,7 +6,6 @@ using Marriage;
 using RensaTro;
 using RensaTro.Buildings;
 using RensaTro.Enums;
-using RensaTro.GridMap.Scripts;
 using RensaTro.Items;
 using Tasks;
 using TMPro;
@@ -29,15 +28,13 @@ namespace Tests
             Engine.NewGame("Bob", "click MainMenu/NewGamePanel/Events");
             Engine.Run("click Confirmation Canvas/WelcomeDialog(Clone)/Close");
             var ruin = UnityEngine.Object.FindObjectOfType<HarborAbandoned>();
-            var ruinObject = GridManager.GridBuilder.grid.GetGridObjectBuilding(ruin.GridX, ruin.GridZ);
-            GridManager.GridBuilder.DeleteGridObject(ruinObject);
-            GridManager.GridBuilder.Load(new List<GridBuilder.GridObjectPreset>
-            {
-                new GridBuilder.GridObjectPreset(ruin._id, ruin.GridX, ruin.GridZ, SelectionType.Building, (long)BuildingType.Harbor, 0, false, false, null, ruinObject.Facing)
-            }, _ => { });
-            var harbor = GridManager.GridBuilder.grid.GetGridObjectBuilding(ruin.GridX, ruin.GridZ).Instance.GetComponent<Harbor>();
-            harbor.HarborRestored(ruin.GetOutputBuffer());
-            return harbor;
+            ruin.GetInputBuffer().AddResources(new List<ResourceRequirement>
+                { new ResourceRequirement(Item("Combined/Log", MaterialItemType.Oak), 30), new ResourceRequirement(Item("Coal"), 10) });
+            Engine.Run($"point {ruin.GridX} {ruin.GridZ}");
+            Engine.Run("press InteractPrimary");
+            Engine.Run("release InteractPrimary");
+            Engine.Run("click UI/Windows/HarborAbandonedWindow(Clone)/Restore");
+            return GridManager.Instance.Harbor;
         }
 
         /// <summary>A click on the harbor's cell opens its window.</summary>

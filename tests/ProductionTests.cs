@@ -330,6 +330,8 @@ namespace Tests
             NewGame();
             var quarry = Place<Quarry>("Quarry", 99, 84);
             var kiln = Place<Kiln>("Kiln", 99, 78);
+            // Coal in stock, whatever the quarry's weighted draws bring.
+            quarry.GetOutputBuffer().AddResource(Item("Coal", 4));
             Fast();
             NewRoute(99, 84, "QuarryWindow(Clone)", "Kiln");
             Engine.Run($"set {Windows}NewRouteWindow(Clone)/Steps/RouteStep[1]/Item/Dropdown Coal");

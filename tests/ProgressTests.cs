@@ -336,11 +336,11 @@ namespace Tests
         }
 
         /// <summary>
-        /// A step that already holds is passed at once, so one check may pass several; a saved step that no longer exists
-        /// hides the panel.
+        /// A step that already holds is passed at once, so one check may pass several; a step's go-to button moves the
+        /// camera to its building; a saved step that no longer exists hides the panel.
         /// </summary>
         [Fact]
-        public void StepsAlreadyDoneArePassedInOneCheck_AnUnknownSavedStepHidesThePanel()
+        public void StepsAlreadyDoneArePassedInOneCheck_GoToMovesTheCameraToTheStepsBuilding_AnUnknownSavedStepHidesThePanel()
         {
             NewGame();
             Place("Buildings/Quarry", 104, 76);
@@ -348,6 +348,11 @@ namespace Tests
             MoveAndRotateTheCamera();
             Assert.Equal("Open for Trade 0/1", Text("UI/Tutorial/Window/Title"));
             Assert.Equal("Tutorial05", TutorialManager.Instance.OnSave());
+            Engine.Run("click UI/Tutorial/Window/GoTo");
+            Engine.Run("frames 90");
+            var ruin = Object.FindObjectOfType<RensaTro.Buildings.HarborAbandoned>().transform.position;
+            var centre = Commands.Find("CameraRig").GetComponent<CameraController>().centerVector;
+            Assert.InRange(Mathf.Abs(centre.x - ruin.x) + Mathf.Abs(centre.z - ruin.z), 0f, 3f);
 
             TutorialManager.Instance.OnLoad(new SaveData { currentTutorialName = "Tutorial99" });
             Assert.Equal((false, false), (Commands.Find("UI/Tutorial/Window").activeSelf, Commands.Find("UI/Tutorial/Popout").activeSelf));

@@ -77,7 +77,7 @@ namespace WorldGeneration.PostProcessing
             
             // A fallback spot skipped the connectivity test, so a path at sea height is carved to
             // it from the recreation area.
-            if (failedToFind && building.BuildingTypeId != (int)BuildingType.RecreationArea)
+            if (failedToFind && building.BuildingTypeId != (long)BuildingType.RecreationArea)
             {
                 TerraformPathFromRecreationArea(positionBuilding.Value);
             }
@@ -85,7 +85,7 @@ namespace WorldGeneration.PostProcessing
             TerraformForBuilding(positionBuilding.Value, facing);
 
             // Reserved after terraforming so later placements keep clear of it.
-            ReservedBuildings.Add(new ReservedBuildingData(positionBuilding.Value, building.Width, building.Height, facing, building.BuildingTypeId == (int)BuildingType.RecreationArea));
+            ReservedBuildings.Add(new ReservedBuildingData(positionBuilding.Value, building.Width, building.Height, facing, building.BuildingTypeId == (long)BuildingType.RecreationArea));
             return new GridObjectPreset(Guid.NewGuid(), positionBuilding.Value.x, positionBuilding.Value.z,
                 SelectionType.Building, building.BuildingTypeId, 0, false, false, null,
                 facing);
