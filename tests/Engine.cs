@@ -30,6 +30,20 @@ namespace Tests
 
         public static T Find<T>(string path) where T : Component => Commands.Find(path).GetComponent<T>();
 
+        /// <summary>A quick save, the pause menu's way back to the main menu, and Continue until the save has loaded.</summary>
+        public static void QuickSaveAndContinue()
+        {
+            Run("key QuickSave");
+            Run("key Menu");
+            Run("click UI/PauseMenu/Content/Main/MainMenu");
+            Run("click MainMenu/Main/Continue");
+            do
+            {
+                Run("frames 1");
+            }
+            while (LoadingScreenManager.Instance.loadingScreen.activeSelf);
+        }
+
         /// <summary>From the first start to a running new game, as a player starts it; the lines run before Start.</summary>
         public static string NewGame(string player = "Bob", params string[] options)
         {

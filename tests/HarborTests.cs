@@ -397,13 +397,7 @@ namespace Tests
 
             void SaveAndLoad()
             {
-                Engine.Run("key QuickSave");
-                Engine.Run("key Menu");
-                Engine.Run("click UI/PauseMenu/Content/Main/MainMenu");
-                Engine.Run("click MainMenu/Main/Continue");
-                do
-                    Engine.Run("frames 1");
-                while (LoadingScreenManager.Instance.loadingScreen.activeSelf);
+                Engine.QuickSaveAndContinue();
                 harbor = GridManager.Instance.Harbor;
                 request = (FactionRequestTask)TimeBasedTaskManager.Instance.GetTask(request.Id);
             }

@@ -71,17 +71,6 @@ namespace Tests
             Engine.Run("release Alternative");
         }
 
-        private static void QuickSaveAndContinue()
-        {
-            Engine.Run("key QuickSave");
-            Engine.Run("key Menu");
-            Engine.Run("click " + Pause + "Main/MainMenu");
-            Engine.Run("click MainMenu/Main/Continue");
-            do
-                Engine.Run("frames 1");
-            while (LoadingScreenManager.Instance.loadingScreen.activeSelf);
-        }
-
         private static JObject LastSave(string data) =>
             JObject.Parse(File.ReadAllText(Directory.GetFiles(data + "/saves/Bob", "*QuickSave.save").Single()));
 
@@ -218,7 +207,7 @@ namespace Tests
             Assert.Equal(4, Slots().Length);
             Engine.Run("click " + Pause + "Main/Continue");
 
-            QuickSaveAndContinue();
+            Engine.QuickSaveAndContinue();
             Assert.Equal(new[] { "milestone_first_roads_title" }, LastSave(data)["milestones"]["completedMilestones"].ToObject<string[]>());
             Assert.True(Milestone("first_roads").Achieved);
             Assert.False(Milestone("hire_workers").Achieved);
@@ -330,7 +319,7 @@ namespace Tests
             Assert.True(Commands.Find("UI/Tutorial/Window").activeSelf);
             Engine.Run("click " + Pause + "Main/Continue");
 
-            QuickSaveAndContinue();
+            Engine.QuickSaveAndContinue();
             Assert.Equal("Tutorial04", (string)LastSave(data)["currentTutorialName"]);
             Assert.Equal("Research 0/1", Text(tutorial + "Title"));
         }

@@ -290,13 +290,7 @@ namespace Tests
             Assert.True(unlocks.GetMaterial("Iron").Achieved);
             Assert.True(unlocks.GetMarriageCandidate("faction_east_princess").Married);
 
-            Engine.Run("key QuickSave");
-            Engine.Run("key Menu");
-            Engine.Run("click UI/PauseMenu/Content/Main/MainMenu");
-            Engine.Run("click MainMenu/Main/Continue");
-            do
-                Engine.Run("frames 1");
-            while (LoadingScreenManager.Instance.loadingScreen.activeSelf);
+            Engine.QuickSaveAndContinue();
             unlocks = UnlockablesManager.Instance;
             Assert.True(unlocks.HasUnlockedBuilding("Woodsaw") && unlocks.HasUnlockedItemBlueprint("item_broadsword") &&
                         unlocks.HasUnlockedMaterial("Iron") && unlocks.HasUnlockedMarriage("faction_east_princess"));
