@@ -232,6 +232,9 @@ namespace Tests
             Assert.Equal(new[] { "Delete", "New route", "Open" }, RadialOptions());
             Engine.Run("click UI/RadialMenu/Option(Clone)[3]");
             Assert.Equal("Quarry", Commands.Find("UI/Windows/QuarryWindow(Clone)/Header/CustomTitle").GetComponent<TMP_InputField>().text);
+            Engine.Run("key Menu");
+            Engine.Run("frames 40");
+            Assert.Equal((0, GameState.OVERWORLD), (Object.FindObjectsOfType<QuarryWindow>().Length, StateManager.Instance().CurrentState));
 
             Place<DecorBuilding>("Decor/Bench", x + 3, z);
             Click(x + 3, z, "InteractSecondary");
