@@ -17,9 +17,9 @@ namespace Example
             var mods = panel.AddComponent<ModUIManager>();
             var prefabs = Ui.Object("AddonsPrefabs", null, false).transform;
             var tabs = Ui.Object("Tabs", panel.transform).transform;
-            mods.installedTabButton = Button("Installed", tabs, "Installed");
-            mods.downloadTabButton = Button("Download", tabs, "Download");
-            mods.uploadTabButton = Button("Upload", tabs, "Upload");
+            mods.installedTabButton = Ui.TextButton("Installed", tabs, "Installed");
+            mods.downloadTabButton = Ui.TextButton("Download", tabs, "Download");
+            mods.uploadTabButton = Ui.TextButton("Upload", tabs, "Upload");
 
             mods.installedTab = Ui.Object("InstalledTab", panel.transform);
             mods.menuContentPanel = Ui.Object("List", mods.installedTab.transform).transform;
@@ -32,7 +32,7 @@ namespace Example
 
             mods.downloadTab = Ui.Object("DownloadTab", panel.transform, false);
             mods.searchField = Ui.Add<TMP_InputField>("Search", mods.downloadTab.transform);
-            mods.SearchButton = Button("SearchButton", mods.downloadTab.transform, "Search");
+            mods.SearchButton = Ui.TextButton("SearchButton", mods.downloadTab.transform, "Search");
             mods.noModsFoundPrefab = Ui.Text("NoMods", mods.downloadTab.transform, "No mods found").gameObject;
             mods.noModsFoundPrefab.SetActive(false);
             mods.downloadableModParent = Ui.Object("List", mods.downloadTab.transform).transform;
@@ -42,25 +42,25 @@ namespace Example
             entry.description = Ui.Text("Description", entry.transform, "");
             entry.upvotes = Ui.Text("Upvotes", entry.transform, "");
             entry.downvotes = Ui.Text("Downvotes", entry.transform, "");
-            entry.download = Button("Download", entry.transform, "Download");
-            entry.edit = Button("Edit", entry.transform, "Edit");
-            entry.remove = Button("Remove", entry.transform, "Remove");
-            entry.uninstall = Button("Uninstall", entry.transform, "Uninstall");
-            entry.upvote = Button("Upvote", entry.transform, "+1");
-            entry.downvote = Button("Downvote", entry.transform, "-1");
+            entry.download = Ui.TextButton("Download", entry.transform, "Download");
+            entry.edit = Ui.TextButton("Edit", entry.transform, "Edit");
+            entry.remove = Ui.TextButton("Remove", entry.transform, "Remove");
+            entry.uninstall = Ui.TextButton("Uninstall", entry.transform, "Uninstall");
+            entry.upvote = Ui.TextButton("Upvote", entry.transform, "+1");
+            entry.downvote = Ui.TextButton("Downvote", entry.transform, "-1");
             entry.preview = Ui.Add<Image>("Preview", entry.transform);
             entry.loadingGameObject = Ui.Text("Loading", entry.transform, "Loading preview").gameObject;
 
             mods.uploadTab = Ui.Object("UploadTab", panel.transform, false);
-            mods.selectModFolderButton = Button("SelectFolder", mods.uploadTab.transform, "Select mod folder");
+            mods.selectModFolderButton = Ui.TextButton("SelectFolder", mods.uploadTab.transform, "Select mod folder");
             mods.step2 = Ui.Object("Step2", mods.uploadTab.transform);
-            mods.selectImageButton = Button("SelectImage", mods.step2.transform, "Select preview image");
+            mods.selectImageButton = Ui.TextButton("SelectImage", mods.step2.transform, "Select preview image");
             mods.modDetails = Ui.Object("Details", mods.step2.transform);
             mods.modNameText = Ui.Text("Name", mods.modDetails.transform, "");
             mods.modAuthorText = Ui.Text("Author", mods.modDetails.transform, "");
             mods.modVersionText = Ui.Text("Version", mods.modDetails.transform, "");
             mods.modDescriptionText = Ui.Text("Description", mods.modDetails.transform, "");
-            mods.SubmitButton = Button("Submit", mods.step2.transform, "Submit");
+            mods.SubmitButton = Ui.TextButton("Submit", mods.step2.transform, "Submit");
 
             var progress = Ui.Add<ProgressClass>("Progress");
             progress.content = Ui.Object("Overlay", progress.transform, false);
@@ -74,20 +74,12 @@ namespace Example
             var dialog = Ui.Add<ConfirmationDialog>("Dialog", Ui.Object("Prefabs", dialogs.transform, false).transform);
             dialog.Set("actionText", Ui.Text("Text", dialog.transform, ""));
             // The confirm button plays the sound a dialog is shown with (ConfirmationDialog.Init sets it).
-            var confirm = Button("Confirm", dialog.transform, "");
+            var confirm = Ui.TextButton("Confirm", dialog.transform, "");
             confirm.gameObject.AddComponent<ButtonSFX>();
             dialog.Set("positiveButton", confirm);
-            dialog.Set("negativeButton", Button("Decline", dialog.transform, ""));
+            dialog.Set("negativeButton", Ui.TextButton("Decline", dialog.transform, ""));
             dialogs.Set("textConfirmationDialog", dialog.gameObject);
             return panel;
-        }
-
-        /// <summary>A button with a plain text label under it.</summary>
-        private static Button Button(string name, Transform parent, string text)
-        {
-            var button = Ui.Add<Button>(name, parent);
-            Ui.Text("Label", button.transform, text);
-            return button;
         }
 
         private static GameObject Toast(string name, Transform parent)

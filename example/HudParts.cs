@@ -73,9 +73,9 @@ namespace Example
             controller.rawImage = Ui.Add<RawImage>("Map", minimap.transform);
             controller.rawImage.rectTransform.sizeDelta = rect.sizeDelta;
             controller.rawImage.texture = new Texture2D(256, 256);
-            controller.zoomInButton = Button("ZoomIn", minimap.transform, "+");
-            controller.zoomOutButton = Button("ZoomOut", minimap.transform, "-");
-            controller.toggleHeatMapButton = Button("HeatMap", minimap.transform, "Heat map");
+            controller.zoomInButton = Ui.TextButton("ZoomIn", minimap.transform, "+");
+            controller.zoomOutButton = Ui.TextButton("ZoomOut", minimap.transform, "-");
+            controller.toggleHeatMapButton = Ui.TextButton("HeatMap", minimap.transform, "Heat map");
             controller.Set("miniMapCamera", null).Set("floorLayerMask", (LayerMask)1).Set("openWikiButton", null);
         }
 
@@ -92,15 +92,7 @@ namespace Example
             debug.workerInformationLabel3 = Ui.Text("Worker3", debug.transform, "");
             debug.workerInformationLabel4 = Ui.Text("Worker4", debug.transform, "");
             debug.workerInformationLabel5 = Ui.Text("Worker5", debug.transform, "");
-            debug.addItemsToHarbor = Button("AddItemsToHarbor", debug.transform, "Add items to harbor");
-        }
-
-        /// <summary>A button with a plain text label under it.</summary>
-        private static Button Button(string name, Transform parent, string text)
-        {
-            var button = Ui.Add<Button>(name, parent);
-            Ui.Text("Label", button.transform, text);
-            return button;
+            debug.addItemsToHarbor = Ui.TextButton("AddItemsToHarbor", debug.transform, "Add items to harbor");
         }
     }
 }

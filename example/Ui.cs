@@ -47,6 +47,14 @@ namespace Example
             return button;
         }
 
+        /// <summary>A button with a plain text label under it.</summary>
+        public static Button TextButton(string name, Transform parent, string text)
+        {
+            var button = Add<Button>(name, parent);
+            Text("Label", button.transform, text);
+            return button;
+        }
+
         /// <summary>Sets a serialized field the way a scene file does, private ones included.</summary>
         public static T Set<T>(this T component, string field, object value) where T : Component
         {

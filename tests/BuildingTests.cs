@@ -30,13 +30,6 @@ namespace Tests
         private static void Select(string key) =>
             EventManager.Instance.CallSelectedGridItemForPlacementEvent(Ui.Asset<IGridTypeDefinition>(key), 0);
 
-        private static void Click(int x, int z, string button = "InteractPrimary")
-        {
-            Engine.Run($"point {x} {z}");
-            Engine.Run("press " + button);
-            Engine.Run("release " + button);
-        }
-
         /// <summary>A drag from one cell to the next ones with the primary button held, and the modifier if any.</summary>
         private static void Drag(string modifier, params (int x, int z)[] cells)
         {
@@ -54,7 +47,7 @@ namespace Tests
         private static T Place<T>(string name, int x, int z) where T : BaseBuilding
         {
             Select($"Assets/Adressables/Buildings/{name}.asset");
-            Click(x, z);
+            Engine.Click(x, z);
             return GridManager.GridBuilder.grid.GetGridObjectBuilding(x, z).Instance?.GetComponent<BaseBuilding>() as T;
         }
 
@@ -219,7 +212,7 @@ namespace Tests
         public void ClickingABuildingOpensItsWindow_RightClickingOpensTheRadialMenuWithItsTypesEntries()
         {
             NewGame();
-            Click(Start.GridX + 1, Start.GridZ + 1);
+            Engine.Click(Start.GridX + 1, Start.GridZ + 1);
             Assert.Equal("Recreation Area", Commands.Find("UI/Windows/RecreationAreaWindow(Clone)/Header/Title").GetComponent<TMP_Text>().text);
             Assert.Equal(GameState.IN_MENU, StateManager.Instance().CurrentState);
             Engine.Run("click UI/Windows/RecreationAreaWindow(Clone)/Header/Close");
@@ -228,7 +221,7 @@ namespace Tests
 
             int x = Start.GridX + 6, z = Start.GridZ - 10;
             Place<Quarry>("Quarry", x, z);
-            Click(x, z, "InteractSecondary");
+            Engine.Click(x, z, "InteractSecondary");
             Assert.Equal(new[] { "Delete", "New route", "Open" }, RadialOptions());
             Engine.Run("click UI/RadialMenu/Option(Clone)[3]");
             Assert.Equal("Quarry", Commands.Find("UI/Windows/QuarryWindow(Clone)/Header/CustomTitle").GetComponent<TMP_InputField>().text);
@@ -237,10 +230,10 @@ namespace Tests
             Assert.Equal((0, GameState.OVERWORLD), (Object.FindObjectsOfType<QuarryWindow>().Length, StateManager.Instance().CurrentState));
 
             Place<DecorBuilding>("Decor/Bench", x + 3, z);
-            Click(x + 3, z, "InteractSecondary");
+            Engine.Click(x + 3, z, "InteractSecondary");
             Assert.Equal(new[] { "Delete" }, RadialOptions());
             var atelier = Object.FindObjectOfType<ArchitectAtelierAbandoned>();
-            Click(atelier.GridX, atelier.GridZ, "InteractSecondary");
+            Engine.Click(atelier.GridX, atelier.GridZ, "InteractSecondary");
             Assert.Equal(new[] { "New route", "Open" }, RadialOptions());
         }
 
@@ -253,7 +246,7 @@ namespace Tests
             Place<Quarry>("Quarry", x + 3, z);
             Place<Kiln>("Kiln", x + 6, z);
 
-            Click(x, z, "InteractSecondary");
+            Engine.Click(x, z, "InteractSecondary");
             Engine.Run("click UI/RadialMenu/Option(Clone)[1]");
             Assert.NotNull(At(x, z).Instance);
             Engine.Run("click Confirmation Canvas/Dialog(Clone)/Confirm");
@@ -307,15 +300,15 @@ namespace Tests
             var ruin = Object.FindObjectOfType<ArchitectAtelierAbandoned>();
             int x = Start.GridX + 6, z = Start.GridZ - 10;
             var quarry = Place<Quarry>("Quarry", x, z);
-            Click(x, z, "InteractSecondary");
+            Engine.Click(x, z, "InteractSecondary");
             Assert.DoesNotContain("Move", RadialOptions());
 
-            Click(ruin.GridX, ruin.GridZ);
+            Engine.Click(ruin.GridX, ruin.GridZ);
             Engine.Run("click UI/Windows/ArchitectAtelierAbandonedWindow(Clone)/DebugRestore");
             Assert.NotNull(GridManager.Instance.ArchitectAtelier);
             Assert.Same(GridManager.Instance.ArchitectAtelier.gameObject, At(ruin.GridX, ruin.GridZ).Instance);
 
-            Click(x, z, "InteractSecondary");
+            Engine.Click(x, z, "InteractSecondary");
             Assert.Equal(new[] { "Delete", "Move", "New route", "Open" }, RadialOptions());
             var from = quarry.transform.position;
             Engine.Run("click UI/RadialMenu/Option(Clone)[2]");

@@ -30,6 +30,16 @@ namespace Tests
 
         public static T Find<T>(string path) where T : Component => Commands.Find(path).GetComponent<T>();
 
+        public static string Text(string path) => Find<TMPro.TMP_Text>(path).text;
+
+        /// <summary>A click on the cell, with the primary button unless another is named: a building there opens its window.</summary>
+        public static void Click(int x, int z, string button = "InteractPrimary")
+        {
+            Run($"point {x} {z}");
+            Run("press " + button);
+            Run("release " + button);
+        }
+
         /// <summary>A quick save, the pause menu's way back to the main menu, and Continue until the save has loaded.</summary>
         public static void QuickSaveAndContinue()
         {

@@ -30,23 +30,15 @@ namespace Tests
         private static T Place<T>(string name, int x, int z) where T : BaseBuilding
         {
             EventManager.Instance.CallSelectedGridItemForPlacementEvent(Ui.Asset<IGridTypeDefinition>($"Assets/Adressables/{name}.asset"), 0);
-            Click(x, z);
+            Engine.Click(x, z);
             return GridManager.GridBuilder.grid.GetGridObjectBuilding(x, z)?.Instance.GetComponent<T>();
-        }
-
-        /// <summary>A click on the cell: a building there opens its window.</summary>
-        private static void Click(int x, int z)
-        {
-            Engine.Run($"point {x} {z}");
-            Engine.Run("press InteractPrimary");
-            Engine.Run("release InteractPrimary");
         }
 
         /// <summary>A market place east of the recreation area, with its window open.</summary>
         private static MarketPlace Market()
         {
             var market = Place<MarketPlace>("Buildings/Marketplace", 99, 79);
-            Click(100, 80);
+            Engine.Click(100, 80);
             return market;
         }
 
@@ -63,8 +55,6 @@ namespace Tests
         private static string[] History(BaseBuilding market) =>
             BuyHistoryManager.Instance.History[market._id].Select(h => $"{h.Type} {h.Quantity} {Name(h.ResourceDef)} {h.GoldCost}").ToArray();
 
-        private static string Text(string path) => Engine.Find<TMP_Text>(path).text;
-
         private static string[] Toasts() => ToastManager.Instance.GetComponentsInChildren<Toast>().Select(t => t.Text.text).ToArray();
 
         private static void SetGold(int gold) => GoldHelper.RemoveGold(GoldHelper.GetGold() - gold);
@@ -76,7 +66,7 @@ namespace Tests
             var market = Market();
             Assert.Equal(new[] { "Goods", "Oak Log", "Coal", "Charcoal", "Metals", "Copper Ore", "Silver Ore", "Special items", "Ruby", "Diamond" },
                 Commands.Find(Window + "Buy/List").GetComponentsInChildren<TMP_Text>().Where(t => t.name is "Name" or "NonMetals" or "Metals" or "SpecialItems").Select(t => t.text));
-            Assert.Equal("<sprite=0>6", Text(Window + "Buy/List/MarketPlaceItem(Clone)[5]/Price"));
+            Assert.Equal("<sprite=0>6", Engine.Text(Window + "Buy/List/MarketPlaceItem(Clone)[5]/Price"));
             var gold = GoldHelper.GetGold();
 
             Engine.Run($"click {Window}Buy/List/MarketPlaceItem(Clone)[1]/Buy");
@@ -90,11 +80,11 @@ namespace Tests
             Assert.Equal("1 Oak Log, 5 Coal, 10 Silver Ore", Contents(market.GetOutputBuffer()));
             Assert.Equal(new[] { "Buy 1 Oak Log 4", "Buy 5 Coal 15", "Buy 10 Silver Ore 60" }, History(market));
             Assert.Equal((79, 5), (ItemStatsManager.Instance.GetGoldStat(BuyHistoryType.Buy), ItemStatsManager.Instance.GetBuySellStat(Item("Coal"), BuyHistoryType.Buy)));
-            Assert.Equal("10/20", Text(Window + "Stock/InventorySlot(Clone)[3]/Quantity/Text"));
+            Assert.Equal("10/20", Engine.Text(Window + "Stock/InventorySlot(Clone)[3]/Quantity/Text"));
 
             SetGold(100);
             Engine.Run($"type {Window}Buy/List/MarketPlaceItem(Clone)[2]/Quantity/Amount 40");
-            Assert.Equal("<sprite=0>120", Text(Window + "Buy/List/MarketPlaceItem(Clone)[2]/Total"));
+            Assert.Equal("<sprite=0>120", Engine.Text(Window + "Buy/List/MarketPlaceItem(Clone)[2]/Total"));
             Engine.Run($"click {Window}Buy/List/MarketPlaceItem(Clone)[2]/Buy");
             Assert.Equal(100, GoldHelper.GetGold());
             Assert.Equal("1 Oak Log, 5 Coal, 10 Silver Ore", Contents(market.GetOutputBuffer()));
@@ -151,7 +141,7 @@ namespace Tests
             quarry.GetOutputBuffer().AddResource(new ResourceRequirement(Item("Coal"), 3));
             for (var i = 0; i < 3; i++)
                 Engine.Run("click UI/HUD/Speed");
-            Click(99, 84);
+            Engine.Click(99, 84);
             Engine.Run("click UI/Windows/QuarryWindow(Clone)/Header/NewRoute");
             Engine.Run("click UI/Windows/QuarryWindow(Clone)/Header/Close");
             Engine.Run("set UI/Windows/NewRouteWindow(Clone)/Steps/RouteStep[2]/Building Market Place");
@@ -168,7 +158,7 @@ namespace Tests
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<RensaTro.Pathfinding.WorkerController>().Where(w => w.Route != null).SelectMany(w => w.Inventory.GetAsList()));
 
             market.GetOutputBuffer().AddResource(new ResourceRequirement(Item("Diamond"), 4));
-            Click(100, 80);
+            Engine.Click(100, 80);
             gold = GoldHelper.GetGold();
             Engine.Run($"click {Window}Stock/InventorySlot(Clone)[1]/Clear");
             Assert.Equal(gold + 4 * 120, GoldHelper.GetGold());
@@ -183,7 +173,7 @@ namespace Tests
             NewGame();
             var market = Market();
             Engine.Run($"click {Window}Tabs/Orders");
-            Assert.Equal("No buy orders yet.", Text(Window + "Orders/NoOrders"));
+            Assert.Equal("No buy orders yet.", Engine.Text(Window + "Orders/NoOrders"));
             Engine.Run($"click {Window}Orders/Add");
             Engine.Run($"set {Editor}Items/SelectableBuyOrderItem(Clone)/Dropdown Charcoal");
             Engine.Run($"type {Editor}Items/SelectableBuyOrderItem(Clone)/Quantity/Amount 2");
@@ -193,14 +183,14 @@ namespace Tests
             Engine.Run($"type {Editor}EveryTicks 0");
             Engine.Run($"click {Editor}Save");
             Assert.Equal(new[] { "2x Charcoal + 1x Copper Ore", "<sprite=0>5", "4", "0" },
-                new[] { "Name", "Cost", "Max", "Ticks" }.Select(t => Text(Window + "Orders/List/BuyOrder(Clone)/" + t)));
+                new[] { "Name", "Cost", "Max", "Ticks" }.Select(t => Engine.Text(Window + "Orders/List/BuyOrder(Clone)/" + t)));
             Engine.Run("frames 600");
             Assert.Equal("4 Charcoal, 4 Copper Ore", Contents(market.GetOutputBuffer()));
             Assert.Equal(6, History(market).Count(h => h.StartsWith("BuyOrder")));
             Assert.Equal(8, ItemStatsManager.Instance.GetCustomStat("items_bought_through_buyorders"));
 
             Engine.Run($"click {Window}Orders/List/BuyOrder(Clone)/Edit");
-            Assert.Equal("Copper Ore", Text(Editor + "Items/SelectableBuyOrderItem(Clone)[2]/Dropdown/Label"));
+            Assert.Equal("Copper Ore", Engine.Text(Editor + "Items/SelectableBuyOrderItem(Clone)[2]/Dropdown/Label"));
             Engine.Run($"type {Editor}MaxQuantity 6");
             Engine.Run($"click {Editor}Save");
             Engine.Run("frames 300");
@@ -215,7 +205,7 @@ namespace Tests
             market = (MarketPlace)GridManager.GridBuilder.grid.GetGridObjectBuilding(99, 79).Instance.GetComponent<BaseBuilding>();
             var order = BuyOrderManager.Instance.GetBuyOrdersForMarketplace(market._id).Single();
             Assert.Equal(("2x Charcoal + 1x Copper Ore", 6, 0, market), (order.Name, order.MaxQuantity, order.TicksRequired, order.building));
-            Click(100, 80);
+            Engine.Click(100, 80);
             Engine.Run($"click {Window}Tabs/Orders");
             Engine.Run($"click {Window}Orders/List/BuyOrder(Clone)/Delete");
             Assert.Empty(BuyOrderManager.Instance.GetBuyOrdersForMarketplace(market._id));
@@ -268,12 +258,12 @@ namespace Tests
             var rows = Commands.Find(Window + "History/List").transform;
             const string first = Window + "History/List/BuyHistoryItem(Clone)[1]/";
             Assert.Equal(50, rows.childCount);
-            Assert.Equal(new[] { "Bought", "Coal", "2", "<sprite=0>-6" }, new[] { "Type", "Item", "Quantity", "Price" }.Select(t => Text(first + t)));
-            Assert.Equal("1", Text(Window + "History/List/BuyHistoryItem(Clone)[2]/Quantity"));
+            Assert.Equal(new[] { "Bought", "Coal", "2", "<sprite=0>-6" }, new[] { "Type", "Item", "Quantity", "Price" }.Select(t => Engine.Text(first + t)));
+            Assert.Equal("1", Engine.Text(Window + "History/List/BuyHistoryItem(Clone)[2]/Quantity"));
 
             Engine.Run($"click {Window}Stock/InventorySlot(Clone)[1]/Clear");
             Assert.Equal(51, rows.childCount);
-            Assert.Equal(new[] { "Sold", "20", "<sprite=0>+60" }, new[] { "Type", "Quantity", "Price" }.Select(t => Text(first + t)));
+            Assert.Equal(new[] { "Sold", "20", "<sprite=0>+60" }, new[] { "Type", "Quantity", "Price" }.Select(t => Engine.Text(first + t)));
             Assert.Equal(50, BuyHistoryManager.Instance.History[market._id].Count);
         }
     }

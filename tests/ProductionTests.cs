@@ -35,16 +35,8 @@ namespace Tests
         private static T Place<T>(string name, int x, int z) where T : BaseBuilding
         {
             EventManager.Instance.CallSelectedGridItemForPlacementEvent(Ui.Asset<IGridTypeDefinition>($"Assets/Adressables/Buildings/{name}.asset"), 0);
-            Click(x, z);
+            Engine.Click(x, z);
             return (T)GridManager.GridBuilder.grid.GetGridObjectBuilding(x, z).Instance.GetComponent<BaseBuilding>();
-        }
-
-        /// <summary>A click on the cell: a building there opens its window.</summary>
-        private static void Click(int x, int z)
-        {
-            Engine.Run($"point {x} {z}");
-            Engine.Run("press InteractPrimary");
-            Engine.Run("release InteractPrimary");
         }
 
         /// <summary>Eight ticks a second, as the HUD's speed button gives after three clicks.</summary>
@@ -63,8 +55,6 @@ namespace Tests
         /// <summary>A buffer as "count name" entries, e.g. "2 Copper Ingot, 1 Coal".</summary>
         private static string Contents(ResourceManager buffer) =>
             string.Join(", ", buffer.GetAsList().Select(r => $"{r.Count} {Name(r.InnerResource)}"));
-
-        private static string Text(string path) => Commands.Find(path).GetComponent<TMP_Text>().text;
 
         private static string[] Toasts() =>
             Commands.Find("Managers/ToastManager").GetComponentsInChildren<TMP_Text>().Select(t => t.text).ToArray();
@@ -116,8 +106,8 @@ namespace Tests
             NewGame();
             var forge = Place<ForgeStation>("ForgeStation", 99, 84);
             var jeweller = Place<JewelryStation>("JewelryStation", 99, 81);
-            Click(99, 84);
-            Assert.Equal("Copper Blade", Text(Windows + "ForgeWindow(Clone)/Craft/Recipe/Dropdown/Label"));
+            Engine.Click(99, 84);
+            Assert.Equal("Copper Blade", Engine.Text(Windows + "ForgeWindow(Clone)/Craft/Recipe/Dropdown/Label"));
 
             Engine.Run($"set {Windows}ForgeWindow(Clone)/Craft/Recipe/Dropdown Silver Blade");
             Engine.Run($"set \"{Windows}ForgeWindow(Clone)/Craft/Inputs/SelectableInventorySlot(Clone)[1]/Dropdown\" Silver Ingot");
@@ -129,7 +119,7 @@ namespace Tests
             Assert.Equal("Big Forge", saved.Name);
             Assert.Equal("Silver Blade", Name(saved.CurrentRecipe));
 
-            Click(99, 81);
+            Engine.Click(99, 81);
             Engine.Run($"set {Windows}JewelryStationWindow(Clone)/Craft/Gem1/Dropdown Ruby");
             Engine.Run($"set {Windows}JewelryStationWindow(Clone)/Craft/Gem2/Dropdown Diamond");
             Assert.Equal(new[] { "Ruby", "Diamond" }, jeweller.RequiredOptionalResources.Keys.Select(Name));
@@ -147,7 +137,7 @@ namespace Tests
         {
             NewGame();
             var alloy = Place<AlloyStation>("AlloyStation", 99, 84);
-            Click(99, 84);
+            Engine.Click(99, 84);
             Engine.Run($"set {Windows}AlloyStationWindow(Clone)/Craft/Input1/Dropdown Copper Ingot");
             Engine.Run($"set {Windows}AlloyStationWindow(Clone)/Craft/Input2/Dropdown Silver Ingot");
             alloy.GetInputBuffer().AddResources(new List<ResourceRequirement>
@@ -223,7 +213,7 @@ namespace Tests
             var gold = GoldHelper.GetGold();
             Engine.Run("click UI/HUD/Hire");
             Engine.Run("key QuickHireWorker");
-            Click(95, 87);
+            Engine.Click(95, 87);
             Engine.Run($"click {Windows}RecreationAreaWindow(Clone)/Hire");
             Assert.Equal(gold - 3 * 175, GoldHelper.GetGold());
             Assert.Equal((8, 8), WorkerManager.Instance.GetWorkers());
@@ -232,7 +222,7 @@ namespace Tests
             Engine.Run($"click {Windows}RecreationAreaWindow(Clone)/Fire");
             Assert.Equal((7, 7), WorkerManager.Instance.GetWorkers());
             Assert.Equal(7, Object.FindObjectsOfType<WorkerController>().Length);
-            Assert.Equal("7/7", Text("UI/HUD/Workers/Amount"));
+            Assert.Equal("7/7", Engine.Text("UI/HUD/Workers/Amount"));
         }
 
         [Theory]
@@ -301,7 +291,7 @@ namespace Tests
             Engine.Run("release InteractPrimary");
             Assert.True(WorkerAttributeUI.Instance.IsOpen());
             Assert.Equal(walker.Id, WorkerAttributeUI.Instance.openWorkerId);
-            Assert.EndsWith(walker.name, Text("UI/WorkerPanel/Content/Name"));
+            Assert.EndsWith(walker.name, Engine.Text("UI/WorkerPanel/Content/Name"));
             var camera = Object.FindObjectOfType<CameraController>();
             Assert.Same(walker.transform, camera.targetFollow);
 
@@ -318,7 +308,7 @@ namespace Tests
         /// <summary>Opens the building's window there, then its new-route window, and picks the second step's building.</summary>
         private static void NewRoute(int x, int z, string window, string to)
         {
-            Click(x, z);
+            Engine.Click(x, z);
             Engine.Run($"click {Windows}{window}/Header/NewRoute");
             Engine.Run($"click {Windows}{window}/Header/Close");
             Engine.Run($"set {Windows}NewRouteWindow(Clone)/Steps/RouteStep[2]/Building {to}");
@@ -346,11 +336,11 @@ namespace Tests
             Assert.True(kiln.GetInputBuffer().GetTotalCount() + kiln.GetFuelBuffer().GetTotalCount() >= 2);
             Assert.True(route.Steps[0].LastRouteStepResult == RouteStepResult.Success);
 
-            Click(99, 84);
+            Engine.Click(99, 84);
             Engine.Run($"click {Windows}QuarryWindow(Clone)/Tabs/Routes");
-            Assert.Equal("Quarry -> Kiln", Text(Windows + "QuarryWindow(Clone)/Routes/List/RouteSummary(Clone)/Name"));
+            Assert.Equal("Quarry -> Kiln", Engine.Text(Windows + "QuarryWindow(Clone)/Routes/List/RouteSummary(Clone)/Name"));
             Engine.Run($"click {Windows}QuarryWindow(Clone)/Routes/List/RouteSummary(Clone)/Edit");
-            Assert.Equal("Edit route", Text(Windows + "NewRouteWindow(Clone)/Title"));
+            Assert.Equal("Edit route", Engine.Text(Windows + "NewRouteWindow(Clone)/Title"));
             Engine.Run($"click {Windows}NewRouteWindow(Clone)/Duplicate");
             Engine.Run($"type {Windows}DuplicateRouteWindow(Clone)/Name Coal run 2");
             Engine.Run($"click {Windows}DuplicateRouteWindow(Clone)/Finish");
@@ -376,7 +366,7 @@ namespace Tests
             Place<StorageCrate>("StorageCrate", 106, 80);
             const string window = Windows + "NewRouteWindow(Clone)";
             NewRoute(99, 84, "QuarryWindow(Clone)", "Storage Crate");
-            Assert.Equal("/", Text(window + "/EstimatedTime"));
+            Assert.Equal("/", Engine.Text(window + "/EstimatedTime"));
             Engine.Run($"click {window}/Finish");
             Assert.Equal("No road connects these buildings.", Toasts().Last());
 
@@ -408,8 +398,8 @@ namespace Tests
             Engine.Run("frames 780");
             Assert.True(Commands.Find("UI/GameOver").activeSelf);
             Assert.Equal(0f, Time.timeScale);
-            Assert.Equal("3", Text("UI/GameOver/Stats/Workstations"));
-            Assert.Equal("21", Text("UI/GameOver/Stats/Roads"));
+            Assert.Equal("3", Engine.Text("UI/GameOver/Stats/Workstations"));
+            Assert.Equal("21", Engine.Text("UI/GameOver/Stats/Roads"));
             Engine.Run("click UI/GameOver/MainMenu");
             Engine.Run("frames 30");
             Assert.True(Commands.Find("MainMenu/Main").activeInHierarchy);
@@ -420,7 +410,7 @@ namespace Tests
         {
             NewGame();
             Place<Quarry>("Quarry", 99, 84);
-            Click(99, 84);
+            Engine.Click(99, 84);
             const string stats = Windows + "QuarryWindow(Clone)/Stats";
             Engine.Run($"click {Windows}QuarryWindow(Clone)/Tabs/Stats");
             Assert.True(Commands.Find(stats + "/NoStats").activeSelf);
@@ -429,14 +419,14 @@ namespace Tests
             Fast();
             Engine.Run("frames 300");
             Assert.False(Commands.Find(stats + "/NoStats").activeSelf);
-            var made = int.Parse(Text(stats + "/ItemsCreated/Value"));
+            var made = int.Parse(Engine.Text(stats + "/ItemsCreated/Value"));
             Assert.True(made >= 3);
-            Assert.Equal("6", Text(stats + "/AverageTicks/Value"));
-            Assert.Equal("0.17", Text(stats + "/ItemsPerTick/Value"));
-            Assert.Equal("<sprite=0>-0.08", Text(stats + "/WorkerCost/Value"));
-            Assert.StartsWith("<sprite=0>", Text(stats + "/GoldPerTick/Value"));
+            Assert.Equal("6", Engine.Text(stats + "/AverageTicks/Value"));
+            Assert.Equal("0.17", Engine.Text(stats + "/ItemsPerTick/Value"));
+            Assert.Equal("<sprite=0>-0.08", Engine.Text(stats + "/WorkerCost/Value"));
+            Assert.StartsWith("<sprite=0>", Engine.Text(stats + "/GoldPerTick/Value"));
             Engine.Run("frames 60");
-            Assert.True(int.Parse(Text(stats + "/ItemsCreated/Value")) > made);
+            Assert.True(int.Parse(Engine.Text(stats + "/ItemsCreated/Value")) > made);
         }
 
         [Fact]

@@ -51,8 +51,6 @@ namespace Tests
 
         private static string[] Toasts() => ToastManager.Instance.GetComponentsInChildren<Toast>().Select(t => t.Text.text).ToArray();
 
-        private static string Text(string path) => Engine.Find<TMP_Text>(path).text;
-
         private static MilestoneDefinition Milestone(string name) =>
             new[] { MilestoneCategory.Creation, MilestoneCategory.Expansion, MilestoneCategory.Feat }
                 .SelectMany(MilestoneManager.Instance.GetMilestonesForCategory).Single(m => m.TitleKey == $"milestone_{name}_title");
@@ -114,7 +112,7 @@ namespace Tests
             Assert.Contains("Builders everywhere want timber: logs sell for more.", Toasts());
             Assert.Equal("world_event_start", SoundManager.Instance.EffectsSource.clip.name);
             Assert.True(news.activeSelf);
-            Assert.Equal("Builders everywhere want timber: logs sell for more.", Text(window + "Event"));
+            Assert.Equal("Builders everywhere want timber: logs sell for more.", Engine.Text(window + "Event"));
             Assert.Equal(log, Commands.Find(window + "Article/Goods").GetComponentInChildren<InventoryItemUI>().resourceBase);
             Assert.Equal(2 * price, EconomyService.Instance.CalculateSellPriceForItem(log, 1));
 
@@ -194,7 +192,7 @@ namespace Tests
             Engine.Run("key Menu");
             Engine.Run("click " + Pause + "Main/Milestones");
             MilestoneUISlot[] Slots() => Commands.Find(Pause + "MilestonesPanel/Scroll/Content").GetComponentsInChildren<MilestoneUISlot>();
-            Assert.Equal("Expansion", Text(Pause + "MilestonesPanel/Category"));
+            Assert.Equal("Expansion", Engine.Text(Pause + "MilestonesPanel/Category"));
             Assert.Equal(new[] { "ten_buildings", "research_woodsaw", "research_workbench", "scholar" }.Select(n => $"milestone_{n}_title"),
                 Slots().Select(s => s.milestone.TitleKey));
             Engine.Run("click " + Pause + "MilestonesPanel/Categories/Creation");
@@ -202,7 +200,7 @@ namespace Tests
                 Slots().Select(s => s.milestone.TitleKey));
             Assert.Equal(new[] { true, false, false, false }, Slots().Select(s => s.GetComponent<Image>().color.Equals(s.unlockedColor)));
             Engine.Run("hover " + Pause + "MilestonesPanel/Scroll/Content/Slot(Clone)[1]");
-            Assert.Equal("10/10", Text("Managers/TooltipManager/MilestoneTooltip/ProgressText"));
+            Assert.Equal("10/10", Engine.Text("Managers/TooltipManager/MilestoneTooltip/ProgressText"));
             Engine.Run("click " + Pause + "MilestonesPanel/Categories/Feats");
             Assert.Equal(4, Slots().Length);
             Engine.Run("click " + Pause + "Main/Continue");
@@ -298,12 +296,12 @@ namespace Tests
         {
             var data = NewGame();
             const string tutorial = "UI/Tutorial/Window/";
-            Assert.Equal(("Look Around", "Move the camera with the movement keys."), (Text(tutorial + "Title"), Text(tutorial + "Description")));
+            Assert.Equal(("Look Around", "Move the camera with the movement keys."), (Engine.Text(tutorial + "Title"), Engine.Text(tutorial + "Description")));
             MoveAndRotateTheCamera();
-            Assert.Equal("Breaking Ground 0/1", Text(tutorial + "Title"));
+            Assert.Equal("Breaking Ground 0/1", Engine.Text(tutorial + "Title"));
             Place("Buildings/Quarry", 104, 76);
-            Until(() => Text(tutorial + "Title") != "Breaking Ground 0/1");
-            Assert.Equal(("Research 0/1", "Research the Woodsaw at the Architect Atelier."), (Text(tutorial + "Title"), Text(tutorial + "Description")));
+            Until(() => Engine.Text(tutorial + "Title") != "Breaking Ground 0/1");
+            Assert.Equal(("Research 0/1", "Research the Woodsaw at the Architect Atelier."), (Engine.Text(tutorial + "Title"), Engine.Text(tutorial + "Description")));
 
             var panel = Commands.Find("UI/Tutorial").transform;
             Engine.Run("click UI/Tutorial/Popout/Toggle");
@@ -321,7 +319,7 @@ namespace Tests
 
             Engine.QuickSaveAndContinue();
             Assert.Equal("Tutorial04", (string)LastSave(data)["currentTutorialName"]);
-            Assert.Equal("Research 0/1", Text(tutorial + "Title"));
+            Assert.Equal("Research 0/1", Engine.Text(tutorial + "Title"));
         }
 
         /// <summary>
@@ -335,7 +333,7 @@ namespace Tests
             Place("Buildings/Quarry", 104, 76);
             UnlockablesManager.Instance.UnlockGridItem("Woodsaw");
             MoveAndRotateTheCamera();
-            Assert.Equal("Open for Trade 0/1", Text("UI/Tutorial/Window/Title"));
+            Assert.Equal("Open for Trade 0/1", Engine.Text("UI/Tutorial/Window/Title"));
             Assert.Equal("Tutorial05", TutorialManager.Instance.OnSave());
             Engine.Run("click UI/Tutorial/Window/GoTo");
             Engine.Run("frames 90");

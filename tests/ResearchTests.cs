@@ -28,22 +28,13 @@ namespace Tests
         private static int Count(BaseBuilding building, string key, MaterialItemType material = null) =>
             building.GetInputBuffer().GetCount(Item(key, 1, material).InnerResource);
 
-        private static void Click(int x, int z)
-        {
-            Engine.Run($"point {x} {z}");
-            Engine.Run("press InteractPrimary");
-            Engine.Run("release InteractPrimary");
-        }
-
         /// <summary>A click on one of the building's cells (a turned building's cells lie on another side of its origin).</summary>
         private static void Click(BaseBuilding building)
         {
             var cells = from x in Enumerable.Range(building.GridX - 4, 9) from z in Enumerable.Range(building.GridZ - 4, 9) select (x, z);
             var (cellX, cellZ) = cells.First(c => GridManager.GridBuilder.grid.GetGridObjectBuilding(c.x, c.z)?.Instance == building.gameObject);
-            Click(cellX, cellZ);
+            Engine.Click(cellX, cellZ);
         }
-
-        private static string Text(string path) => Engine.Find<TMP_Text>(path).text;
 
         private static string[] Toasts() =>
             Commands.Find("Managers/ToastManager").GetComponentsInChildren<TMP_Text>().Select(t => t.text).ToArray();
@@ -63,9 +54,9 @@ namespace Tests
         {
             var ruin = Object.FindObjectOfType<ArchitectAtelierAbandoned>();
             ruin.GetInputBuffer().AddResources(new List<ResourceRequirement> { Item("Combined/Log", 30, MaterialItemType.Oak), Item("Coal", 10) });
-            Click(ruin.GridX, ruin.GridZ);
+            Engine.Click(ruin.GridX, ruin.GridZ);
             Engine.Run("click UI/Windows/ArchitectAtelierAbandonedWindow(Clone)/Restore");
-            Click(ruin.GridX, ruin.GridZ);
+            Engine.Click(ruin.GridX, ruin.GridZ);
             Engine.Run($"click {Atelier}Tree/Content/BuildingResearchSlot(Clone)[{slot}]");
             return GridManager.Instance.ArchitectAtelier;
         }
@@ -100,14 +91,14 @@ namespace Tests
             MilestoneManager.Instance.UnlockMilestone(Milestone("ten_buildings"));
             Assert.False(Shown("Woodsaw"));
             var atelier = OpenAtelier(3);
-            Assert.Equal("Woodsaw", Text(Atelier + "Research/Title"));
+            Assert.Equal("Woodsaw", Engine.Text(Atelier + "Research/Title"));
             Engine.Run("click " + Atelier + "Research/Unlock");
             Assert.True(UnlockablesManager.Instance.HasUnlockedBuilding("Woodsaw"));
             Assert.Equal((14500, 0), (GoldHelper.GetGold(), Count(atelier, "Combined/Log", MaterialItemType.Oak)));
             Assert.True(Shown("Woodsaw"));
             var slot = Engine.Find<BuildingResearchUISlot>(Atelier + "Tree/Content/BuildingResearchSlot(Clone)[3]");
             Assert.Equal(slot.unlockedColor, slot.GetComponent<Image>().color);
-            Assert.Equal("Open for Trade 0/1", Text("UI/Tutorial/Window/Title"));
+            Assert.Equal("Open for Trade 0/1", Engine.Text("UI/Tutorial/Window/Title"));
             Assert.True(Milestone("research_woodsaw").Achieved);
         }
 
@@ -120,7 +111,7 @@ namespace Tests
         {
             NewGame();
             var atelier = OpenAtelier(5);
-            Assert.Equal("Workbench", Text(Atelier + "Research/Title"));
+            Assert.Equal("Workbench", Engine.Text(Atelier + "Research/Title"));
             Assert.False(Engine.Find<Button>(Atelier + "Research/Unlock").interactable);
 
             Engine.Run($"click {Atelier}Tree/Content/BuildingResearchSlot(Clone)[2]");
@@ -193,11 +184,11 @@ namespace Tests
             NewGame();
             UnlockablesManager.Instance.UnlockGridItem("MaterialFoundry");
             EventManager.Instance.CallSelectedGridItemForPlacementEvent(Ui.Asset<IGridTypeDefinition>("Assets/Adressables/Buildings/MaterialFoundry.asset"), 0);
-            Click(101, 72);
+            Engine.Click(101, 72);
             var foundry = GridManager.GridBuilder.grid.GetGridObjectBuilding(101, 72).Instance.GetComponent<MaterialFoundry>();
             Engine.Run("click UI/HUD/Pause");
             foundry.GetInputBuffer().AddResources(new List<ResourceRequirement> { Item("Combined/Ingot", 20, MaterialItemType.Copper), Item("Coal", 9) });
-            Click(101, 72);
+            Engine.Click(101, 72);
             Engine.Run("click " + Foundry + "Materials/Alloy");
             Engine.Run("type " + Foundry + "Materials/First/Quantity/Amount 18");
             Engine.Run("set " + Foundry + "Materials/Second/Dropdown Coal");
@@ -205,7 +196,7 @@ namespace Tests
             Engine.Run("click " + Foundry + "Research/Start");
             Engine.Run("click UI/HUD/Pause");
             Assert.Equal((2, 0), (Count(foundry, "Combined/Ingot", MaterialItemType.Copper), Count(foundry, "Coal")));
-            Assert.Equal("Researching...", Text(Foundry + "Research/Title"));
+            Assert.Equal("Researching...", Engine.Text(Foundry + "Research/Title"));
             Engine.Run("frames 300");
             Assert.Equal(20, MaterialResearchManager.Instance.TicksUntilCompletion(foundry._id));
 
@@ -213,7 +204,7 @@ namespace Tests
             Engine.Run("frames 1260");
             Assert.True(UnlockablesManager.Instance.HasUnlockedMaterial("Iron"));
             Assert.Contains("A new material was discovered!", Toasts());
-            Assert.Equal("Iron", Text(Foundry + "Research/Title"));
+            Assert.Equal("Iron", Engine.Text(Foundry + "Research/Title"));
         }
 
         /// <summary>
