@@ -47,7 +47,7 @@ public class FIModManager : MonoSingleton<FIModManager>
                 buildingDefinitionAsset.GameModels.FirstOrDefault()?.model);
         }
 
-        var roadDefinitionAssets = mod.GetAssets<RensaTro.GridMap.Scripts.RoadDefinition>();
+        var roadDefinitionAssets = mod.GetAssets<ModRoadDefinition>();
         Debug.Log("Found roadDefinitionAssets: " + roadDefinitionAssets.Length);
         foreach (var roadDefinitionAsset in roadDefinitionAssets)
         {
@@ -56,7 +56,7 @@ public class FIModManager : MonoSingleton<FIModManager>
                 roadDefinitionAsset.GameModels.FirstOrDefault()?.model);
         }
         
-        var itemDefinitionAssets = mod.GetAssets<RensaTro.Items.ResourceDefinition>();
+        var itemDefinitionAssets = mod.GetAssets<ModResourceDefinition>();
         ModItems.AddRange(itemDefinitionAssets.Select(x => (IResourceDefinition)x));
         Debug.Log("Found itemDefinitionAssets: " + itemDefinitionAssets.Length);
         

@@ -45,7 +45,7 @@ namespace RensaTro.Buildings
             DontShowIfNotEnoughWorkers = new List<GameObject>();
             // A definition without generated resources gets an empty ModGeneratedResources, so the
             // conversion never receives null.
-            itemsThatCanBeGenerated = GeneratedResources.FromIGeneratedResources(buildingDefinition.ModOptions.GeneratedResources ?? new GeneratedResources());
+            itemsThatCanBeGenerated = GeneratedResources.FromIGeneratedResources(buildingDefinition.ModOptions.GeneratedResources ?? new ModGeneratedResources());
             NightLights = new List<GameObject>();
         }
 
