@@ -81,5 +81,10 @@ namespace Pathfinding.CooperativePathfinding
 
             _currentTimeStep++;
         }
+
+        private void OnDestroy()
+        {
+            MonoSingleton<EventManager>.Instance.Tick -= OnTick;
+        }
     }
 }
