@@ -59,7 +59,8 @@ namespace Example
             {
                 Ui.Asset<BuildingDefinition>("Assets/Adressables/Buildings/ArchitectAtelierAbandoned.asset"),
                 Ui.Asset<BuildingDefinition>("Assets/Adressables/Buildings/BazaarAbandoned.asset"),
-                Ui.Asset<BuildingDefinition>("Assets/Adressables/Buildings/GondolaAbandoned.asset")
+                Ui.Asset<BuildingDefinition>("Assets/Adressables/Buildings/GondolaAbandoned.asset"),
+                Ui.Asset<BuildingDefinition>("Assets/Adressables/Buildings/HarborAbandoned.asset")
             });
 
             var selection = Ui.Add<SelectionBox>("SelectionBox", canvas.transform);
