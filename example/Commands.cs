@@ -301,14 +301,21 @@ namespace Example
                         .Select(p => new KeyValuePair<string, Func<object>>(p.Name, () => p.GetValue(component))));
                 foreach (var member in members)
                 {
-                    var value = member.Value() is AudioClip clip ? clip.name : member.Value() is Color c ? FormattableString.Invariant($"RGBA({c.r:0.##}, {c.g:0.##}, {c.b:0.##}, {c.a:0.##})") : member.Value();
+                    var value = member.Value() is AudioClip clip ? clip.name : member.Value() is Color c ? Rgba(c) : member.Value();
                     if (value is string || value is Enum || value is Vector2 || value is Vector3 || value != null && value.GetType().IsPrimitive)
                     {
                         _output.WriteLine($"{path} {type.Name}.{member.Key}: {value}");
                     }
                 }
             }
+            var renderer = Own<Renderer>(target);
+            if (renderer != null)
+            {
+                _output.WriteLine($"{path} {renderer.GetType().Name}.material.color: {Rgba(renderer.material.color)}");
+            }
         }
+
+        private static string Rgba(Color c) => FormattableString.Invariant($"RGBA({c.r:0.##}, {c.g:0.##}, {c.b:0.##}, {c.a:0.##})");
 
         /// <summary>The objects right under the object (or a loaded scene's root objects), a line each, with their world positions.</summary>
         private void List(GameObject parent, string scene)
