@@ -9,11 +9,11 @@ namespace Example
 {
     /// <summary>
     /// Starts the engine stand-in as Unity would: the build's scenes in the order of the Scenes enum, each made by
-    /// its builder when the game loads it, then scene 0.
+    /// its builder when the game loads it, then scene 0 or the scene named.
     /// </summary>
     public static class Boot
     {
-        public static void Start(string dataFolder)
+        public static void Start(string dataFolder, string firstScene = null)
         {
             EngineHost.Start(dataFolder, FindAssets());
             EngineHost.SetTerrain(Ground, 16.5f);
@@ -22,7 +22,7 @@ namespace Example
             {
                 EngineHost.AddScene(scene.ToString(), SceneBuilders.For(scene));
             }
-            SceneManager.LoadScene(0);
+            SceneManager.LoadScene(firstScene == null ? 0 : (int)Enum.Parse(typeof(Scenes), firstScene));
             EngineHost.RunFrames(Commands.SettleFrames);
         }
 

@@ -3,6 +3,7 @@ using RensaTro;
 using RensaTro.Audio;
 using RensaTro.GridMap.Scripts;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using WorldGeneration.PostProcessing;
 
 namespace Example
@@ -53,6 +54,30 @@ namespace Example
             rig.cam = camera;
             rig.Set("floorLayerMask", (LayerMask)1).Set("targetFollow", null);
             HudParts.MiniMapCamera(rig);
+        }
+
+        /// <summary>
+        /// Scene 9, the terrain test: the Plains level's objects and a TerraformDebug with the start buildings and the
+        /// shipment ruins. It holds the game options it seeds and the controls and cursor its camera uses, for when it is opened first,
+        /// without the menu's managers.
+        /// </summary>
+        private static void GridTestScene()
+        {
+            Level(Scenes.Plains);
+            Ui.Add<GameOptionsManager>("GameOptionsManager");
+            var input = Ui.Add<PlayerInput>("PlayerInput");
+            input.actions = ScriptableObject.CreateInstance<InputActionAsset>();
+            Ui.Add<ControlsManager>("ControlsManager").Set("player", input);
+            Ui.Add<CursorManager>("CursorManager");
+            var debug = Ui.Add<TerraformDebug>("TerraformDebug");
+            debug.startingBuildings = new List<BuildingDefinition>
+            {
+                Ui.Asset<BuildingDefinition>("Assets/Adressables/Buildings/RecreationArea.asset"),
+                Ui.Asset<BuildingDefinition>("Assets/Adressables/Buildings/ArchitectAtelierAbandoned.asset")
+            };
+            debug.harbour = Ui.Asset<BuildingDefinition>("Assets/Adressables/Buildings/HarborAbandoned.asset");
+            debug.bazaar = Ui.Asset<BuildingDefinition>("Assets/Adressables/Buildings/BazaarAbandoned.asset");
+            debug.gondola = Ui.Asset<BuildingDefinition>("Assets/Adressables/Buildings/GondolaAbandoned.asset");
         }
 
         /// <summary>The level's terrain: its noise and the block layers from the water down, and its flora.</summary>

@@ -38,6 +38,8 @@ namespace Example
                 case Scenes.Islands:
                 case Scenes.Desert:
                     return () => Level(scene);
+                case Scenes.GridTestScene:
+                    return GridTestScene;
                 case Scenes.LoadAgain:
                     return () => Ui.Add<LoadLastSave>("LoadAgain");
                 default:

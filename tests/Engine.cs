@@ -8,18 +8,18 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Starts the program as the example does, on a fresh temporary data folder unless one is given.</summary>
+    /// <summary>Starts the program as the example does, on a fresh temporary data folder unless one is given, at scene 0 unless one is named.</summary>
     public static class Engine
     {
         public static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
-        public static string Start(string dataFolder = null)
+        public static string Start(string dataFolder = null, string firstScene = null)
         {
             dataFolder ??= NewDataFolder();
             // A new process starts in English with the localisation table unread.
             LocalisationSystem.language = LocalisationSystem.Language.English;
             LocalisationSystem.isInit = false;
-            Boot.Start(dataFolder);
+            Boot.Start(dataFolder, firstScene);
             return dataFolder;
         }
 

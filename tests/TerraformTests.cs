@@ -1,9 +1,5 @@
-using System.Collections.Generic;
 using System.Linq;
-using Example;
-using RensaTro.GridMap.Scripts;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -18,16 +14,7 @@ namespace Tests
         {
             Vector3[] Run()
             {
-                Engine.Start();
-                Engine.Run("click LanguageSelector/Selector/English");
-                SceneManager.LoadScene((int)RensaTro.Scenes.Plains);
-                Engine.Run("frames 1");
-                var debug = new GameObject("TerraformDebug").AddComponent<TerraformDebug>();
-                debug.startingBuildings = new List<BuildingDefinition>
-                {
-                    Ui.Asset<BuildingDefinition>("Assets/Adressables/Buildings/RecreationArea.asset"),
-                    Ui.Asset<BuildingDefinition>("Assets/Adressables/Buildings/ArchitectAtelierAbandoned.asset")
-                };
+                Engine.Start(firstScene: "GridTestScene");
                 Engine.Run("frames 300");
                 return Cubes();
             }
