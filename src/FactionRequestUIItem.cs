@@ -89,8 +89,7 @@ public class FactionRequestUIItem : MonoBehaviour, IPointerEnterHandler, IPointe
         
         if (MonoSingleton<FactionRequestManager>.Instance.IsRequestFinished(request))
         {
-            // Passes the raw key, unlike the other texts here, which are localised first.
-            deadline.SetText("lbl_request_finished");
+            deadline.SetText(LocalisationSystem.GetLocalisedValue("lbl_request_finished"));
         }
         else
         {

@@ -261,6 +261,7 @@ namespace Tests
             Open(harbor);
             Engine.Run($"click {Window}Tabs/Requests");
             var gold = GoldHelper.GetGold();
+            Assert.Equal("Finished", Engine.Text(Window + "Requests/RequestBoardList/List/FactionRequest(Clone)[1]/Deadline"));
             Pick("Requests/RequestBoardList/List/FactionRequest(Clone)[1]");
             Assert.Equal(new[] { "The South", "The South asks for Ingot", "9/9", "Copper Ingot", "The request was fulfilled.", "200", "Collect" }, Texts(Window + "Requests/Request"));
             Engine.Run($"click {Window}Requests/Request/Pane/Collect");

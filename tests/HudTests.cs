@@ -169,7 +169,7 @@ namespace Tests
 
             Engine.Run("hover UI/HUD/Gold");
             Engine.Run("frames 40");
-            Assert.Equal("tooltip_game_gold", Engine.Find<TMP_Text>("Managers/TooltipManager/TextTooltip/Header").text);
+            Assert.Equal("Gold", Engine.Find<TMP_Text>("Managers/TooltipManager/TextTooltip/Header").text);
             Assert.True(Commands.Find("Managers/TooltipManager/TextTooltip").activeSelf);
             Assert.Equal("defaultCursorTexture", EngineHost.CursorTexture.name);
             Engine.Run("point 98 81");
