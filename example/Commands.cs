@@ -287,7 +287,7 @@ namespace Example
 
         /// <summary>
         /// As the editor's inspector shows them: the public values (numbers, texts, flags, vectors) of the object's
-        /// scripts, a line each.
+        /// scripts, a line each; an image's colour and the size of the sprite it shows.
         /// </summary>
         private void Inspect(GameObject target, string path)
         {
@@ -297,11 +297,11 @@ namespace Example
                 var members = type.GetFields(BindingFlags.Public | BindingFlags.Instance)
                     .Select(f => new KeyValuePair<string, Func<object>>(f.Name, () => f.GetValue(component)))
                     .Concat(type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                        .Where(p => p.GetIndexParameters().Length == 0 && (p.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly || p.DeclaringType == typeof(AudioSource) || p.DeclaringType == typeof(Camera) || p.DeclaringType == typeof(Graphic) && p.Name == "color"))
+                        .Where(p => p.GetIndexParameters().Length == 0 && (p.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly || p.DeclaringType == typeof(AudioSource) || p.DeclaringType == typeof(Camera) || p.DeclaringType == typeof(Graphic) && p.Name == "color" || p.DeclaringType == typeof(Image) && p.Name == "overrideSprite"))
                         .Select(p => new KeyValuePair<string, Func<object>>(p.Name, () => p.GetValue(component))));
                 foreach (var member in members)
                 {
-                    var value = member.Value() is AudioClip clip ? clip.name : member.Value() is Color c ? Rgba(c) : member.Value();
+                    var value = member.Value() is AudioClip clip ? clip.name : member.Value() is Color c ? Rgba(c) : member.Value() is Sprite sprite ? $"{sprite.rect.width}x{sprite.rect.height}" : member.Value();
                     if (value is string || value is Enum || value is Vector2 || value is Vector3 || value != null && value.GetType().IsPrimitive)
                     {
                         _output.WriteLine($"{path} {type.Name}.{member.Key}: {value}");

@@ -102,7 +102,7 @@ namespace Tests
             Search("zzz");
             Assert.True(Example.Commands.Find(Panel + "DownloadTab/NoMods").activeSelf);
             Search("");
-            Assert.Equal(new[] { "Other", "SampleMod" }, Listed("DownloadTab/List"));
+            Assert.Equal(new[] { "SampleMod", "Other" }, Listed("DownloadTab/List"));
             Search("sample");
             Assert.Equal(new[] { "SampleMod" }, Listed("DownloadTab/List"));
 

@@ -1,4 +1,5 @@
-// Stand-in for TMPro.TMP_Dropdown: options and a value kept within them; a change fires onValueChanged; no list is drawn.
+// Stand-in for TMPro.TMP_Dropdown: options and a value kept within them, the caption showing the current option from
+// the start; a change fires onValueChanged; no list is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -48,6 +49,11 @@ namespace TMPro
         {
             get => _value;
             set => Set(value, true);
+        }
+
+        protected override void Start()
+        {
+            RefreshShownValue();
         }
 
         public void SetValueWithoutNotify(int input)

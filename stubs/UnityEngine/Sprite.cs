@@ -6,6 +6,8 @@ namespace UnityEngine
         private Texture2D _texture;
         private Rect _rect;
 
+        public Rect rect => _rect;
+
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             return new Sprite { _texture = texture, _rect = rect };

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Texture2D: holds its size and pixels; reads a PNG's size, writes real PNGs.
+// Stand-in for UnityEngine.Texture2D: holds its size and pixels; reads a PNG's or a JPEG's size, writes real PNGs.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -30,9 +30,13 @@ namespace UnityEngine
         {
         }
 
-        // Only the size is read from the image; its pixels stay blank.
+        // Only the size is read from the image (a PNG's header, a JPEG's frame header); its pixels stay blank.
         public bool LoadImage(byte[] data)
         {
+            if (data.Length >= 4 && data[0] == 0xFF && data[1] == 0xD8)
+            {
+                return LoadJpegSize(data);
+            }
             if (data.Length < 24)
             {
                 return false;
@@ -100,6 +104,22 @@ namespace UnityEngine
             _pixels = new Color[newWidth * newHeight];
         }
 
+        // Walks the JPEG's segments by their lengths to the first frame header (SOF0-SOF15 but for DHT, JPG and DAC), which
+        // holds the height, then the width.
+        private bool LoadJpegSize(byte[] data)
+        {
+            for (var i = 2; i + 9 <= data.Length && data[i] == 0xFF; i += 2 + ReadShort(data, i + 2))
+            {
+                var marker = data[i + 1];
+                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+                {
+                    Resize(ReadShort(data, i + 7), ReadShort(data, i + 5));
+                    return true;
+                }
+            }
+            return false;
+        }
+
         private static byte ToByte(float value)
         {
             return (byte)Math.Round(Math.Max(0f, Math.Min(1f, value)) * 255f);
@@ -108,6 +128,11 @@ namespace UnityEngine
         private static int ReadInt(byte[] data, int offset)
         {
             return (data[offset] << 24) | (data[offset + 1] << 16) | (data[offset + 2] << 8) | data[offset + 3];
+        }
+
+        private static int ReadShort(byte[] data, int offset)
+        {
+            return (data[offset] << 8) | data[offset + 1];
         }
 
         private static void WriteInt(Stream stream, uint value)

@@ -1,5 +1,5 @@
-// Stand-in for Facepunch.Steamworks' Steamworks.Ugc.Query: the Workshop folder's items by tag and search text, 50 a page.
-// Rankings are not modelled: items come in order of publication.
+// Stand-in for Facepunch.Steamworks' Steamworks.Ugc.Query: the Workshop folder's items by tag, search text and owner, 50 a
+// page, oldest first unless ranked: the first ranking asked for decides the order and each later one breaks its ties.
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -13,6 +13,8 @@ namespace Steamworks.Ugc
         private string[] _tags;
         private bool _matchAnyTag;
         private string _searchText;
+        private bool _createdByFriends;
+        private Func<WorkshopItem, long>[] _rankings;
 
         public static Query Items => new Query();
 
@@ -43,29 +45,43 @@ namespace Steamworks.Ugc
             return this;
         }
 
+        /// <summary>Net votes (up less down), most first.</summary>
         public Query SortByVoteScore()
         {
-            return this;
+            return RankedBy(item => item.votes.Values.Count(up => up) - item.votes.Values.Count(up => !up));
         }
 
+        /// <summary>Newest first: ids are handed out in order of publication.</summary>
         public Query RankedByPublicationDate()
         {
-            return this;
+            return RankedBy(item => (long)item.id);
         }
 
+        /// <summary>Only items whose owner is a friend of the signed-in user: the user here has no friends, so none.</summary>
         public Query CreatedByFriends()
         {
-            return this;
+            var query = this;
+            query._createdByFriends = true;
+            return query;
         }
 
+        /// <summary>The folder records no playtime: the most downloaded (subscribed) first.</summary>
         public Query RankedByTotalPlaytime()
         {
-            return this;
+            return RankedBy(item => item.subscribers.Count);
         }
 
+        /// <summary>The folder records no times of votes: the most up votes first.</summary>
         public Query RankedByTrend()
         {
-            return this;
+            return RankedBy(item => item.votes.Values.Count(up => up));
+        }
+
+        private Query RankedBy(Func<WorkshopItem, long> ranking)
+        {
+            var query = this;
+            query._rankings = (_rankings ?? new Func<WorkshopItem, long>[0]).Concat(new[] { ranking }).ToArray();
+            return query;
         }
 
         /// <summary>The page (from 1), or null without a session.</summary>
@@ -74,7 +90,10 @@ namespace Steamworks.Ugc
             if (!SteamClient.IsValid)
                 return Task.FromResult<ResultPage?>(null);
             var query = this;
-            var items = WorkshopItem.All().Where(item => query.Matches(item)).Skip((page - 1) * PageSize).Take(PageSize);
+            var found = WorkshopItem.All().Where(item => query.Matches(item));
+            // Stable sorts from the last ranking to the first leave the first deciding and the later ones breaking its ties.
+            found = (_rankings ?? new Func<WorkshopItem, long>[0]).Reverse().Aggregate(found, (sorted, ranking) => sorted.OrderByDescending(ranking));
+            var items = found.Skip((page - 1) * PageSize).Take(PageSize);
             return Task.FromResult<ResultPage?>(new ResultPage(items.Select(item => new Item(item)).ToList()));
         }
 
@@ -82,7 +101,7 @@ namespace Steamworks.Ugc
         {
             var tags = _tags ?? new string[0];
             bool tagged = _matchAnyTag && tags.Length > 0 ? tags.Any(item.tags.Contains) : tags.All(item.tags.Contains);
-            return tagged && (string.IsNullOrEmpty(_searchText) ||
+            return tagged && !_createdByFriends && (string.IsNullOrEmpty(_searchText) ||
                               (item.title + "\n" + item.description).IndexOf(_searchText, StringComparison.OrdinalIgnoreCase) >= 0);
         }
     }

@@ -1,7 +1,8 @@
-// Stand-in for UnityEngine.Networking.DownloadHandler (base of the download handlers).
+// Stand-in for UnityEngine.Networking.DownloadHandler (base of the download handlers): holds what a request received.
 namespace UnityEngine.Networking
 {
     public class DownloadHandler
     {
+        internal byte[] _data;
     }
 }
