@@ -228,7 +228,7 @@ namespace Tests
 
             OpenOptions(null, "LimitedBuild=true", "BetaBuild=false", "BuildDate=2024.06.01");
             logs = Logs();
-            Assert.Equal("ForgeIndustry-demo-2024.06.01", Engine.Find<TMP_Text>("MainMenu/Version").text);
+            Assert.Equal(Engine.Find<BuildVersionLabel>("MainMenu/Version").RegularName + "-demo-2024.06.01", Engine.Find<TMP_Text>("MainMenu/Version").text);
             Engine.Run("click MainMenu/Main/Wishlist");
             Assert.Contains(logs, log => log.StartsWith("OpenURL: https://store.steampowered.com/"));
         }

@@ -64,7 +64,7 @@ namespace Tests
         private static MilestoneDefinition Milestone(string name) =>
             MilestoneManager.Instance.GetMilestonesForCategory(MilestoneCategory.Expansion).Single(m => m.TitleKey == $"milestone_{name}_title");
 
-        /// <summary>J47: the ruin's goods restore the atelier in its place, with its id and the goods left over; Move is offered since.</summary>
+        /// <summary>The ruin's goods restore the atelier in its place, with its id and the goods left over; Move is offered since.</summary>
         [Fact]
         public void DeliveredGoodsRestoreTheAtelierInPlaceOfItsRuin()
         {
@@ -79,7 +79,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J45: the Woodsaw's research takes the atelier's logs and the gold, unlocks it, shows it in the build menu and its
+        /// The Woodsaw's research takes the atelier's logs and the gold, unlocks it, shows it in the build menu and its
         /// slot white, and tells the tutorial and the milestones.
         /// </summary>
         [Fact]
@@ -147,7 +147,7 @@ namespace Tests
             Assert.True(UnlockablesManager.Instance.HasUnlockedBuilding("Woodsaw"));
         }
 
-        /// <summary>J47: each level's shipment ruin stays while a good is missing, and its goods restore the working building as the grid's harbor.</summary>
+        /// <summary>Each level's shipment ruin stays while a good is missing, and its goods restore the working building as the grid's harbor.</summary>
         [Theory]
         [InlineData("Plains", typeof(HarborAbandoned), typeof(Harbor))]
         [InlineData("Desert", typeof(BazaarAbandoned), typeof(Bazaar))]
@@ -175,7 +175,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J46: copper ingots and coal chosen in the foundry's window are taken, the research waits for fuel, then runs its
+        /// Copper ingots and coal chosen in the foundry's window are taken, the research waits for fuel, then runs its
         /// 20 ticks and unlocks iron with a toast.
         /// </summary>
         [Fact]
@@ -252,7 +252,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J48: a new game has the atelier and the materials that need no research; each unlock raises its event once and marks
+        /// A new game has the atelier and the materials that need no research; each unlock raises its event once and marks
         /// its definition; the sets come back from a quick save.
         /// </summary>
         [Fact]
