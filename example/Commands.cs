@@ -287,7 +287,7 @@ namespace Example
 
         /// <summary>
         /// As the editor's inspector shows them: the public values (numbers, texts, flags, vectors) of the object's
-        /// scripts, a line each; an image's colour and the size of the sprite it shows.
+        /// scripts, a line each; an image's colour and the size of the sprite it shows; a renderer's material colour.
         /// </summary>
         private void Inspect(GameObject target, string path)
         {
