@@ -48,13 +48,13 @@ public static class ResourceLoader
         var folderName = buildingDefinition.IsDecor ? "Buildings/Decor" : "Buildings";
         var prefabKeyDefinition =
             $"Assets/Adressables/{folderName}/{buildingDefinition.Name}.asset";
-        // Dictionary.Add throws on duplicates, so registering the same name twice fails.
+        // A name registered before keeps its first entries, so a later game reuses them as they are.
+        if (customEntries.ContainsKey(prefabKeyDefinition)) return;
         customEntries.Add(prefabKeyDefinition, buildingDefinition);
         
         var prefabKeyObject =
             $"Assets/Adressables/Prefabs/{folderName}/{buildingDefinition.Name}.prefab";
-        // Scales the prefab by 0.1 each time it is registered, and edits the passed object in
-        // place.
+        // Scales the prefab by 0.1 on its first registration, and edits the passed object in place.
         prefab.transform.localScale *= 0.1f;
         var renderers = prefab.GetComponentsInChildren<Renderer>();
         var litShader = Shader.Find("Universal Render Pipeline/Lit");
@@ -74,6 +74,7 @@ public static class ResourceLoader
         var folderName = "Roads";
         var prefabKeyDefinition =
             $"Assets/Adressables/{folderName}/{roadDefinition.Name}.asset";
+        if (customEntries.ContainsKey(prefabKeyDefinition)) return;
         customEntries.Add(prefabKeyDefinition, roadDefinition);
         
         var prefabKeyObject =

@@ -150,9 +150,9 @@ public class WikiBuildingContentManager : MonoBehaviour
         // building's own generated resources. Distinct below merges overlaps.
         var craftableItems = _itemDefinitions.Where(x =>
             x.InternalPrivateRecipes.Any(r => r.BuildingTypeId == buildingDefinition.BuildingTypeId)).ToList();
-        // FirstOrDefault gives null when no base building matches, and the member access then
-        // throws.
-        craftableItems.AddRange(_baseBuildings.FirstOrDefault(x => x.BuildingTypeId == buildingDefinition.BuildingTypeId)
+        // Decor prefabs share the Decor type, while each decor definition keeps its own id.
+        craftableItems.AddRange(_baseBuildings.FirstOrDefault(x => x.BuildingTypeId ==
+                (buildingDefinition.IsDecor ? (long)BuildingType.Decor : buildingDefinition.BuildingTypeId))
             .itemsThatCanBeGenerated.InnerResources.Select(x => x.InnerResource));
 
 
@@ -198,7 +198,8 @@ public class WikiBuildingContentManager : MonoBehaviour
     {
         CleanAcceptedList();
 
-        var buildingToUse = _baseBuildings.First(x => x.BuildingTypeId == buildingDefinition.BuildingTypeId);
+        var buildingToUse = _baseBuildings.First(x => x.BuildingTypeId ==
+            (buildingDefinition.IsDecor ? (long)BuildingType.Decor : buildingDefinition.BuildingTypeId));
         IEnumerable<ResourceDefinition> acceptedItems = buildingToUse._acceptedInputs.Select(x => x.InternalResource);
 
         // A building with no explicit inputs but a non-zero input buffer is treated as accepting

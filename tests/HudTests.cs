@@ -112,6 +112,8 @@ namespace Tests
             Assert.Contains("Abandoned Harbor", buildings);
             Assert.Contains("Recreation Area", buildings);
             Assert.DoesNotContain("Abandoned Bazaar", buildings);
+            Engine.Run("click " + Wiki + "/Buildings/List/Option(Clone)[" + (System.Array.IndexOf(buildings, "Bench") + 1) + "]");
+            Assert.Equal(new[] { "Bench" }, Texts(Wiki + "/Buildings/Name").Concat(Texts(Wiki + "/Buildings/Recipes")).Concat(Texts(Wiki + "/Buildings/Accepted")));
             Engine.Run("click " + Wiki + "/Tabs/Items");
             Assert.Contains("Coal", Texts(Wiki + "/Items/List"));
 

@@ -141,7 +141,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ANewGameWithTheSampleModOffersPlacesAndOpensItsBuilding_ItsSaveAsksForTheModOnceItIsOff()
+        public void ANewGameWithTheSampleModOffersPlacesAndOpensItsBuilding_ItsSaveLoadsInTheSameRun_AndAsksForTheModOnceItIsOff()
         {
             var data = Engine.NewDataFolder();
             CopyFolder(SampleMod, data + "/Mods/SampleMod");
@@ -163,8 +163,14 @@ namespace Tests
             Assert.IsType<RensaTro.Buildings.ModBaseBuilding>(GridManager.GridBuilder.grid.GetGridObjectBuilding(99, 84).Instance.GetComponent<RensaTro.Buildings.BaseBuilding>());
             Assert.NotNull(Object.FindObjectOfType<UI.Windows.ModBaseBuilding.ModBaseBuildingWindow>());
 
+            var scale = GridManager.GridBuilder.grid.GetGridObjectBuilding(99, 84).Instance.transform.localScale;
             Engine.Run("key QuickSave");
             Assert.Equal(new[] { "Example - SampleMod" }, RensaTro.SaveSystem.SaveData.Current.LoadedModNames);
+            RensaTro.FISceneManager.Instance.CallLoadMainMenu();
+            Engine.Run("frames 30");
+            Engine.Run("click MainMenu/Main/Continue");
+            Engine.Run("frames 30");
+            Assert.Equal(scale, GridManager.GridBuilder.grid.GetGridObjectBuilding(99, 84).Instance.transform.localScale);
             RensaTro.FISceneManager.Instance.CallLoadMainMenu();
             Engine.Run("frames 30");
             ModManager.mods.Single().isEnabled = false;

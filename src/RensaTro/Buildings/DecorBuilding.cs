@@ -18,6 +18,7 @@ namespace RensaTro.Buildings
         /// Returns a new empty list on every read, so nothing can be delivered into a decoration.
         /// </summary>
         public override List<ResourceRequirement> AcceptedInputs => new();
+        protected override ResourceManager InputBuffer { get; set; } = new(false, 0, 0);
 
         public override void OnBuildingClicked()
         {
