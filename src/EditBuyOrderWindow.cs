@@ -69,12 +69,14 @@ public class EditBuyOrderWindow : MonoBehaviour
         if (editingBuyOrder != null)
         {
             buyOrder = editingBuyOrder;
-            buyOrder.Name = orderNameTextField.text;
-            buyOrder.Active = activeToggle.isOn;
             // int.Parse throws on empty or non-numeric text, which would abort the save before the
             // order reaches the manager.
-            buyOrder.MaxQuantity = int.Parse(maxQuantityTextField.text);
-            buyOrder.TicksRequired = int.Parse(everyTicksTextField.text);
+            var maxQuantity = int.Parse(maxQuantityTextField.text);
+            var ticksRequired = int.Parse(everyTicksTextField.text);
+            buyOrder.Name = orderNameTextField.text;
+            buyOrder.Active = activeToggle.isOn;
+            buyOrder.MaxQuantity = maxQuantity;
+            buyOrder.TicksRequired = ticksRequired;
             buyOrder.OrderItems = resourceRequirements;
         }
         else
@@ -119,6 +121,7 @@ public class EditBuyOrderWindow : MonoBehaviour
         selectableBuyOrderItem.Init(_storeItems);
         selectableBuyOrderItem.deleteButton.onClick.AddListener(() => DeleteBuyOrder(selectableBuyOrderItem));
         buyOrderItems.Add(selectableBuyOrderItem);
+        addGameObject.gameObject.SetActive(buyOrderItems.Count < maxResources);
 
         // Keeps the add button after the newest row.
         addGameObject.transform.SetAsLastSibling();
