@@ -77,12 +77,12 @@ public class FactionManager : MonoSingleton<FactionManager>, ISaveSystemEntity
         }
 
         var playerItemsToRemove = new List<ResourceBase>();
-        foreach (var item in soldPlayerItems.Keys)
+        foreach (var item in soldPlayerItems.Keys.ToList())
         {
             var values = soldPlayerItems[item];
-            // values is a copy of the tuple and is never written back, so the dictionary count
-            // never changes; only the removal check sees the decayed value.
+            // values is a copy of the tuple, so the decayed count is written back to the dictionary.
             values.count = Decay(values.count, values.dayOfStock);
+            soldPlayerItems[item] = values;
             // Counts are integers, so this is the same as count <= 0.
             if (values.count <= .3f)
             {
@@ -95,10 +95,11 @@ public class FactionManager : MonoSingleton<FactionManager>, ISaveSystemEntity
         playerItemsToRemove.ForEach(x => soldPlayerItems.Remove(x));
 
         var factionItemsToRemove = new List<ResourceBase>();
-        foreach (var item in soldFactionItems.Keys)
+        foreach (var item in soldFactionItems.Keys.ToList())
         {
             var values = soldFactionItems[item];
             values.count = Decay(values.count, values.dayOfStock);
+            soldFactionItems[item] = values;
             if (values.count <= .3f)
             {
                 factionItemsToRemove.Add(item);
@@ -110,12 +111,12 @@ public class FactionManager : MonoSingleton<FactionManager>, ISaveSystemEntity
 
 
     /// <summary>
-    /// With tick 1 and factor 0.1, a start of 10 gives 10 - round(11) = -1, so one call removes a
-    /// record with a positive count.
+    /// With tick 1 and factor 0.1, about a tenth of the count goes each day and the rest is
+    /// truncated, so a record with a positive count shrinks until it reaches zero.
     /// </summary>
     private int Decay(int startValue, int tick, float decayFactor = .1f)
     {
-        return startValue - (int)Math.Round(Math.Pow(startValue * (1 + decayFactor), tick));
+        return (int)(startValue * Math.Pow(1 - decayFactor, tick));
     }
 
     #endregion

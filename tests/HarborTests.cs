@@ -172,9 +172,9 @@ namespace Tests
             Assert.Equal((400, 0, 40), (harbor.Shipment.totalFactionScoreIncrease, FactionManager.Instance.GetStockForItem(Faction.East, log), FactionManager.Instance.GetFactionsStock(log)));
             Assert.Equal(14, Economy.EconomyService.Instance.CalculateDynamicPriceForItem(ingot, null, sell: true));
 
-            // the next day the sales are forgotten; a bid the gold that goes along can't pay is skipped
+            // the sales decay by about a tenth a day; a bid the gold that goes along can't pay is skipped
             Days(2);
-            Assert.Equal((0, 18), (FactionManager.Instance.GetPlayerStock(ingot), Economy.EconomyService.Instance.CalculateDynamicPriceForItem(ingot, null, sell: true)));
+            Assert.Equal((80, 15), (FactionManager.Instance.GetPlayerStock(ingot), Economy.EconomyService.Instance.CalculateDynamicPriceForItem(ingot, null, sell: true)));
             Engine.Run("frames 1");
             harbor.CleanShipments();
             harbor.StartShipment(new List<ResourceRequirement>(), new List<MarketOrder> { new MarketOrder(charcoal, 10, 5) }, Faction.East, 49);
@@ -201,7 +201,7 @@ namespace Tests
 
             Days(1);
             Assert.Equal((80, 16), (logs.CurrentInStock, charcoal.CurrentInStock));
-            Assert.Equal((0, 0), (FactionManager.Instance.GetPlayerStock(Item("Coal")), FactionManager.Instance.GetFactionsStock(log)));
+            Assert.Equal((26, 4), (FactionManager.Instance.GetPlayerStock(Item("Coal")), FactionManager.Instance.GetFactionsStock(log)));
             Assert.Equal("Medium", Engine.Find<RensaTro.UI.Tooltip.TextTooltipTrigger>(Window + "Store/Items/List/StoreItem(Clone)[2]/Stock").content);
 
             // levels by score: -12000 and below enemy, -4000 untrusted, 4000 neutral, 12000 associate, above friendly;
