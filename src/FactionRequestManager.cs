@@ -164,7 +164,7 @@ public class FactionRequestManager : MonoSingleton<FactionRequestManager>, ISave
 
         // This check comes after the random draws for title and duration, so a rejected request
         // still advances _random and shifts every later roll.
-        if (count == 0 || requestedItem.InnerResource is null) return false;
+        if (requestedItem.Count == 0 || requestedItem.InnerResource is null) return false;
 
         var request = new FactionRequestTask(Guid.NewGuid(), Tasks.TaskTimeUnit.Day, duration, title, faction, requestedItem, components, pricePerItem, reward);
 
@@ -208,8 +208,9 @@ public class FactionRequestManager : MonoSingleton<FactionRequestManager>, ISave
                 var available = request.deliveredItemCount + item.Count - request.RequestedItemCount();
                 request.deliveredItemCount = request.RequestedItemCount();
                 item.UpdateCount(available);
-                // Finishing removes the request from the current set. The local requests list
-                // still holds it, so later items in this same call can still match it.
+                // Finishing removes the request from the current set. It is also dropped from the
+                // local requests list, so later items in this same call can't match it.
+                requests.Remove(request);
                 FinishRequest(request);
             }
             else
