@@ -104,6 +104,9 @@ public class FloraLayerHandler : BlockLayerHandler
         System.Random rand = new System.Random((int)(((chunkData.worldReference.mapSeedOffset.x + chunkData.worldPosition.x + (posin.x)) / (noise) +
             (posin.y) * chunkData.worldReference.mapSeedOffset.y * chunkData.worldPosition.y)) *
             (int)(((posin.z) + (chunkData.worldReference.mapSeedOffset.y * chunkData.worldPosition.z)) / noise));
+        // The first two samples decided whether to spawn in TryHandling, so they are skipped here.
+        rand.Next();
+        rand.Next();
         return objects[rand.Next(0, objects.Count)];
     }
 
