@@ -85,7 +85,12 @@ public class FontManager : MonoSingleton<FontManager>
             return;
         }
 
-        Font font = Font.GetPathsToOSFonts().Select(x => new Font(x)).OrderBy(x => x.name).ToArray()[fontIndex - 1];
+        Font[] fonts = Font.GetPathsToOSFonts().Select(x => new Font(x)).OrderBy(x => x.name).ToArray();
+        if (fontIndex > fonts.Length)
+        {
+            return;
+        }
+        Font font = fonts[fontIndex - 1];
         customFontAsset = TMP_FontAsset.CreateFontAsset(font);
         PlayerPrefs.SetInt("FontSetting", fontIndex);
     }
