@@ -57,11 +57,12 @@ public class GlobalResourcesUIController : MonoBehaviour
     }
 
     /// <summary>
-    /// Only Tick is unsubscribed here. The InputAction handler stays registered.
+    /// Tick and InputAction are unsubscribed here.
     /// </summary>
     private void OnDestroy()
     {
         MonoSingleton<EventManager>.Instance.Tick -= OnTick;
+        MonoSingleton<EventManager>.Instance.InputAction -= OnInputAction;
     }
 
     private void StartDestroyRoad()
