@@ -146,9 +146,13 @@ private int LoadResolutionOptions()
 	{
 		resolutionDropdown.ClearOptions();
 		var options = new List<string>();
-		// Only 60 Hz modes are kept, so each width and height appears once. Saved resolution
-		// indices refer to this filtered list, and they shift if the filter changes.
-		_resolutions = Screen.resolutions.Where(resolution => resolution.refreshRate == 60).Distinct().ToArray();
+		// 60 Hz modes come first, then each width and height that has no 60 Hz mode, once. Saved
+		// resolution indices refer to this list, and they shift if the filter changes.
+		var sixtyHzResolutions = Screen.resolutions.Where(resolution => resolution.refreshRate == 60).Distinct().ToList();
+		_resolutions = sixtyHzResolutions.Concat(Screen.resolutions
+			.Where(resolution => !sixtyHzResolutions.Any(r => r.width == resolution.width && r.height == resolution.height))
+			.GroupBy(resolution => new { resolution.width, resolution.height })
+			.Select(group => group.Last())).ToArray();
 		var currentResolutionIndex = 0;
 		for (var i = 0; i < _resolutions.Length; i++)
 		{
