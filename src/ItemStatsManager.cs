@@ -261,9 +261,9 @@ public class ItemStatsManager : MonoSingleton<ItemStatsManager>, ISaveSystemEnti
 
     internal int GetCurrentTotalAmount()
     {
-        // Buy and sell twins are not excluded here, so traded amounts count under both the plain
-        // and the suffixed key.
-        return currentItemStats.Where(x => !x.Key.StartsWith(totalGoldKey)).Sum(x => x.Value);
+        // Only plain item keys count; the gold keys and the buy and sell twins would otherwise add
+        // the same items twice.
+        return currentItemStats.Where(x => !x.Key.StartsWith(totalGoldKey) && !x.Key.EndsWith(sellSuffix) && !x.Key.EndsWith(buySuffix)).Sum(x => x.Value);
     }
 
     internal int GetTotalBuySellStat(BuyHistoryType buyType)
