@@ -100,8 +100,9 @@ public class JewelryStationWindow : BaseBuildingWindow
 	{
 		station.SetRecipe(e);
 		inputVisualizer.Initiallize(station.GetInputBuffer(), station.FilteredInputs.Select(r => r.InnerResource).ToList(), station.SelectedAcceptedInputs);
-		// A new recipe invalidates the old optional choices, so they are re-applied to the station
-		// from the dropdowns.
+		// A new recipe invalidates the old optional choices, so the dropdowns are rebuilt for the
+		// new recipe before being applied to the station.
+		InitializeOptionalDropdowns();
 		UpdateValues(0);
 	}
 
