@@ -249,15 +249,17 @@ public class MenuOptions : MonoBehaviour
     
     private void SetMaxQuickSaves(string max)
     {
-        // int.Parse throws on empty or non-numeric text, including while the field is being
-        // cleared during editing.
-        _currentMaxQuickSaves = int.Parse(max);
+        // Empty or non-numeric text, including while the field is being cleared during editing,
+        // is ignored and the previous value is kept.
+        if (!int.TryParse(max, out var value)) return;
+        _currentMaxQuickSaves = value;
         SaveSettings();
     }
     
     private void SetMaxAutoSaves(string max)
     {
-        _currentMaxAutoSaves = int.Parse(max);
+        if (!int.TryParse(max, out var value)) return;
+        _currentMaxAutoSaves = value;
         SaveSettings();
     }
     
@@ -272,7 +274,8 @@ public class MenuOptions : MonoBehaviour
     {
         // The value is parsed as an int but stored in a float field, so fractional intervals are
         // rejected by the parse.
-        _currentAutoSaveInterval = int.Parse(interval);
+        if (!int.TryParse(interval, out var value)) return;
+        _currentAutoSaveInterval = value;
         SaveSettings();
     }
 
@@ -393,8 +396,17 @@ public class MenuOptions : MonoBehaviour
     
     public void LoadGameSettings()
     {
-        // Setting .text, .value and .isOn fires the listeners, which copy these values into the
-        // private fields; SaveSettings returns early because _loaded is still false.
+        // The private fields are set directly, because setting .text, .value and .isOn only fires
+        // the listeners when the value changes; SaveSettings returns early because _loaded is
+        // still false.
+        _currentAutoSaveInterval = MonoSingleton<GameOptionsManager>.Instance.AutoSaveInterval;
+        _currentMaxQuickSaves = MonoSingleton<GameOptionsManager>.Instance.MaxQuickSaves;
+        _currentMaxAutoSaves = MonoSingleton<GameOptionsManager>.Instance.MaxAutoSaves;
+        _currentYoinkIntensity = MonoSingleton<GameOptionsManager>.Instance.YoinkIntensity;
+        _dayNightEnabled = MonoSingleton<GameOptionsManager>.Instance.EnableDayNight;
+        _autoOpenWindow = MonoSingleton<GameOptionsManager>.Instance.AutoOpenWindow;
+        _currentGridLinesSettings = MonoSingleton<GameOptionsManager>.Instance.GridLines;
+        _useAmPm = MonoSingleton<GameOptionsManager>.Instance.UseAmPm;
         autoSaveInterval.text = MonoSingleton<GameOptionsManager>.Instance.AutoSaveInterval.ToString();
         maxQuickSaves.text = MonoSingleton<GameOptionsManager>.Instance.MaxQuickSaves.ToString();
         maxAutoSaves.text = MonoSingleton<GameOptionsManager>.Instance.MaxAutoSaves.ToString();
