@@ -133,11 +133,13 @@ public class MilestoneDefinition : ScriptableObject, ICloneable, IMilestoneDefin
 	
 	public static MilestoneDefinition FromIMilestoneDefinition(IMilestoneDefinition milestoneDefinition)
 	{
-		return new MilestoneDefinition(milestoneDefinition.TitleKey, milestoneDefinition.DescriptionKey, milestoneDefinition.Icon,
+		var copy = new MilestoneDefinition(milestoneDefinition.TitleKey, milestoneDefinition.DescriptionKey, milestoneDefinition.Icon,
 			milestoneDefinition.PrerequisiteMilestones, milestoneDefinition.Achieved, milestoneDefinition.Category, milestoneDefinition.RequirementType,
 			milestoneDefinition.ResourceMilestoneRequirement, milestoneDefinition.BuildingRequirement,
 			milestoneDefinition.RoadRequirement, milestoneDefinition.BuildingResearchRequirement,
 			milestoneDefinition.WorkerRequirement, milestoneDefinition.SpecialMilestoneRequirement);
+		copy.InternalStatsKeyRequirement = milestoneDefinition.StatsKeyRequirement as global::StatsKeyRequirement;
+		return copy;
 	}
 
 	public List<ITreeViewItem> GetPrerequisites()

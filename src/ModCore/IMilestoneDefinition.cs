@@ -16,6 +16,7 @@ namespace ModCore
         IBuildingMilestoneRequirement BuildingRequirement { get; }
         IRoadMilestoneRequirement RoadRequirement { get; }
         IBuildingResearchMilestoneRequirement BuildingResearchRequirement { get; }
+        IStatsKeyRequirement StatsKeyRequirement { get; }
         IWorkerMilestoneRequirement WorkerRequirement { get; }
         SpecialMilestones SpecialMilestoneRequirement { get; }
     }
