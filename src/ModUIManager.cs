@@ -155,14 +155,20 @@ public class ModUIManager : MonoBehaviour
             if (paths.Length == 0)
                 return;
             
-            modFolder = paths[0];
-            print(modFolder);
+            string folder = paths[0];
+            print(folder);
 
             // The info file must be named after the folder, e.g. "Mods/Foo" needs
             // "Mods/Foo/Foo.info".
-            string modName = modFolder.Split(Path.DirectorySeparatorChar).Last();
-            var modInfoJson = JsonUtility.FromJson<ModInfo>(File.ReadAllText(Path.Combine(modFolder, modName + ".info")));
+            string modName = folder.Split(Path.DirectorySeparatorChar).Last();
+            var modInfoJson = JsonUtility.FromJson<ModInfo>(File.ReadAllText(Path.Combine(folder, modName + ".info")));
+            if (modInfoJson == null)
+            {
+                print("couldn't set mod");
+                return;
+            }
             WriteModInfo(modInfoJson);
+            modFolder = folder;
             step2.SetActive(true);
         }
         catch (System.Exception)
