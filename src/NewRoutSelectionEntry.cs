@@ -381,7 +381,9 @@ public class NewRoutSelectionEntry : MonoBehaviour
                 target.FilteredInputs.Any(r =>
                     r.InnerResource == res || 
                     res.MaterialItemTypeIds.FirstOrDefault() == (long)MaterialItemType.None && 
-                    r.InnerResource.MaterialItemTypeIds.FirstOrDefault() != (long)MaterialItemType.None)).Distinct().ToList();
+                    r.InnerResource.MaterialItemTypeIds.FirstOrDefault() != (long)MaterialItemType.None &&
+                    r.InnerResource.ItemTypeId == res.ItemTypeId &&
+                    r.InnerResource.SpecificItemTypeId == res.SpecificItemTypeId)).Distinct().ToList();
     }
 
     private List<ResourceBase> GetResourcesFromCurrentRecipes(BaseBuilding current)
