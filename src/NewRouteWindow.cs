@@ -351,6 +351,8 @@ public class NewRouteWindow : MonoBehaviour
             _routeSelectionEntries.Remove(entry);
             UpdateChildArrows();
             UpdateRouteName();
+            UpdateEstimatedTime();
+            UpdateSellItemToggle();
         });
 
         SelectBuilding(building, entry);
