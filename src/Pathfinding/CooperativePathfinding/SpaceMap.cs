@@ -64,8 +64,9 @@ namespace Pathfinding.CooperativePathfinding
 
         public override void Clear()
         {
-            // Only road tiles are cleared; heights stay in heightMap.
+            // Road tiles and their heights are cleared together.
             worldMap.Clear();
+            heightMap.Clear();
         }
 
         public override int CalculateIndex(Position3D position)
