@@ -40,7 +40,7 @@ public class ProgressClass : MonoSingleton<ProgressClass>, IProgress<float>
     {
         // Values not above the last one are ignored, so the shown progress only moves forward.
         if (lastValue >= value) return;
-        lastValue = value;
+        lastValue = value >= 1 ? 0 : value;
         if (content != null)
         {
             // Below 1 it shows a percentage, e.g. 0.456 shows 46%. Reaching 1 hides the overlay.
