@@ -101,7 +101,8 @@ namespace RensaTro.Audio
                 var musicToPlay = musicSourceArray[toggle].clip;
 
                 // By time of day, a random clip whose window contains the current time is picked;
-                // if none fits, the clip already on this source is reused.
+                // if none fits, the clip already on this source is reused, or the next one in list
+                // order when the source has none.
                 if (DayNightManager.Instance is not null && !_overridePlay)
                 {
                     float time = DayNightManager.Instance.TimeOfDay;
@@ -110,12 +111,16 @@ namespace RensaTro.Audio
                     {
                         musicToPlay = temp.OrderBy(x => UnityEngine.Random.Range(0, 100)).First().Audio;
                     }
+                    else if (musicToPlay == null)
+                    {
+                        musicToPlay = clipInfoArray[nextClip % clipInfoArray.Length].Audio;
+                    }
                 }
                 else
                 {
                     // Without a day-night cycle or on an override, clips play in list order via
                     // nextClip.
-                    musicToPlay = clipInfoArray[nextClip].Audio;
+                    musicToPlay = clipInfoArray[nextClip % clipInfoArray.Length].Audio;
                 }
 
                 musicSourceArray[toggle].clip = musicToPlay;
@@ -237,7 +242,7 @@ namespace RensaTro.Audio
             double duration = (double)clips[0].Audio.samples / clips[0].Audio.frequency;
             // nextStartTime is moved past this clip so playlist scheduling resumes after it when
             // playOnce is false.
-            nextStartTime += duration;
+            nextStartTime = AudioSettings.dspTime + duration;
 
             musicSourceArray[1 - toggle].clip = clips[0].Audio;
 
