@@ -162,6 +162,8 @@ namespace RensaTro.Buildings
                 return;
 
             var tickCountRemainingForFuelSource = HeatSourceBuffer.GetAsList().FirstOrDefault();
+            if (tickCountRemainingForFuelSource == null)
+                return;
             var resourceRequirement = new ResourceRequirement(tickCountRemainingForFuelSource.InnerResource, 1, tickCountRemainingForFuelSource.IsMultipleOptional);
             HeatSourceBuffer.RemoveResource(resourceRequirement);
 
@@ -1146,6 +1148,8 @@ namespace RensaTro.Buildings
                 MonoSingleton<DayNightManager>.Instance.RemoveLights(NightLights);
             }
             MonoSingleton<EventManager>.Instance.StationSFXChanged -= OnStationSFXVolumeChanged;
+            MonoSingleton<UnlockablesManager>.Instance.newMaterialUnlocked -= OnMaterialUnlocked;
+            MonoSingleton<UnlockablesManager>.Instance.newItemUnlocked -= OnItemUnlocked;
         }
 
         public override string ToString()
