@@ -69,6 +69,9 @@ namespace Tests
             Assert.Equal(first, Positions());
             Engine.NewGame("Bob", Seed("XYZ"));
             Assert.NotEqual(first, Positions());
+            // an empty seed starts a game too
+            Engine.NewGame("Bob", "click MainMenu/NewGamePanel/Randomize");
+            Assert.NotEmpty(Positions());
         }
     }
 }

@@ -218,10 +218,10 @@ namespace RensaTro
                     {
                         // Derives the map offset from the seed's characters: x is the first
                         // character's code minus the rest, and z is their sum. For example, "AB"
-                        // (65, 66) gives x = -1 and z = 131. An empty seed throws, because
-                        // Aggregate has no element to start from.
-                        var x = options.Seed.ToCharArray().Select(x => (int)x).Aggregate((a, b) => a - b);
-                        var z = options.Seed.ToCharArray().Select(x => (int)x).Aggregate((a, b) => a + b);
+                        // (65, 66) gives x = -1 and z = 131. An empty seed gives an offset of
+                        // (0, 0).
+                        var x = options.Seed.ToCharArray().Select(x => (int)x).DefaultIfEmpty().Aggregate((a, b) => a - b);
+                        var z = options.Seed.ToCharArray().Select(x => (int)x).DefaultIfEmpty().Aggregate((a, b) => a + b);
                         world.mapSeedOffset = new Vector2Int(x, z); 
                     }
 
