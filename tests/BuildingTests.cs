@@ -206,6 +206,12 @@ namespace Tests
             var bench = Place<DecorBuilding>("Decor/Bench", x + 4, z);
             Assert.Equal(6002, bench.DecorativeBuildingTypeId);
             Assert.Equal(gold - 25 - 50, GoldHelper.GetGold());
+
+            // a free drag (Repeat held) charges each of its pieces too
+            Select("Assets/Adressables/Buildings/Decor/Hedge.asset");
+            Drag("Repeat", (x, z + 4), (x + 1, z + 4), (x + 1, z + 5));
+            Assert.NotNull(At(x + 1, z + 5).Instance);
+            Assert.Equal(gold - 25 - 50 - 5 * 3, GoldHelper.GetGold());
         }
 
         [Fact]

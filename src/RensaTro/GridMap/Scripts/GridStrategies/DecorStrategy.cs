@@ -171,10 +171,11 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
             if (_placingFreeDecor || (decorInputs.FreeDecor && !_placingLineDecor))
             {
                 HandlePlacingFreeDecor(decorInputs.FreeDecor);
+                _cost = ConnectableStrategyUtils.CalculateDecorCost(_freeDrawPositions.ToList(), _decorDefinition);
             }
 
-            // The tooltip is shown only while there is a non-zero cost. Free draw never sets
-            // _cost, so its cost here stays 0.
+            // The tooltip is shown only while there is a non-zero cost. Free draw recomputes
+            // _cost from its current path on every event.
             if (_cost != 0) TooltipManager.ShowTooltipText($"<sprite=0>{_cost}", "");
         }
 
