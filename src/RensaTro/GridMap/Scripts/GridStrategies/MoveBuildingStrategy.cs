@@ -18,6 +18,8 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
         private readonly System.Collections.Generic.IList<Material[]> _originalMaterials;
         private readonly Vector3 _originalPosition;
         private readonly Facing _originalFacing;
+        private readonly int _originalStartX;
+        private readonly int _originalStartZ;
 
         private readonly Material _validPlacementMaterial;
         private readonly Material _invalidPlacementMaterial;
@@ -41,6 +43,8 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
 
             _originalPosition = building.Instance.transform.position;
             _originalFacing = building.Facing;
+            _originalStartX = building.StartX;
+            _originalStartZ = building.StartZ;
             _facing = building.Facing;
             _rotated = building.Facing != 0;
 
@@ -101,9 +105,8 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
             LeanTween.cancel(_gridObject.Instance);
 
             var originalRotation = Quaternion.Euler(_originalFacing.ToBuildingRotationVector3());
-            // Restores the grid coordinates by truncating the world position; this relies on world
-            // units matching grid cells.
-            _gridObject.Transform((int)_originalPosition.x, (int)_originalPosition.z);
+            // Restores the grid coordinates recorded when the move started.
+            _gridObject.Transform(_originalStartX, _originalStartZ);
             _gridObject.Instance.transform.position = _originalPosition;
             _gridObject.Instance.transform.rotation = originalRotation;
 
