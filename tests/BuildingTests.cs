@@ -162,12 +162,12 @@ namespace Tests
             Assert.True(SpaceMap.Instance.ContainsRoad(new Position3D(x + 2, z + 2, 0)));
             Assert.Equal(5, SpaceTimeMap.Instance.AmountOfRoads);
 
-            // A free drag charges at each step the cells from the last to this one, both included: 2 + 2 + 2 here.
+            // A free drag charges each of its tiles once.
             Select("Assets/Adressables/Roads/WoodenRoad.asset");
             gold = GoldHelper.GetGold();
             Drag("Repeat", (x + 4, z), (x + 5, z), (x + 5, z + 1));
             Assert.Equal(8, Roads());
-            Assert.Equal(gold - 10 * (2 + 2 + 2), GoldHelper.GetGold());
+            Assert.Equal(gold - 10 * 3, GoldHelper.GetGold());
 
             gold = GoldHelper.GetGold();
             Drag("MultiSelect", (x, z + 4), (x + 2, z + 5));

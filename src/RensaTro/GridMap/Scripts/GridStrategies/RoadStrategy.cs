@@ -412,14 +412,12 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
                 
                 _rectStraightPositions.ForEach(HandleDeletion);
 
-                // The straight strip only re-rotates roads and then ends through
-                // FinalizeRoadPlacement, which plays the destruction sound because _deleting is
-                // set, while the other delete paths also re-rotate decor.
-                ApplyRoadRotations(_startPosition.Value);
-                ApplyRoadRotations(_endPosition.Value);
-                ApplyRoadRotations(_rectStraightPositions);
+                // The straight strip re-rotates roads and decor like the other delete paths.
+                HandleRotations(_startPosition.Value);
+                HandleRotations(_endPosition.Value);
+                HandleRotations(_rectStraightPositions);
 
-                FinalizeRoadPlacement();
+                FinalizeRoadDeletion();
                 return;
             }
             
@@ -563,9 +561,8 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
             _lastPosition = position;
             positions.ForEach(position =>
             {
-                // HashSet ignores tiles already in the path, but their cost is still added again.
-                _freeDrawPositions.Add(position);
-                if (!_deleting)
+                // HashSet ignores tiles already in the path, and their cost is not added again.
+                if (_freeDrawPositions.Add(position) && !_deleting)
                 {
                     _cost +=
                         ConnectableStrategyUtils.CalculateRoadCost(position, _roadDefinition);
@@ -1465,8 +1462,7 @@ namespace RensaTro.GridMap.Scripts.GridStrategies
         /// </summary>
         private void FinalizeRoadPlacement()
         {
-            // Also reached from the straight rectangle delete path, where _cost stays 0 because
-            // costs are not summed while deleting.
+            // Costs are not summed while deleting, so _cost stays 0 in that case.
             GoldHelper.RemoveGold(_cost);
             GlobalResourceManager.Instance.ui.UpdateVisuals();
             SoundManager.Instance.PlayEffect(_deleting ? _destructionAudioClip : _placementAudioClip);
