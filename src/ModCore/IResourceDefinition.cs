@@ -6,6 +6,7 @@ namespace ModCore
     {
         string Name { get; }
         IResourceBase Resource { get; }
+        bool Craftable { get; }
         bool HasComponents { get; }
         List<IResourceRecipe> Recipes { get; }
         float Price { get; }

@@ -160,14 +160,14 @@ namespace RensaTro.Items {
             // 1.05 gives 10.5, which ceils to 11, so count 3 sells for 33.
             var totalCost = (float)(int)Math.Ceiling(Price + priceModFromDifficulty + priceModFromWorldEvent) * count;
 
-            // Components are priced once each at count 1, whatever count is. A duplicated
+            // Each component is priced at the same count as the resource. A duplicated
             // component adds its price once per occurrence.
             if (resource.Components.Any()) { //If the resource has components, we need to add them to the price
                 foreach (var component in resource.Components) {
                     // Components without a registered definition are skipped and add nothing.
                     var componentItem = ResourceDefinitionManager.Instance.getResourceItemDefinition(component);
                     if (componentItem) {
-                        totalCost += componentItem.CalculateSellPrice(component, 1);
+                        totalCost += componentItem.CalculateSellPrice(component, count);
                     }
                 }
             } 
@@ -224,13 +224,12 @@ namespace RensaTro.Items {
         /// </summary>
         public static ResourceDefinition FromIResourceDefinition(IResourceDefinition resourceDefinition) {
             var resourceDefinitionClone = CreateInstance<ResourceDefinition>();
-            // Craftable is read from the new, default-initialised instance, so the copy always
-            // ends up with the default value rather than the mod's.
+            // Craftable is read from the mod-supplied definition, so the copy keeps the mod's value.
             resourceDefinitionClone.Init(
                 resourceDefinition.Resource != null
                     ? ResourceBase.FromIResourceBase(resourceDefinition.Resource)
                     : null,
-                resourceDefinitionClone.Craftable,
+                resourceDefinition.Craftable,
                 resourceDefinition.HasComponents,
                 resourceDefinition.Recipes?.Select(ResourceRecipe.FromIResourceRecipe).ToList(),
                 resourceDefinition.Price,
