@@ -64,6 +64,7 @@ namespace RensaTro.Pathfinding
             }
 
             var baseBuilding = gridObject.Instance.GetComponent<BaseBuilding>();
+            if (baseBuilding == null) return;
             
             SelectBuilding(baseBuilding);
         }
@@ -77,9 +78,6 @@ namespace RensaTro.Pathfinding
 
         private void SelectBuilding(BaseBuilding baseBuilding)
         {
-            // A null building, such as a cancel when none was stored, leaves picking mode running.
-            if (baseBuilding == null) return;
-            
             var (item1, item2) = _currentlyFollowing;
             // Reopens the worker panel only if a worker was being followed when picking began.
             if (item1 != null || item2 != null)
@@ -89,7 +87,9 @@ namespace RensaTro.Pathfinding
             
             UIManager.Instance.ShowAll();
 
-            _routeEntry.SelectBuilding(baseBuilding, false);
+            // A null building, such as a cancel when none was stored, ends picking mode without
+            // changing the entry.
+            if (baseBuilding != null) _routeEntry.SelectBuilding(baseBuilding, false);
 
             // Every open window's completion callback runs the same reset, so the state change and
             // clearing happen once per window.
