@@ -201,14 +201,14 @@ namespace RensaTro
 
             if (ignoreComponents && !ignoreMaterials)
             {
-                resourceBaseOut = inventory.Keys.FirstOrDefault(x =>
-                    x.IsSameTypeAndAllMaterials(requirement.InnerResource));
+                resourceBaseOut = inventory.Where(x => x.Value >= requirement.Count)
+                    .FirstOrDefault(x => x.Key.IsSameTypeAndAllMaterials(requirement.InnerResource)).Key;
             }
 
             if (!ignoreComponents & ignoreMaterials)
             {
-                resourceBaseOut = inventory.Keys.FirstOrDefault(x =>
-                    x.IsSameTypeAndComponents(requirement.InnerResource));
+                resourceBaseOut = inventory.Where(x => x.Value >= requirement.Count)
+                    .FirstOrDefault(x => x.Key.IsSameTypeAndComponents(requirement.InnerResource)).Key;
             }
             
             // With no looser match, the exact key is used; HasRequirement has already confirmed it
@@ -247,28 +247,30 @@ namespace RensaTro
                 return false;
             }
 
+            var result = true;
             foreach (var requirement in requirements)
             {
-                AddResource(requirement);
+                result &= AddResource(requirement);
             }
 
-            return true;
+            return result;
         }
         
         public bool RemoveResources(List<ResourceRequirement> requirements, bool ignoreMaterials = false, bool ignoreComponents = true)
         {
-            if (!HasRequirements(requirements))
+            if (!HasRequirements(requirements, ignoreMaterials, ignoreComponents))
             {
                 return false;
             }
 
+            var result = true;
             foreach (var requirement in requirements)
             {
                 // Requirements with a specific item type always ignore materials.
-                RemoveResource(requirement, ignoreMaterials || !requirement.IsSpecificItemType((long)SpecificItemType.None), ignoreComponents);
+                result &= RemoveResource(requirement, ignoreMaterials || !requirement.IsSpecificItemType((long)SpecificItemType.None), ignoreComponents);
             }
 
-            return true;
+            return result;
         }
         
         public bool HasResource(ResourceBase resource, bool ignoreMaterials = false, bool ignoreComponents = true)
@@ -347,12 +349,13 @@ namespace RensaTro
                 return false;
             }
             
+            var result = true;
             foreach (var requirement in requirements)
             {
-                MoveItemTo(target, requirement, ignoreMaterials, ignoreComponents);
+                result &= MoveItemTo(target, requirement, ignoreMaterials, ignoreComponents);
             }
             
-            return true;
+            return result;
         }
 
         public bool MoveItemTo(ResourceManager target, ResourceRequirement requirement, bool ignoreMaterials = false, bool ignoreComponents = true)
@@ -377,8 +380,14 @@ namespace RensaTro
                 requirement.Count,
                 requirement.IsMultipleOptional);
                      
-            // If the target refuses, the items are already gone from this inventory.
-            return target.AddResource(itemToTransfer);
+            // If the target refuses, the items are put back into this inventory.
+            if (!target.AddResource(itemToTransfer))
+            {
+                AddResource(new ResourceRequirement(resourceBase, requirement.Count, requirement.IsMultipleOptional));
+                return false;
+            }
+
+            return true;
         }
 
         public bool IsEmpty()
