@@ -31,8 +31,8 @@ namespace RensaTro.UI.Windows
         }
 
         /// <summary>
-        /// Every tick reloads all routes and overwrites the list items, with the full list sorted
-        /// by the current key.
+        /// Every tick reloads all routes and overwrites the list items, with the routes matching
+        /// the name filter sorted by the current key.
         /// </summary>
         private void OnTick(object sender, System.EventArgs e)
         {
@@ -57,7 +57,8 @@ namespace RensaTro.UI.Windows
         void UpdateVisuals()
         {
             _allRoutes = RouteManager.Instance.GetAllRoutes().ToList();
-            OverrideListItems(FilterBy(_allRoutes, _lastOrderedBy));
+            var filter = routeNameFilter.text.ToLower();
+            OverrideListItems(FilterBy(_allRoutes.Where(x => x.Name.ToLower().Contains(filter)), _lastOrderedBy));
         }
 
         void FilterChanged(string filter)
