@@ -30,11 +30,15 @@ public class ResourceCategories : MonoBehaviour
     {
         station = building;
         this.recipeUI = recipeUI;
+        if (_lastCategory != null)
+            _lastCategory.border.overrideSprite = null;
+        _lastCategory = null;
         categories = GetComponentsInChildren<ResourceCategory>().ToList();
         categories.ForEach(x =>
         {
             // The recipe is read when the click happens, so a recipe chosen later is still
             // highlighted.
+            x.selectButton.onClick.RemoveAllListeners();
             x.selectButton.onClick.AddListener(() => SelectCategory(x, building.SelectedRecipe?.InternalResource));
         });
         
