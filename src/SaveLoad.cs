@@ -19,12 +19,6 @@ public class SaveLoad : MonoBehaviour
     {
         var profiles = SaveManager.Instance.GetProfiles(true);
 
-        // With no profiles the panel keeps whatever entries and active state it already had.
-        if (!profiles.Any())
-        {
-            return;
-        }
-
         // Old entries are cleared first so reopening the panel never shows a profile twice.
         foreach (Transform profile in profilesParent.transform)
         {
@@ -129,5 +123,7 @@ public class SaveLoad : MonoBehaviour
         SaveManager.Instance.currentPlayer = profile.playerName;
         
         FISceneManager.Instance.LoadSave(data, false);
+        // Loading from a paused menu would otherwise leave the game frozen.
+        Time.timeScale = 1;
     }
 }
