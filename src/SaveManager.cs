@@ -214,9 +214,13 @@ public class SaveManager : MonoSingleton<SaveManager>
         List<PlayerProfile> names = GetProfiles();
         if (names.Any(x => x.playerName == profileName))
         {
-            // Counts every profile whose name starts with this one, so "Bob" with "Bob" and
+            // Takes the lowest free suffix, so "Bob" with "Bob" and
             // "Bob(1)" present gives "Bob(2)".
-            int count = names.Count(x => x.playerName.StartsWith(profileName));
+            int count = 1;
+            while (names.Any(x => x.playerName == $"{profileName}({count})"))
+            {
+                count++;
+            }
             return $"{profileName}({count})";
         }
 

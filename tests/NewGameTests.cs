@@ -29,6 +29,18 @@ namespace Tests
             Assert.Single(Directory.GetFiles(data + "/saves/Bob", "*AutoSave.save"));
             Assert.Equal(GameState.OVERWORLD, StateManager.Instance().CurrentState);
             Assert.False(LoadingScreenManager.Instance.loadingScreen.activeSelf);
+
+            // a name already taken gets the lowest free number
+            foreach (var player in new[] { "Bob(2)", "Bob" })
+            {
+                Engine.Run("key Menu");
+                Engine.Run("click UI/PauseMenu/Content/Main/MainMenu");
+                Engine.Run("click MainMenu/Main/NewGame");
+                Engine.Run("type MainMenu/NewGamePanel/PlayerName " + player);
+                Engine.Run("click MainMenu/NewGamePanel/Start");
+                Engine.Run("frames 40");
+            }
+            Assert.Equal("Bob(1)", SaveManager.Instance.currentPlayer);
         }
 
         [Fact]
