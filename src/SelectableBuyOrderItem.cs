@@ -99,9 +99,12 @@ public class SelectableBuyOrderItem : MonoBehaviour
         if (_filteredItems.Any())
         {
             if (emit)
-                itemDropdown.value = GetConvertedIndex(0);
+            {
+                itemDropdown.SetValueWithoutNotify(0);
+                itemDropdown.onValueChanged.Invoke(0);
+            }
             else
-                itemDropdown.SetValueWithoutNotify(GetConvertedIndex(0));
+                itemDropdown.SetValueWithoutNotify(0);
         }
         else
         {
