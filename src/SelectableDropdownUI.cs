@@ -90,11 +90,11 @@ public class SelectableDropdownUI : MonoBehaviour
         {
             if(emit)
             {
-                dropdown.value = GetConvertedIndex(0);
+                dropdown.value = 0;
             }
             else
             {
-                dropdown.SetValueWithoutNotify(GetConvertedIndex(0));
+                dropdown.SetValueWithoutNotify(0);
             }
         }
         else
