@@ -69,9 +69,9 @@ public class SelectableInventoryItemUI : MonoBehaviour
 
         dropdown.options.Clear();
         dropdown.options.AddRange(filteredEntries);
-        // This indexes Options while the dropdown holds one entry per key, so the two agree only
-        // when each option has a single key.
-        dropdown.SetValueWithoutNotify(Options.FindLastIndex(o => o == selectedOption));
+        // The dropdown holds one entry per key, so the index counts the keys of every option
+        // before the selected one.
+        dropdown.SetValueWithoutNotify(Options.Take(Options.FindLastIndex(o => o == selectedOption)).SelectMany(o => o.GetResourceKeys()).Count());
 
         UpdateVisuals();
 
@@ -95,11 +95,12 @@ public class SelectableInventoryItemUI : MonoBehaviour
         {
             if (emit)
             {
-                dropdown.value = GetConvertedIndex(0);
+                dropdown.SetValueWithoutNotify(0);
+                dropdown.onValueChanged.Invoke(dropdown.value);
             }
             else
             {
-                dropdown.SetValueWithoutNotify(GetConvertedIndex(0));
+                dropdown.SetValueWithoutNotify(0);
             }
         }
         else
