@@ -104,9 +104,9 @@ public class SelectableRecipeUI : MonoBehaviour
 			if (filteredEntries.Any())
 			{
 				if(emit)
-					dropdown.value = GetConvertedIndex(0);
+					dropdown.value = 0;
 				else
-					dropdown.SetValueWithoutNotify(GetConvertedIndex(0));
+					dropdown.SetValueWithoutNotify(0);
 			}
 			else
 			{
