@@ -10,7 +10,7 @@ public class SkyboxModule : DayNightModule
 /// </summary>
 public override void UpdateModule(float intensity)
     {
-        RenderSettings.skybox.SetColor("_SkyTinkt", skyColor.Evaluate(intensity));
+        RenderSettings.skybox.SetColor("_SkyTint", skyColor.Evaluate(intensity));
         RenderSettings.skybox.SetColor("_GroundColor", horizonColor.Evaluate(intensity));
     }
 }
