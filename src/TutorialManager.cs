@@ -128,7 +128,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveSystemEntity
 
         // The next step is the name with its two-digit suffix plus one, e.g. "Intro05" becomes
         // "Intro06".
-        string incrementedName = IncrementStringEnding(_currentTutorial.name);
+        string incrementedName = IncrementStringEnding(_currentTutorialName);
         // A synchronous load, which blocks the frame until it finishes.
         MilestoneDefinition loadedTutorial = Addressables.LoadAssetAsync<MilestoneDefinition>($"Assets/Adressables/Tutorial/Demo/{incrementedName}.asset").WaitForCompletion();
 
@@ -136,7 +136,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveSystemEntity
         if (loadedTutorial != null)
         {
             _currentTutorial = (MilestoneDefinition)loadedTutorial.Clone(); // Cast the asset to MilestoneDefinition
-            _currentTutorialName = _currentTutorial.name;
+            _currentTutorialName = loadedTutorial.name;
             if (!(goToBuilding is null))
             {
                 goToBuilding.gameObject.SetActive(tutorialHasValidBuilding());
