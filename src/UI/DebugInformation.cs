@@ -160,8 +160,8 @@ namespace UI
 
         private void HandlePathfindingInformationDebug()
         {
-            // This check only guarantees at least one unit, yet the five labels below read units 0
-            // to 4.
+            // This check only guarantees at least one unit, so the labels for units 1 to 4 are
+            // cleared when those units do not exist.
             if (!showPathfindingInformation ||
                 SpaceTimeMap.Instance == null ||
                 UnitController.Instance.GetUnits().Count == 0)
@@ -169,10 +169,10 @@ namespace UI
 
             pathfindingInformationLabel.SetText(MarkupPathfindingInformation());
             workerInformationLabel1.SetText(MarkupWorkerInformation(UnitController.Instance.GetUnits()[0]));
-            workerInformationLabel2.SetText(MarkupWorkerInformation(UnitController.Instance.GetUnits()[1]));
-            workerInformationLabel3.SetText(MarkupWorkerInformation(UnitController.Instance.GetUnits()[2]));
-            workerInformationLabel4.SetText(MarkupWorkerInformation(UnitController.Instance.GetUnits()[3]));
-            workerInformationLabel5.SetText(MarkupWorkerInformation(UnitController.Instance.GetUnits()[4]));
+            workerInformationLabel2.SetText(UnitController.Instance.GetUnits().Count > 1 ? MarkupWorkerInformation(UnitController.Instance.GetUnits()[1]) : string.Empty);
+            workerInformationLabel3.SetText(UnitController.Instance.GetUnits().Count > 2 ? MarkupWorkerInformation(UnitController.Instance.GetUnits()[2]) : string.Empty);
+            workerInformationLabel4.SetText(UnitController.Instance.GetUnits().Count > 3 ? MarkupWorkerInformation(UnitController.Instance.GetUnits()[3]) : string.Empty);
+            workerInformationLabel5.SetText(UnitController.Instance.GetUnits().Count > 4 ? MarkupWorkerInformation(UnitController.Instance.GetUnits()[4]) : string.Empty);
         }
         private string MarkupPathfindingInformation()
         {
