@@ -139,9 +139,12 @@ public class BuildingResearchMilestoneRequirement : IBuildingResearchMilestoneRe
 	public static BuildingResearchMilestoneRequirement FromIBuildingResearchMilestoneRequirement(
 		IBuildingResearchMilestoneRequirement buildingResearchRequirement)
 	{
-		// Only the research key is carried over; AnyResearch and QuantityAnyResearch keep their
-		// defaults.
-		return new BuildingResearchMilestoneRequirement(buildingResearchRequirement.ResearchKey);
+		// The research key, AnyResearch and QuantityAnyResearch are carried over.
+		return new BuildingResearchMilestoneRequirement(buildingResearchRequirement.ResearchKey)
+		{
+			AnyResearch = buildingResearchRequirement.AnyResearch,
+			QuantityAnyResearch = buildingResearchRequirement.QuantityAnyResearch
+		};
 	}
 }
 
