@@ -13,7 +13,7 @@ public class WaterLayerHandler : BlockLayerHandler
 
     protected override bool TryHandling(ChunkData chunkData, int x, int y, int z, int surfaceHeightNoise, Vector2Int mapSeedOffset)
     {
-        random = new System.Random();
+        if (random == null) random = new System.Random();
 
         int seaHeightLevel = WorldDataHelper.seaHeight;
         // A sea height of 0 turns water off. Otherwise this fills from just above the surface up
