@@ -28,7 +28,7 @@ public class WikiManager : MonoSingleton<WikiManager>
         // The tips tab reuses generalContent, so only three content objects are toggled.
         var buttons = new List<GameObject> {generalContent, buildingsContent, itemsContent};
         generalButton.RegisterTabWithAction(generalContent, buttons, () => InitGeneralTab());
-        tipsButton.RegisterTabWithAction(tipsContent, buttons, () => InitTipsTab());
+        tipsButton.RegisterTabWithAction(generalContent, buttons, () => InitTipsTab());
         buildingsButton.RegisterTabWithAction(buildingsContent, buttons, () => InitBuildingsTab());
         itemsButton.RegisterTabWithAction(itemsContent, buttons, () => InitItemsTab());
         
