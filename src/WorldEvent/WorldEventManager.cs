@@ -121,8 +121,9 @@ namespace WorldEvent
         {
             if (activeEvent.resources != null && activeEvent.resources.Contains(resource))
             {
-                // BuySell matches any active event type, so both directions receive the modifier.
-                if (buyType == activeEvent.type || buyType == BuyHistoryType.BuySell)
+                // BuySell on either side matches any type, so both directions receive the modifier.
+                if (buyType == activeEvent.type || buyType == BuyHistoryType.BuySell ||
+                    activeEvent.type == BuyHistoryType.BuySell)
                 {
                     return activeEvent.newPrice;
                 }
