@@ -130,7 +130,7 @@ namespace Tests
             var world = World.Instance;
             int Height(int x, int z) => WorldDataHelper.GetHeightForGlobalPosition(world, x, z);
             // Cells north-east of the start, where the camera sees each cell's own ground.
-            var cells = Enumerable.Range(Start.GridX + 4, 12).SelectMany(x => Enumerable.Range(Start.GridZ, 24).Select(z => (x, z))).ToList();
+            var cells = Enumerable.Range(Start.GridX + 6, 12).SelectMany(x => Enumerable.Range(Start.GridZ + 5, 24).Select(z => (x, z))).ToList();
             var water = cells.First(c => Height(c.x, c.z) < world.seaHeight);
             var slope = cells.First(c => Height(c.x, c.z) >= world.seaHeight && Height(c.x + 1, c.z) < Height(c.x, c.z));
             var buildings = Buildings();

@@ -37,8 +37,8 @@ namespace Tests
         /// <summary>A market place east of the recreation area, with its window open.</summary>
         private static MarketPlace Market()
         {
-            var market = Place<MarketPlace>("Buildings/Marketplace", 99, 79);
-            Engine.Click(100, 80);
+            var market = Place<MarketPlace>("Buildings/Marketplace", 97, 74);
+            Engine.Click(98, 75);
             return market;
         }
 
@@ -131,17 +131,17 @@ namespace Tests
         {
             NewGame();
             EventManager.Instance.CallSelectedGridItemForPlacementEvent(Ui.Asset<IGridTypeDefinition>("Assets/Adressables/Roads/DirtRoad.asset"), 0);
-            Engine.Run("point 98 86");
+            Engine.Run("point 96 81");
             Engine.Run("press InteractPrimary");
-            Engine.Run("point 98 66");
+            Engine.Run("point 96 71");
             Engine.Run("release InteractPrimary");
-            var quarry = Place<Quarry>("Buildings/Quarry", 99, 84);
+            var quarry = Place<Quarry>("Buildings/Quarry", 97, 79);
             var market = Market();
             Engine.Run($"click {Window}Header/Close");
             quarry.GetOutputBuffer().AddResource(new ResourceRequirement(Item("Coal"), 3));
             for (var i = 0; i < 3; i++)
                 Engine.Run("click UI/HUD/Speed");
-            Engine.Click(99, 84);
+            Engine.Click(97, 79);
             Engine.Run("click UI/Windows/QuarryWindow(Clone)/Header/NewRoute");
             Engine.Run("click UI/Windows/QuarryWindow(Clone)/Header/Close");
             Engine.Run("set UI/Windows/NewRouteWindow(Clone)/Steps/RouteStep[2]/Building Market Place");
@@ -158,7 +158,7 @@ namespace Tests
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<RensaTro.Pathfinding.WorkerController>().Where(w => w.Route != null).SelectMany(w => w.Inventory.GetAsList()));
 
             market.GetOutputBuffer().AddResource(new ResourceRequirement(Item("Diamond"), 4));
-            Engine.Click(100, 80);
+            Engine.Click(98, 75);
             gold = GoldHelper.GetGold();
             Engine.Run($"click {Window}Stock/InventorySlot(Clone)[1]/Clear");
             Assert.Equal(gold + 4 * 120, GoldHelper.GetGold());
@@ -202,10 +202,10 @@ namespace Tests
             Engine.Run("click UI/PauseMenu/Content/Main/MainMenu");
             Engine.Run("click MainMenu/Main/Continue");
             Engine.Run("frames 15");
-            market = (MarketPlace)GridManager.GridBuilder.grid.GetGridObjectBuilding(99, 79).Instance.GetComponent<BaseBuilding>();
+            market = (MarketPlace)GridManager.GridBuilder.grid.GetGridObjectBuilding(97, 74).Instance.GetComponent<BaseBuilding>();
             var order = BuyOrderManager.Instance.GetBuyOrdersForMarketplace(market._id).Single();
             Assert.Equal(("2x Charcoal + 1x Copper Ore", 6, 0, market), (order.Name, order.MaxQuantity, order.TicksRequired, order.building));
-            Engine.Click(100, 80);
+            Engine.Click(98, 75);
             Engine.Run($"click {Window}Tabs/Orders");
             Engine.Run($"click {Window}Orders/List/BuyOrder(Clone)/Delete");
             Assert.Empty(BuyOrderManager.Instance.GetBuyOrdersForMarketplace(market._id));

@@ -19,15 +19,15 @@ namespace Tests
     {
         private const string Windows = "UI/Windows/";
 
-        /// <summary>A new game with the welcome dialog closed and a road south of the recreation area, from (98, 86) to (98, 66).</summary>
+        /// <summary>A new game with the welcome dialog closed and a road south of the recreation area, from (96, 81) to (96, 71), a cell short of the abandoned atelier.</summary>
         private static void NewGame()
         {
             Engine.NewGame();
             Engine.Run("click Confirmation Canvas/WelcomeDialog(Clone)/Close");
             EventManager.Instance.CallSelectedGridItemForPlacementEvent(Ui.Asset<IGridTypeDefinition>("Assets/Adressables/Roads/DirtRoad.asset"), 0);
-            Engine.Run("point 98 86");
+            Engine.Run("point 96 81");
             Engine.Run("press InteractPrimary");
-            Engine.Run("point 98 66");
+            Engine.Run("point 96 71");
             Engine.Run("release InteractPrimary");
             Engine.Run("key Menu");
         }
@@ -73,8 +73,8 @@ namespace Tests
         public void AGeneratorAndAKilnRunOnTicks_TheirStatusFollowsWorkersFuelAndStorage_StatsCountWhatWasMade()
         {
             NewGame();
-            var quarry = Place<Quarry>("Quarry", 99, 84);
-            var kiln = Place<Kiln>("Kiln", 99, 81);
+            var quarry = Place<Quarry>("Quarry", 97, 79);
+            var kiln = Place<Kiln>("Kiln", 97, 76);
             Engine.Run("frames 60");
             Assert.Equal("worker_missing", Status(quarry));
             Assert.Equal("worker_missing", Status(kiln));
@@ -104,9 +104,9 @@ namespace Tests
         public void AStationsWindowChangesItsRecipeInputsOptionalsAndName_TheBuildingAndItsSaveDataKeepThem()
         {
             NewGame();
-            var forge = Place<ForgeStation>("ForgeStation", 99, 84);
-            var jeweller = Place<JewelryStation>("JewelryStation", 99, 81);
-            Engine.Click(99, 84);
+            var forge = Place<ForgeStation>("ForgeStation", 97, 79);
+            var jeweller = Place<JewelryStation>("JewelryStation", 97, 76);
+            Engine.Click(97, 79);
             Assert.Equal("Copper Blade", Engine.Text(Windows + "ForgeWindow(Clone)/Craft/Recipe/Dropdown/Label"));
 
             Engine.Run($"set {Windows}ForgeWindow(Clone)/Craft/Recipe/Dropdown Silver Blade");
@@ -119,7 +119,7 @@ namespace Tests
             Assert.Equal("Big Forge", saved.Name);
             Assert.Equal("Silver Blade", Name(saved.CurrentRecipe));
 
-            Engine.Click(99, 81);
+            Engine.Click(97, 76);
             Engine.Run($"set {Windows}JewelryStationWindow(Clone)/Craft/Gem1/Dropdown Ruby");
             Engine.Run($"set {Windows}JewelryStationWindow(Clone)/Craft/Gem2/Dropdown Diamond");
             Assert.Equal(new[] { "Ruby", "Diamond" }, jeweller.RequiredOptionalResources.Keys.Select(Name));
@@ -136,8 +136,8 @@ namespace Tests
         public void TheAlloyStationMakesBronzeFromTwoCopperAndOneSilverIngot_AMixThatFitsNoRecipeGivesAFailedAlloy()
         {
             NewGame();
-            var alloy = Place<AlloyStation>("AlloyStation", 99, 84);
-            Engine.Click(99, 84);
+            var alloy = Place<AlloyStation>("AlloyStation", 97, 79);
+            Engine.Click(97, 79);
             Engine.Run($"set {Windows}AlloyStationWindow(Clone)/Craft/Input1/Dropdown Copper Ingot");
             Engine.Run($"set {Windows}AlloyStationWindow(Clone)/Craft/Input2/Dropdown Silver Ingot");
             alloy.GetInputBuffer().AddResources(new List<ResourceRequirement>
@@ -160,7 +160,7 @@ namespace Tests
         {
             NewGame();
             UnlockablesManager.Instance.UnlockMaterial("Gold");
-            var alloy = Place<AlloyStation>("AlloyStation", 99, 84);
+            var alloy = Place<AlloyStation>("AlloyStation", 97, 79);
             Fast();
             Engine.Run("frames 120");
             var gold = Item("Combined/Ingot", 2, MaterialItemType.Gold);
@@ -185,7 +185,7 @@ namespace Tests
         public void TheRecyclingStationNeedsFuel_ThenGivesAScrapForEachMetalLeafOfAnItem()
         {
             NewGame();
-            var recycling = Place<RecyclingStation>("RecyclingStation", 99, 84);
+            var recycling = Place<RecyclingStation>("RecyclingStation", 97, 79);
             var blade = Item("Combined/Blade", 1, MaterialItemType.Copper).InnerResource;
             blade.AddComponent(Item("Combined/Ingot", 1, MaterialItemType.Copper).InnerResource, 2);
             var sword = Item("Sword", 1).InnerResource;
@@ -213,7 +213,7 @@ namespace Tests
             var gold = GoldHelper.GetGold();
             Engine.Run("click UI/HUD/Hire");
             Engine.Run("key QuickHireWorker");
-            Engine.Click(95, 87);
+            Engine.Click(93, 82);
             Engine.Run($"click {Windows}RecreationAreaWindow(Clone)/Hire");
             Assert.Equal(gold - 3 * 175, GoldHelper.GetGold());
             Assert.Equal((8, 8), WorkerManager.Instance.GetWorkers());
@@ -252,7 +252,7 @@ namespace Tests
         public void APlacedStationGetsTheNearestFreeWorkerWhoWalksTheRoad_DeletingItSendsHimBack()
         {
             NewGame();
-            var mine = Place<Mine>("Mine", 99, 72);
+            var mine = Place<Mine>("Mine", 97, 70);
             Assert.Equal(1, mine.PromisedWorkers);
             Assert.Equal((4, 5), WorkerManager.Instance.GetWorkers());
             Fast();
@@ -260,13 +260,13 @@ namespace Tests
             var walker = Walkers().Single();
             Assert.Same(mine, walker.assginedToBuilding);
             Engine.Run("frames 60");
-            Assert.Equal(98.5f, walker.transform.position.x);
-            Assert.True(walker.transform.position.z < 86);
+            Assert.Equal(96.5f, walker.transform.position.x);
+            Assert.True(walker.transform.position.z < 81);
             Engine.Run("frames 60");
             Assert.Equal(new[] { walker }, mine.arrivedWorkers);
             Assert.Equal(0, mine.PromisedWorkers);
 
-            Engine.Run("point 99 72");
+            Engine.Run("point 97 70");
             Engine.Run("press InteractSecondary");
             Engine.Run("release InteractSecondary");
             Engine.Run("click UI/RadialMenu/Option(Clone)[1]");
@@ -281,7 +281,7 @@ namespace Tests
         public void ClickingAWalkingWorkerShowsHisPanelAndTheCameraFollows_BootSendsHimToARecreationArea()
         {
             NewGame();
-            var quarry = Place<Quarry>("Quarry", 99, 72);
+            var quarry = Place<Quarry>("Quarry", 97, 70);
             Fast();
             Engine.Run("frames 60");
             var walker = Walkers().Single();
@@ -318,12 +318,12 @@ namespace Tests
         public void ARouteFromAWindowCarriesItsItem_ItIsEditedPausedDuplicatedAndDeleted()
         {
             NewGame();
-            var quarry = Place<Quarry>("Quarry", 99, 84);
-            var kiln = Place<Kiln>("Kiln", 99, 78);
+            var quarry = Place<Quarry>("Quarry", 97, 79);
+            var kiln = Place<Kiln>("Kiln", 97, 73);
             // Coal in stock, whatever the quarry's weighted draws bring.
             quarry.GetOutputBuffer().AddResource(Item("Coal", 4));
             Fast();
-            NewRoute(99, 84, "QuarryWindow(Clone)", "Kiln");
+            NewRoute(97, 79, "QuarryWindow(Clone)", "Kiln");
             Engine.Run($"set {Windows}NewRouteWindow(Clone)/Steps/RouteStep[1]/Item/Dropdown Coal");
             Assert.Equal("Quarry -> Kiln", Commands.Find(Windows + "NewRouteWindow(Clone)/Name").GetComponent<TMP_InputField>().text);
             Engine.Run($"click {Windows}NewRouteWindow(Clone)/Finish");
@@ -336,7 +336,7 @@ namespace Tests
             Assert.True(kiln.GetInputBuffer().GetTotalCount() + kiln.GetFuelBuffer().GetTotalCount() >= 2);
             Assert.True(route.Steps[0].LastRouteStepResult == RouteStepResult.Success);
 
-            Engine.Click(99, 84);
+            Engine.Click(97, 79);
             Engine.Run($"click {Windows}QuarryWindow(Clone)/Tabs/Routes");
             Assert.Equal("Quarry -> Kiln", Engine.Text(Windows + "QuarryWindow(Clone)/Routes/List/RouteSummary(Clone)/Name"));
             Engine.Run($"click {Windows}QuarryWindow(Clone)/Routes/List/RouteSummary(Clone)/Edit");
@@ -362,10 +362,10 @@ namespace Tests
         public void ARouteWithoutANameWithOneStepOrWithoutARoadIsRefused()
         {
             NewGame();
-            Place<Quarry>("Quarry", 99, 84);
-            Place<StorageCrate>("StorageCrate", 106, 80);
+            Place<Quarry>("Quarry", 97, 79);
+            Place<StorageCrate>("StorageCrate", 104, 75);
             const string window = Windows + "NewRouteWindow(Clone)";
-            NewRoute(99, 84, "QuarryWindow(Clone)", "Storage Crate");
+            NewRoute(97, 79, "QuarryWindow(Clone)", "Storage Crate");
             Assert.Equal("/", Engine.Text(window + "/EstimatedTime"));
             Engine.Run($"click {window}/Finish");
             Assert.Equal("No road connects these buildings.", Toasts().Last());
@@ -399,7 +399,7 @@ namespace Tests
             Assert.True(Commands.Find("UI/GameOver").activeSelf);
             Assert.Equal(0f, Time.timeScale);
             Assert.Equal("3", Engine.Text("UI/GameOver/Stats/Workstations"));
-            Assert.Equal("21", Engine.Text("UI/GameOver/Stats/Roads"));
+            Assert.Equal("11", Engine.Text("UI/GameOver/Stats/Roads"));
             Engine.Run("click UI/GameOver/MainMenu");
             Engine.Run("frames 30");
             Assert.True(Commands.Find("MainMenu/Main").activeInHierarchy);
@@ -409,8 +409,8 @@ namespace Tests
         public void TheStatisticsTabShowsProductionRevenueAndWorkerCost_RefreshedOnTicks()
         {
             NewGame();
-            Place<Quarry>("Quarry", 99, 84);
-            Engine.Click(99, 84);
+            Place<Quarry>("Quarry", 97, 79);
+            Engine.Click(97, 79);
             const string stats = Windows + "QuarryWindow(Clone)/Stats";
             Engine.Run($"click {Windows}QuarryWindow(Clone)/Tabs/Stats");
             Assert.True(Commands.Find(stats + "/NoStats").activeSelf);
@@ -433,7 +433,7 @@ namespace Tests
         public void AHeatRecipeProgressesOnlyWhileFuelBurns_FuelIsTakenFromTheInputsAndSpentPerProgressTick()
         {
             NewGame();
-            var forge = Place<ForgeStation>("ForgeStation", 99, 84);
+            var forge = Place<ForgeStation>("ForgeStation", 97, 79);
             Fast();
             Engine.Run("frames 120");
             forge.GetInputBuffer().AddResource(Item("Combined/Ingot", 2, MaterialItemType.Copper));

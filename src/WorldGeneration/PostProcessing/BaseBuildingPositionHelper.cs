@@ -123,6 +123,10 @@ namespace WorldGeneration.PostProcessing
                 {
                     possiblePosition = possiblePosition.SubtractX(50);
                     possiblePosition = possiblePosition.AddY(10);
+                    if (!WorldDataHelper.IsPositionWithinBounds(World, possiblePosition.x, possiblePosition.y))
+                    {
+                        possiblePosition = new Vector2Int(possiblePosition.x, 0);
+                    }
                 }
             }
 
@@ -200,19 +204,19 @@ namespace WorldGeneration.PostProcessing
             var validNeighbours = 0;
             for (var x = position.x; x < (position.x + size.x); x++)
             {
-                var current = position.AddY(size.y);
+                var current = new Vector2Int(x, position.y + size.y);
                 if (WorldDataHelper.GetHeightForGlobalPosition(World, current) == height) validNeighbours += 1;
 
-                current = position.SubtractY(1);
+                current = new Vector2Int(x, position.y - 1);
                 if (WorldDataHelper.GetHeightForGlobalPosition(World, current) == height) validNeighbours += 1;
             }
 
             for (var y = position.y; y < (position.y + size.y); y++)
             {
-                var current = position.AddX(size.x);
+                var current = new Vector2Int(position.x + size.x, y);
                 if (WorldDataHelper.GetHeightForGlobalPosition(World, current) == height) validNeighbours += 1;
 
-                current = position.SubtractX(1);
+                current = new Vector2Int(position.x - 1, y);
                 if (WorldDataHelper.GetHeightForGlobalPosition(World, current) == height) validNeighbours += 1;
             }
 
