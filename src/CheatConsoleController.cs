@@ -211,6 +211,11 @@ public class CheatConsoleController : MonoBehaviour
         };
     }
 
+    private void OnDestroy()
+    {
+        MonoSingleton<EventManager>.Instance.InputAction -= OnInputAction;
+    }
+
     void OnInputAction(object sender, InputActionEventArgs eventArgs)
     {
         // Console keys are ignored outside OVERWORLD and CHEAT_CONSOLE, for example while the

@@ -13,9 +13,14 @@ public class PauseMenuTrigger : MonoBehaviour
     public PauseMenu pauseMenu;
     private void Awake()
     {
-        // The listener is subscribed in Awake and never removed, so the EventManager must already
-        // exist at that point.
+        // The listener is subscribed in Awake, so the EventManager must already exist at that
+        // point; OnDestroy removes it.
         MonoSingleton<EventManager>.Instance.InputAction += OnInputAction;
+    }
+
+    private void OnDestroy()
+    {
+        MonoSingleton<EventManager>.Instance.InputAction -= OnInputAction;
     }
 
     private void OnInputAction(object sender, Events.InputActionEventArgs eventArgs)

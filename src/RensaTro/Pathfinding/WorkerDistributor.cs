@@ -28,6 +28,11 @@ namespace RensaTro.Pathfinding
             EventManager.Instance.InputAction += OnInputAction;
         }
 
+        private void OnDestroy()
+        {
+            EventManager.Instance.InputAction -= OnInputAction;
+        }
+
         private void OnInputAction(object sender, Events.InputActionEventArgs eventArgs)
         {
             // Input is ignored unless a pick started by SelectBuildingOnMap is in progress.

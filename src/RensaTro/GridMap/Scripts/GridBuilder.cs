@@ -65,6 +65,11 @@ namespace RensaTro.GridMap.Scripts
             isInitialized = true;
         }
 
+        private void OnDestroy()
+        {
+            MonoSingleton<EventManager>.Instance.InputAction -= OnInputAction;
+        }
+
         // Update is called once per frame
         void Update()
         {
