@@ -123,7 +123,5 @@ public class SaveLoad : MonoBehaviour
         SaveManager.Instance.currentPlayer = profile.playerName;
         
         FISceneManager.Instance.LoadSave(data, false);
-        // Loading from a paused menu would otherwise leave the game frozen.
-        Time.timeScale = 1;
     }
 }
