@@ -84,7 +84,7 @@ public class BaseTreeView<T> : MonoBehaviour where T : ITreeViewItem
         var childrenItems = treeItems.Where(x => x.GetPrerequisites().Contains(rootItem)).ToList();
 
         var obj = Instantiate(itemPrefab, parent);
-        _spawnAction.Invoke((obj, rootItem));
+        _spawnAction?.Invoke((obj, rootItem));
         if (!_spawnedItems.ContainsKey(rootItem)) _spawnedItems.Add(rootItem, obj);
         var objRectTransform = obj.GetComponent<RectTransform>();
 
@@ -111,9 +111,10 @@ public class BaseTreeView<T> : MonoBehaviour where T : ITreeViewItem
 
     /// <summary>
     /// An item with more than one prerequisite is spawned under the first parent that reaches it;
-    /// later parents only draw a line to it, so it is never drawn twice.
+    /// later parents only draw a line to it, so it is never drawn twice. Returns whether it was
+    /// spawned here, so the caller draws its own line only to a spawned item.
     /// </summary>
-    private void AddChildrenForMilestone(T rootItem, List<T> treeItems, Vector3 myPos, float spacing)
+    private bool AddChildrenForMilestone(T rootItem, List<T> treeItems, Vector3 myPos, float spacing)
     {
         // The item has to be spawned already; otherwise it is spawned here below this parent.
         if ((rootItem.GetPrerequisites().Count() > 1) && _spawnedItems.ContainsKey(rootItem))
@@ -126,19 +127,20 @@ public class BaseTreeView<T> : MonoBehaviour where T : ITreeViewItem
             if(_spawnedItems.TryGetValue(compareToItem, out var otherItem))
             {
                 DrawLinesBottom(compareToItem.Achieved, otherItem.transform.localPosition, thisItem.transform.localPosition);
-                return;
+                return false;
             }   
         }
         var childrenItems = treeItems.Where(x => x.GetPrerequisites().Contains(rootItem)).ToList();
 
         var obj = Instantiate(itemPrefab, parent);
         if (!_spawnedItems.ContainsKey(rootItem)) _spawnedItems.Add(rootItem, obj);
-        _spawnAction.Invoke((obj, rootItem));
+        _spawnAction?.Invoke((obj, rootItem));
         var objRectTransform = obj.GetComponent<RectTransform>();
 
         objRectTransform.localPosition = myPos;
 
         DrawChildren(rootItem, childrenItems, treeItems, myPos, spacing);
+        return true;
     }
 
     private float halfSizeOfItem => treeItemSize / 2;
@@ -260,8 +262,8 @@ public class BaseTreeView<T> : MonoBehaviour where T : ITreeViewItem
         if (children.Count() == 1)
         {
             var newPos = from + new Vector3(0, -spacingY - treeItemSize, 0);
-            AddChildrenForMilestone(children.First(), milestones, newPos, spacing);
-            DrawVerticalLine(children.First().IsPossibleToProgress(), from.y, newPos.y, newPos.x);
+            if (AddChildrenForMilestone(children.First(), milestones, newPos, spacing))
+                DrawVerticalLine(children.First().IsPossibleToProgress(), from.y, newPos.y, newPos.x);
         } else if (children.Count() % 2 == 0)
         {
             // Children are centred under the parent. With 4 children, 120 size and 300 spacing,
@@ -272,8 +274,8 @@ public class BaseTreeView<T> : MonoBehaviour where T : ITreeViewItem
             for (int i = 0; i < children.Count(); i++)
             {
                 var newPos = from + new Vector3(totalOffsetForFirstItem + i * spacing + i * treeItemSize, -spacingY - treeItemSize, 0);
-                AddChildrenForMilestone(children[i], milestones, newPos, spacing);
-                DrawLinesTop(children[i].IsPossibleToProgress(), from, newPos);
+                if (AddChildrenForMilestone(children[i], milestones, newPos, spacing))
+                    DrawLinesTop(children[i].IsPossibleToProgress(), from, newPos);
             }
         }
         else
@@ -285,8 +287,8 @@ public class BaseTreeView<T> : MonoBehaviour where T : ITreeViewItem
             for (int i = 0; i < children.Count(); i++)
             {
                 var newPos = from + new Vector3(totalOffsetForFirstItem + i * spacing + i * treeItemSize, -spacingY - treeItemSize, 0);
-                AddChildrenForMilestone(children[i], milestones, newPos, spacing);
-                DrawLinesTop(children[i].IsPossibleToProgress(), from, newPos);
+                if (AddChildrenForMilestone(children[i], milestones, newPos, spacing))
+                    DrawLinesTop(children[i].IsPossibleToProgress(), from, newPos);
             }
         }
     }

@@ -129,6 +129,19 @@ namespace Tests
             Assert.Equal("building_research_complete", SoundManager.Instance.EffectsSource.clip.name);
         }
 
+        /// <summary>A research with two prerequisites is drawn once under the first; the second joins it and draws no line to an empty place.</summary>
+        [Fact]
+        public void AResearchWithTwoPrerequisitesIsDrawnOnceAndJoinedToBoth()
+        {
+            NewGame();
+            var unlocks = UnlockablesManager.Instance.buildingUnlocks;
+            unlocks.Single(u => u.ItemToUnlock.Name == "Workbench").PrerequisiteResearches.Add(unlocks.Single(u => u.ItemToUnlock.Name == "MaterialFoundry"));
+            OpenAtelier(1);
+            var content = Commands.Find(Atelier + "Tree/Content").transform;
+            var children = Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).name).ToList();
+            Assert.Equal((6, 10), (children.Count(n => n == "BuildingResearchSlot(Clone)"), children.Count(n => n == "ResearchLine(Clone)")));
+        }
+
         [Fact]
         public void ALimitedBuildResearchesOnlyTheWhitelistedBuildings()
         {
