@@ -254,23 +254,30 @@ public class ItemStatsManager : MonoSingleton<ItemStatsManager>, ISaveSystemEnti
 
     public int GetAllTimeTotalAmount()
     {
-        // Only plain item keys count; the gold keys and the buy and sell twins would otherwise add
-        // the same items twice.
-        return allTimeItemStats.Where(x => !x.Key.StartsWith(totalGoldKey) && !x.Key.EndsWith(sellSuffix) && !x.Key.EndsWith(buySuffix)).Sum(x => x.Value);
+        // Only plain item keys count; the gold keys, the buy and sell twins, the generic type keys
+        // and the custom stats would otherwise add other numbers or the same items twice.
+        return allTimeItemStats.Where(x => !x.Key.StartsWith(totalGoldKey) && !x.Key.EndsWith(sellSuffix) && !x.Key.EndsWith(buySuffix) && IsPlainItemKey(x.Key)).Sum(x => x.Value);
     }
 
     internal int GetCurrentTotalAmount()
     {
-        // Only plain item keys count; the gold keys and the buy and sell twins would otherwise add
-        // the same items twice.
-        return currentItemStats.Where(x => !x.Key.StartsWith(totalGoldKey) && !x.Key.EndsWith(sellSuffix) && !x.Key.EndsWith(buySuffix)).Sum(x => x.Value);
+        // Only plain item keys count; the gold keys, the buy and sell twins and the generic type
+        // keys would otherwise add the same items twice.
+        return currentItemStats.Where(x => !x.Key.StartsWith(totalGoldKey) && !x.Key.EndsWith(sellSuffix) && !x.Key.EndsWith(buySuffix) && IsPlainItemKey(x.Key)).Sum(x => x.Value);
     }
 
     internal int GetTotalBuySellStat(BuyHistoryType buyType)
     {
         var suffix = buyType == BuyHistoryType.Sell ? sellSuffix : buySuffix;
-        return allTimeItemStats.Where(x => !x.Key.StartsWith(totalGoldKey) && x.Key.EndsWith(suffix)).Sum(x => x.Value);
+        return allTimeItemStats.Where(x => !x.Key.StartsWith(totalGoldKey) && x.Key.EndsWith(suffix) && IsPlainItemKey(x.Key.Remove(x.Key.Length - suffix.Length))).Sum(x => x.Value);
     }
+
+    /// <summary>
+    /// Item keys are ids; a combined item is counted once more under its item type id, which the
+    /// totals leave out.
+    /// </summary>
+    private static bool IsPlainItemKey(string key) =>
+        long.TryParse(key, out var id) && EntityIdTranslator.TranslateGuidToItemType(id) == "Invalid";
 
     /// <summary>
     /// Returns the stored object itself after refreshing its windowed count, so callers share and

@@ -86,6 +86,7 @@ namespace Tests
             var made = ItemStatsManager.Instance.GetStatsForBuilding(quarry._id).ItemsCreated;
             Assert.True(made >= 2);
             Assert.Equal(made, quarry.GetOutputBuffer().GetTotalCount());
+            Assert.Equal(made, ItemStatsManager.Instance.GetAllTimeTotalAmount());
 
             kiln.GetInputBuffer().AddResources(new List<ResourceRequirement> { Item("Combined/Log", 3, MaterialItemType.Oak), Item("Coal", 1) });
             Engine.Run("frames 120");
