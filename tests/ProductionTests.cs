@@ -169,6 +169,10 @@ namespace Tests
             alloy.GetInputBuffer().AddResources(new List<ResourceRequirement> { gold, copper });
             Engine.Run("frames 60");
             Assert.Equal("2 Gold Ingot, 1 Copper Ingot", Contents(alloy.GetInputBuffer()));
+            ResourceBase Mixed(params long[] materials) => new(materials.ToList(), ItemType.Ingot, SpecificItemType.None);
+            var inputs = new ResourceManager();
+            inputs.AddResource(new ResourceRequirement(Mixed(MaterialItemType.Gold, MaterialItemType.Copper), 1));
+            Assert.Equal(1, inputs.GetCount(Mixed(MaterialItemType.Copper, MaterialItemType.Gold)));
 
             alloy.SetInput1(gold.InnerResource);
             alloy.SetInput1Quantity(2);
@@ -192,6 +196,12 @@ namespace Tests
             var sword = Item("Sword", 1).InnerResource;
             sword.AddComponent(blade, 1);
             sword.AddComponent(Item("Combined/Grip", 1, MaterialItemType.Oak).InnerResource, 1);
+            var loaded = Ui.Asset<ResourceDefinition>("Assets/Adressables/Items/Sword.asset").InternalResource;
+            Assert.True(loaded.IsSameTypeAndComponents(Item("Sword", 1).InnerResource));
+            var made = new ResourceBase();
+            made.AddComponent(blade);
+            Assert.Same(blade, made.Components.Single());
+            Assert.Same(blade.GetResourceKey(MaterialItemType.Copper).Sprite, blade.GetResourceKey(MaterialItemType.Copper).Sprite);
             var ring = Item("Combined/Ring", 1, MaterialItemType.Silver).InnerResource;
             ring.AddComponent(Item("Combined/Ingot", 1, MaterialItemType.Silver).InnerResource, 1);
             ring.AddComponent(Item("Ruby", 1).InnerResource, 1);

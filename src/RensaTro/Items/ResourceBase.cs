@@ -188,6 +188,9 @@ namespace RensaTro.Items
 
       private static Dictionary<long, RarityTier> _rarityTierCache;
 
+      // One sprite per loaded texture, so repeated keys reuse it rather than create another.
+      private static Dictionary<Texture2D, Sprite> _materialSpriteCache;
+
       /// <summary>
       /// Returns null when the item is combined and no material is given, when the material is not
       /// on this item, or when the id is unknown to IdTranslator. Otherwise the rarity comes from
@@ -282,11 +285,12 @@ namespace RensaTro.Items
             }
          }
 
-         if (materialTexture != null)
+         _materialSpriteCache ??= new Dictionary<Texture2D, Sprite>();
+         if (materialTexture != null && !_materialSpriteCache.TryGetValue(materialTexture, out materialSprite))
          {
-            materialSprite = Sprite.Create(materialTexture,
+            materialSprite = _materialSpriteCache[materialTexture] = Sprite.Create(materialTexture,
                new Rect(0f, 0f, materialTexture.width, materialTexture.height),
-               new Vector2(materialTexture.width / 2, materialTexture.height / 2));
+               new Vector2(0.5f, 0.5f));
          }
 
          var localised = LocalisationSystem.GetLocalisedValue(materialKey);
@@ -408,11 +412,12 @@ namespace RensaTro.Items
       }
 
       /// <summary>
-      /// Adds the same instance count times. This throws if _components is null, which happens with
-      /// the parameterless constructor.
+      /// Adds the same instance count times. An item made by the parameterless constructor gets its
+      /// list on the first add.
       /// </summary>
       public void AddComponent(ResourceBase component, int count = 1)
       {
+         _components ??= new List<ResourceBase>();
          for (var i = 0; i < count; i++)
             _components.Add(component);
       }
@@ -466,16 +471,16 @@ namespace RensaTro.Items
       }
 
       /// <summary>
-      /// The hash folds in Components and material order, which == does not compare, so two items
-      /// that are equal under == can hash differently; material lists [1,2] and [2,1] are one
-      /// example.
+      /// Materials are hashed in id order, as == ignores their order. The hash also folds in
+      /// Components, which == does not compare, so items equal under == with other components
+      /// hash differently and stay apart as inventory and stats keys.
       /// </summary>
       public override int GetHashCode()
       {
          var hashCode = new HashCode();
          hashCode.Add(Combined);
 
-         foreach (var materialItemTypeId in MaterialItemTypeIds)
+         foreach (var materialItemTypeId in MaterialItemTypeIds.OrderBy(m => m))
             hashCode.Add(materialItemTypeId);
 
          hashCode.Add(ItemTypeId);
@@ -549,12 +554,12 @@ namespace RensaTro.Items
          if (item is null)
             return false;
 
-         if (!IsSameType(item) || item.Components.Count != _components.Count)
+         if (!IsSameType(item) || item.Components.Count != Components.Count)
             return false;
 
          var allComponents = true;
 
-         foreach (var component in _components)
+         foreach (var component in Components)
          {
             allComponents = item.Components.Any(c => c.IsSameTypeAndAllMaterials(component));
 
