@@ -114,6 +114,9 @@ public class MilestoneManager : MonoSingleton<MilestoneManager>, ISaveSystemEnti
             yield break;
 
         _specificMilestonesCoroutineRuning = true;
+        // Cleared as the check starts, so a request made while it runs starts another on a later
+        // tick; the guard above keeps the runs apart.
+        _shouldTryProcessSpecificMilestoneOnNextTick = false;
 
         var milestonesToUnlock = new List<MilestoneDefinition>();
         // Special requirements are evaluated on a worker thread; unlocking waits for the main
@@ -136,8 +139,6 @@ public class MilestoneManager : MonoSingleton<MilestoneManager>, ISaveSystemEnti
 
         milestonesToUnlock.ForEach(UnlockMilestone);
         MonoSingleton<TutorialManager>.Instance.CheckProgress();
-        // Cleared only after the check finishes, so a tick does not start a second run.
-        _shouldTryProcessSpecificMilestoneOnNextTick = false;
         _specificMilestonesCoroutineRuning = false;
     }
 

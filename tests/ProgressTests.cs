@@ -279,12 +279,14 @@ namespace Tests
             Engine.Run("click UI/HUD/Hire");
             Assert.True(Milestone("hire_workers").Achieved);
 
-            // Still paused: no tick starts a check of its own.
+            // Still paused: no tick starts a check of its own. A request made while the check runs
+            // starts another on the first tick after it.
             MoveAndRotateTheCamera();
             MilestoneManager.Instance.ProcessSpecificMilestones();
+            MilestoneManager.Instance.ProcessRoadMilestones();
             Until(() => Milestone("look_around").Achieved);
             Assert.False(Milestone("turn_around").Achieved);
-            MilestoneManager.Instance.ProcessSpecificMilestones();
+            Engine.Run("click UI/HUD/Pause");
             Until(() => Milestone("turn_around").Achieved);
             Assert.Equal("milestone_unlocked", SoundManager.Instance.EffectsSource.clip.name);
             MilestoneManager.Instance.UnlockMilestone(Milestone("turn_around"));
